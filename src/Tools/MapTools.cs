@@ -1,0 +1,15 @@
+using Android.Runtime;
+using Android.Locations;
+using Android.Support.V4.Content;
+using Android;
+using Android.Content.PM;
+
+namespace Tools
+{
+    /// <summary>
+    /// Holds no members; it is kept as an empty class.
+    /// </summary>
+    class MapTools
+    {
+    }
+}

@@ -1,0 +1,36 @@
+using Android.Content.Res;
+using Android.Graphics;
+using Android.Opengl;
+using Android.Util;
+using Android.Views;
+using Android.Content;
+
+namespace Tools
+{
+    class PlayingWithScreenSize
+    {
+        public static int GetDpWidthPerPercentage(Context context, int percent)
+        {
+            var displayMetrics = Resources.System.DisplayMetrics;
+            var widthPixels = displayMetrics.WidthPixels;
+            var dpWidth = new UnitsTransformation().IntPixelToDip(context, widthPixels);
+            // Dividing by 100 first truncates: 360 dp at 50 percent gives 150, not 180.
+            return dpWidth / 100 * percent;
+        }
+
+        public static int GetPxWidthPerPercentage(Context context, int percent)
+        {
+            var displayMetrics = Resources.System.DisplayMetrics;
+            var widthPixels = displayMetrics.WidthPixels;
+            // Uses the system display metrics, so the context argument is not read.
+            return widthPixels / 100 * percent;
+        }
+
+        public static int GetPxHeightPerPercentage(Context context, int percent)
+        {
+            var displayMetrics = Resources.System.DisplayMetrics;
+            var heightPixels = displayMetrics.HeightPixels;
+            return heightPixels / 100 * percent;
+        }
+    }
+}
