@@ -13,6 +13,7 @@ using Android.Support.Design.Widget;
 using System.Linq;
 using Android.Support.V4.Content;
 using System.Diagnostics;
+using Activity = Android.App.Activity;
 using Newtonsoft.Json;
 using Java.Lang.Reflect;
 using Android.Runtime;
@@ -791,7 +792,7 @@ namespace Adapters
                                 iView.Click += (s, e) =>
                                 {
                                     // Finds the notification whose selected cell has the same
-                                    // times as this meeting. It is handed to Dialog_MeetingSomeone
+                                    // times as this meeting. It is handed to IncomingMeetingRequest
                                     // through MainScreen.Home.selectedNotification. The last match
                                     // wins.
                                     for (int i = 0; i < Application.notifications.Count; i++)
@@ -803,7 +804,7 @@ namespace Adapters
                                             MainScreen.Home.selectedNotification = Application.notifications[i];
                                         }
 
-                                    Intent intent = new Intent(context, typeof(Dialog_MeetingSomeone));
+                                    Intent intent = new Intent(context, typeof(IncomingMeetingRequest));
                                     context.StartActivity(intent);
                                 };
                         }
@@ -1217,7 +1218,7 @@ namespace Adapters
                                         if (Application.notifications[i].selectedCell.linkedID == item.linkedID)
                                             MainScreen.Home.selectedNotification = Application.notifications[i];
 
-                                    Intent intent = new Intent(context, typeof(Dialog_MeetingSomeone));
+                                    Intent intent = new Intent(context, typeof(IncomingMeetingRequest));
                                     context.StartActivity(intent);
                                 };
                         }

@@ -4,12 +4,10 @@ using System.Threading.Tasks;
 
 using Android.App;
 using Managers;
-using Tools.CommunitactionTools.ServerConnection;
+using static Tools.CommunitactionTools.ServerConnection;
 using Android.Widget;
 using Android.Content;
-using Refractored.Controls;
 using Android.Graphics;
-using Android.Accounts;
 using Android.Graphics.Drawables;
 using Android.Views;
 using DataClasses;
@@ -255,7 +253,7 @@ namespace Adapters
                     case "Waiting_meeting_request":
                         {
                             Home.selectedNotification = item;
-                            intent = new Intent(context, typeof(Dialog_MeetingSomeone));
+                            intent = new Intent(context, typeof(IncomingMeetingRequest));
                             context.StartActivity(intent);
                         }
                         break;
@@ -263,7 +261,7 @@ namespace Adapters
                     case "Meeting_someone":
                         {
                             Home.selectedNotification = item;
-                            intent = new Intent(context, typeof(Dialog_MeetingSomeone));
+                            intent = new Intent(context, typeof(IncomingMeetingRequest));
                             context.StartActivity(intent);
                         }
                         break;

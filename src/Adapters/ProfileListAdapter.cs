@@ -11,10 +11,6 @@ using System;
 using Android.Graphics;
 using TaltaTra;
 using static Android.Content.ContentResolver;
-using static Android.Provider.ContactsContract;
-using static Android.Provider.ContactsContract.Contacts;
-using static Android.Provider.ContactsContract.CommonDataKinds;
-using static Android.Provider.ContactsContract.CommonDataKinds.Event;
 
 namespace Adapters
 {

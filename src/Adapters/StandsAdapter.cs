@@ -10,7 +10,7 @@ using Android.Views;
 using Android.Widget;
 using DataClasses;
 using TaltaTra;
-using TaltaTra.MainScreen;
+using static TaltaTra.MainScreen;
 
 namespace Adapters
 {

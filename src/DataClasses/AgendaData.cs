@@ -98,6 +98,8 @@ namespace DataClasses
             }
         }
 
+        public enum TypeOfEventView { normal = 0, small = 1, extended = 2 }
+
         /// <summary>
         /// One drawn hour cell; height is in minutes, with 60 for a full hour.
         /// </summary>

@@ -1,3 +1,4 @@
+using Newtonsoft.Json;
 using static DataClasses.AgendaData;
 
 namespace DataClasses
@@ -115,5 +116,11 @@ namespace DataClasses
         public string skill_2 { get; set; } = "";
         public string skill_3 { get; set; } = "";
         public string skill_4 { get; set; } = "";
+
+        // Search text for the Find page, built from the fields above
+        [JsonIgnore] public string education => string.Join(" ", acExpName_1, acExpPlace_1, acExpName_2, acExpPlace_2, acExpName_3, acExpPlace_3);
+        [JsonIgnore] public string skills => string.Join(" ", skill_1, skill_2, skill_3, skill_4);
+        [JsonIgnore] public string languages => string.Join(" ", language_1, language_2, language_3, language_4);
+        [JsonIgnore] public string interests => string.Join(" ", interest_1, interest_1_more, interest_2, interest_2_more, interest_3, interest_3_more, interest_4, interest_4_more);
     }
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using Firebase;
-using Database;
 using DataClasses;
 
 namespace Managers

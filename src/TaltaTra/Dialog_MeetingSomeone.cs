@@ -5,7 +5,6 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.IO;
 
-using Refractored.Controls;
 
 using Android.Animation;
 using Android.App;
@@ -21,14 +20,13 @@ using Android.Graphics.Drawables;
 
 using Adapters;
 using DataClasses;
-using DataClasses.AgendaData;
+using static DataClasses.AgendaData;
 using static DataClasses.AgendaData.DayData;
-using MainScreen;
+using static TaltaTra.MainScreen;
 using Managers;
 using Newtonsoft.Json;
 using Tools;
-using Tools.CommunitactionTools.FileStorage;
-using Tools.CommunitactionTools.ServerConnection;
+using static Tools.CommunitactionTools.ServerConnection;
 
 namespace TaltaTra
 {
@@ -38,9 +36,9 @@ namespace TaltaTra
     /// days. Only one of the profile, when and where panels is open at a time.
     /// </summary>
     [Activity(Label = "IncomingMeetingRequest", ScreenOrientation = ScreenOrientation.Portrait, Theme = "@style/AppTheme", Icon = "@drawable/logo_round_75x75")]
-    public class Dialog_MeetingSomeone : Activity
+    public class IncomingMeetingRequest : Activity
     {
-        public Dialog_MeetingSomeone() { }
+        public IncomingMeetingRequest() { }
 
         /// <summary>
         /// Full height of the when panel, captured once in OnWindowFocusChanged while it is still
@@ -119,7 +117,7 @@ namespace TaltaTra
 
         /// <summary>
         /// Builds the screen. The order matters: cydariaButton must be found before InsertSelections
-        /// and the date checks use it, and CurrentDialog_MeetingSomeoneActivity and
+        /// and the date checks use it, and CurrentMeetingRequestActivity and
         /// Application.CurrentActivity are set before the branch that compares
         /// Application.CurrentActivity.
         /// </summary>
@@ -140,7 +138,7 @@ namespace TaltaTra
 
             notificationData = Home.selectedNotification;
 
-            CurrentDialog_MeetingSomeoneActivity = this;
+            CurrentMeetingRequestActivity = this;
             Application.CurrentActivity = this;
 
             cydariaButton = FindViewById<ImageButton>(Resource.Id.confirmRequestButton);
@@ -511,7 +509,7 @@ namespace TaltaTra
         public static int selectedArea = 0;
         public static int selectedCellDay = 0;
 
-        public static Dialog_MeetingSomeone CurrentDialog_MeetingSomeoneActivity;
+        public static IncomingMeetingRequest CurrentMeetingRequestActivity;
 
         public static UserProfile contactProfile;
 
@@ -736,12 +734,12 @@ namespace TaltaTra
 
             public View personalCalendarFragment;
 
-            Dialog_MeetingSomeone contactClass;
+            IncomingMeetingRequest contactClass;
 
             /// <summary>
             /// _collatedAgenda is accepted but not stored.
             /// </summary>
-            public MeetingRequestCalendarFragment(PersonalAgenda _calendarData, PersonalAgenda _collatedAgenda, Dialog_MeetingSomeone _contactClass)
+            public MeetingRequestCalendarFragment(PersonalAgenda _calendarData, PersonalAgenda _collatedAgenda, IncomingMeetingRequest _contactClass)
             {
                 calendarData = _calendarData;
                 this.contactClass = _contactClass;
@@ -905,13 +903,13 @@ namespace TaltaTra
 
                 NUKEcontactListView.ItemClick += OnListItemClick;
 
-                // The list is built from collatedAgenda at Dialog_MeetingSomeone.selectedDay, not
+                // The list is built from collatedAgenda at IncomingMeetingRequest.selectedDay, not
                 // from the DayData passed to the constructor.
                 NUKEcontactListAdapter =
                     new DaysListAdapter(this.Activity,
-                                        collatedAgenda.dayData[Dialog_MeetingSomeone.selectedDay].calendarEvent,
+                                        collatedAgenda.dayData[IncomingMeetingRequest.selectedDay].calendarEvent,
                     DayFragment.NUKEpersonal,
-                    collatedAgenda.dayData[Dialog_MeetingSomeone.selectedDay],
+                    collatedAgenda.dayData[IncomingMeetingRequest.selectedDay],
                     true, collatedAgenda, false, null, "yes");
                 NUKEcontactListView.Adapter = DayFragment.NUKEcontactListAdapter;
 

@@ -8,14 +8,12 @@ using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using Com.Refractored.Controls;
 using DataClasses;
-using TaltaTra.Tools;
+using Tools;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Xamarin.Auth;
 
 namespace TaltaTra
 {

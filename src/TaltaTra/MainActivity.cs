@@ -5,8 +5,8 @@ using Android.OS;
 using Android.Runtime;
 using Android.Widget;
 using DataClasses;
-using TaltaTra.Tools;
-using TaltaTra.Tools.Database;
+using Tools;
+using static Tools.Database;
 using Android.Content;
 using System;
 using System.Threading.Tasks;
@@ -15,15 +15,13 @@ using Android.Views;
 using View = Android.Views.View;
 using Android.Graphics.Drawables;
 using Android.Graphics;
-using TaltaTra.Tools.CommunitactionTools.ServerConnection;
+using static Tools.CommunitactionTools.ServerConnection;
 using Android.Support.Design.Widget;
-using Refractored.Controls;
 using Firebase.Iid;
 using Android.Net;
 using Android.Text;
 using System.Net.Http;
 using System.Collections.Generic;
-using Android.Telephony;
 using Android.Util;
 using TaltaTra.Sripts.COMM.ServerComm.ContactsData;
 using TaltaTra.Sripts.COMM.ServerComm.EventAgendaData;
@@ -604,7 +602,7 @@ namespace TaltaTra
                                   });
 
                                 using (HttpResponseMessage response = await client.PostAsync(
-                                "https://www.app-server.example/COMAPP/app_restorePasswordTokenSender.php", formContent))
+                                Tools.CommunitactionTools.ServerConnection.Url("https://www.app-server.example/COMAPP/app_restorePasswordTokenSender.php"), formContent))
 
                                 using (HttpContent content = response.Content)
                                 {

@@ -14,7 +14,6 @@ using Android.Support.V4.Content;
 using Adapters;
 using DataClasses;
 using Tools;
-using TaltaTra.Pages._01Agenda.Filters;
 using static Tools.CommunitactionTools.ServerConnection;
 using Newtonsoft.Json;
 using Fragment = Android.App.Fragment;

@@ -13,7 +13,6 @@ using Android.Views.InputMethods;
 using Android.Util;
 using Android.Animation;
 using Java.Lang;
-using Java.Util;
 using Object = Java.Lang.Object;
 using Exception = System.Exception;
 using Uri = Android.Net.Uri;

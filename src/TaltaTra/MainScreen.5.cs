@@ -5,24 +5,19 @@ using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Net;
 using Android.OS;
-using Android.Preferences;
 using Android.Support.Design.Widget;
 using Android.Support.V4.Content;
-using Android.Support.V4.View;
 using Android.Support.V7.App;
 using Android.Views;
 using Android.Widget;
 using DataClasses;
 using Firebase.Iid;
 using Newtonsoft.Json;
-using Refractored.Controls;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using Xamarin.Auth;
-using static Xamarin.Auth.OAuth2Authenticator;
 
 namespace TaltaTra
 {

@@ -8,7 +8,6 @@ using Android.App;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using Android.Support.V7.Widget;
 using Android.Support.V4.Widget;
 using Android.Support.Design.Widget;
 using Android.Content;
@@ -17,7 +16,6 @@ using Android.Text;
 using Android.Animation;
 
 using Adapters;
-using Helpers;
 using DataClasses;
 using TaltaTra.Sripts.COMM.ServerComm.EventUsersData;
 

@@ -17,16 +17,12 @@ using Android.Net;
 
 using DataClasses;
 using Tools;
-using Tools.CommunitactionTools;
-using Tools.Database;
+using static Tools.CommunitactionTools;
+using static Tools.Database;
 using System.Net;
 using Newtonsoft.Json;
-using DataClasses.JsonInterfaces;
 using Adapters;
-using Android.Locations;
 using Newtonsoft.Json.Linq;
-using Refractored.Controls;
-using Android.Hardware;
 using Android.Util;
 using System.Runtime;
 

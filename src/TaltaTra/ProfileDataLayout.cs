@@ -11,7 +11,6 @@ using Debug = System.Diagnostics.Debug;
 using File = System.IO.File;
 using Uri = Android.Net.Uri;
 using SQLite;
-using Tools.AndroidTools;
 
 namespace TaltaTra
 {

@@ -6,8 +6,6 @@ using System.Net;
 using Android.Support.Design.Widget;
 using System.Threading.Tasks;
 using TaltaTra;
-using Java.Net;
-using Org.Apache.Http.Conn.Scheme;
 using Android.Graphics;
 using DataClasses;
 using Newtonsoft.Json;
@@ -28,28 +26,29 @@ namespace Tools
         /// </summary>
         public class ServerConnection
         {
-            private static Uri loginURL = new Uri("https://www.meetapp.example/COMAPP/login.php");
-            private static Uri profileDownURL = new Uri("https://www.meetapp.example/COMAPP/profiledown.php");
-            private static Uri profileUpURL = new Uri("https://www.meetapp.example/COMAPP/profileup.php");
-            private static Uri personalAgendaDownURL = new Uri("https://www.meetapp.example/COMAPP/persagendadown.php");
-            private static Uri personalAgendaUpURL = new Uri("https://www.meetapp.example/COMAPP/persagendaup.php");
-            private static Uri eventAgendaDownURL = new Uri("https://www.meetapp.example/COMAPP/eventagendadown.php");
-            private static Uri eventMapURL = new Uri("https://www.meetapp.example/COMAPP/eventmapdown.php");
-            private static Uri Download_EventInfoURL = new Uri("https://www.meetapp.example/COMAPP/eventinfodown.php");
-            private static Uri eventUsersRetrieveURL = new Uri("https://www.meetapp.example/COMAPP/AllEventUsers_Down.php");
-            private static Uri contactAgendaRetrieveURL = new Uri("https://www.meetapp.example/COMAPP/Download_ContactAgenda.php");
-            private static Uri uploadFCMTokenURL = new Uri("https://www.meetapp.example/COMAPP/register.php");
-            private static Uri MeetingRequestURL = new Uri("https://www.meetapp.example/COMAPP/Send_MeetingRequest.php");
-            private static Uri retrieveNotificationsToken = new Uri("https://www.meetapp.example/COMAPP/Retrieve_ContactNotifications.php");
-            private static Uri UploadNotificationsDataURL = new Uri("https://www.meetapp.example/COMAPP/Upload_NotificationsData.php");
-            private static Uri UploadContactNotificationsDataURL = new Uri("https://www.meetapp.example/COMAPP/Upload_NotificationsDataContact.php");
-            private static Uri contactProfileRetrieveURL = new Uri("https://www.meetapp.example/COMAPP/Download_ContactProfile.php");
-            private static Uri uploadContactAgendaURL = new Uri("https://www.meetapp.example/COMAPP/Upload_ContactAgenda.php");
-            private static Uri download_Contacts = new Uri("https://www.meetapp.example/COMAPP/Download_ContactsData.php");
-            private static Uri upload_Contacts = new Uri("https://www.meetapp.example/COMAPP/Upload_Contacts.php");
-            private static Uri changePasswordURL = new Uri("https://www.meetapp.example/COMAPP/Upload_NewPassword.php");
-            private static Uri register_checkEmail = new Uri("https://www.meetapp.example/COMAPP/register_CheckEmail.php");
-            private static Uri register_sendAllInfo = new Uri("https://www.meetapp.example/COMAPP/register_GetAllInfo.php");
+            private static Uri loginURL => Url("https://www.meetapp.example/COMAPP/login.php");
+            private static Uri profileDownURL => Url("https://www.meetapp.example/COMAPP/profiledown.php");
+            private static Uri profileUpURL => Url("https://www.meetapp.example/COMAPP/profileup.php");
+            private static Uri personalAgendaDownURL => Url("https://www.meetapp.example/COMAPP/persagendadown.php");
+            private static Uri personalAgendaUpURL => Url("https://www.meetapp.example/COMAPP/persagendaup.php");
+            private static Uri eventAgendaDownURL => Url("https://www.meetapp.example/COMAPP/eventagendadown.php");
+            private static Uri eventMapURL => Url("https://www.meetapp.example/COMAPP/eventmapdown.php");
+            private static Uri Download_EventInfoURL => Url("https://www.meetapp.example/COMAPP/eventinfodown.php");
+            private static Uri eventUsersRetrieveURL => Url("https://www.meetapp.example/COMAPP/AllEventUsers_Down.php");
+            private static Uri contactAgendaRetrieveURL => Url("https://www.meetapp.example/COMAPP/Download_ContactAgenda.php");
+            private static Uri uploadFCMTokenURL => Url("https://www.meetapp.example/COMAPP/register.php");
+            private static Uri MeetingRequestURL => Url("https://www.meetapp.example/COMAPP/Send_MeetingRequest.php");
+            private static Uri retrieveNotificationsToken => Url("https://www.meetapp.example/COMAPP/Retrieve_ContactNotifications.php");
+            private static Uri UploadNotificationsDataURL => Url("https://www.meetapp.example/COMAPP/Upload_NotificationsData.php");
+            private static Uri UploadContactNotificationsDataURL => Url("https://www.meetapp.example/COMAPP/Upload_NotificationsDataContact.php");
+            private static Uri contactProfileRetrieveURL => Url("https://www.meetapp.example/COMAPP/Download_ContactProfile.php");
+            private static Uri uploadContactAgendaURL => Url("https://www.meetapp.example/COMAPP/Upload_ContactAgenda.php");
+            private static Uri download_Contacts => Url("https://www.meetapp.example/COMAPP/Download_ContactsData.php");
+            private static Uri upload_Contacts => Url("https://www.meetapp.example/COMAPP/Upload_Contacts.php");
+            private static Uri changePasswordURL => Url("https://www.meetapp.example/COMAPP/Upload_NewPassword.php");
+            private static Uri register_checkEmail => Url("https://www.meetapp.example/COMAPP/register_CheckEmail.php");
+            private static Uri register_sendAllInfo => Url("https://www.meetapp.example/COMAPP/register_GetAllInfo.php");
+            internal static Uri Url(string address) { string server = System.Environment.GetEnvironmentVariable("TALTATRA_SERVER"); return new Uri(string.IsNullOrEmpty(server) ? address : server.TrimEnd('/') + new Uri(address).AbsolutePath); }
             
             /// <summary>
             /// Login call. The caller receives the server's raw login reply and has to extract any
@@ -929,6 +928,40 @@ namespace Tools
                                     var result = await content.ReadAsStringAsync();
                                     if (result == null) { return ""; }
                                     Console.WriteLine("Response: " + result);
+                                    return result;
+                                }
+                            }
+                        }
+                    }
+                    catch (Exception e)
+                    {
+                        return "";
+                    }
+                }
+
+                /// <summary>
+                /// Returns the JSON list of the event's attendees (UserProfile), or "" on failure.
+                /// </summary>
+                public static async Task<string> DownloadEventUsers(string email, string tokenSession)
+                {
+                    try
+                    {
+                        using (var client = new HttpClient())
+                        {
+                            client.Timeout = new TimeSpan(0, 1, 15);
+                            var formContent = new FormUrlEncodedContent(new[]{
+                                        new KeyValuePair<string, string>("email", email),
+                                        new KeyValuePair<string, string>("tokenSession", tokenSession),
+                                    });
+
+                            using (var response = await client.PostAsync(eventUsersRetrieveURL.ToString(), formContent))
+                            {
+
+                                if (response.StatusCode != System.Net.HttpStatusCode.OK) { return ""; }
+                                using (var content = response.Content)
+                                {
+                                    var result = await content.ReadAsStringAsync();
+                                    if (result == null) { return ""; }
                                     return result;
                                 }
                             }

@@ -7,7 +7,6 @@ using DataClasses;
 using TaltaTra;
 using Newtonsoft.Json;
 using SQLite;
-using Xamarin.Auth;
 using Path = System.IO.Path;
 
 namespace Tools
@@ -25,7 +24,7 @@ namespace Tools
         public static string folder = System.Environment.GetFolderPath(Environment.SpecialFolder.Personal);
         public UserProfileDatabase userProfileDatabase = new UserProfileDatabase();
         public UserAgendaDatabase userAgendaDatabase = new UserAgendaDatabase();
-        public NotificationsData notificationsDatabase = new NotificationsData();
+        public NotificationsDatabase notificationsDatabase = new NotificationsDatabase();
 
         /// <summary>
         /// Keeps at most one saved login in Autologin.db, because each save clears the table before

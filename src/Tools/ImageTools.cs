@@ -7,7 +7,6 @@ using Android.Content;
 using Android.App;
 using Android.Support.V4.Content;
 using Android.Support.V4.App;
-using Java.Text;
 using Android.Util;
 using Android.Widget;
 

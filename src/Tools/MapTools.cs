@@ -1,5 +1,4 @@
 using Android.Runtime;
-using Android.Locations;
 using Android.Support.V4.Content;
 using Android;
 using Android.Content.PM;

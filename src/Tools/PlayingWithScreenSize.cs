@@ -1,6 +1,5 @@
 using Android.Content.Res;
 using Android.Graphics;
-using Android.Opengl;
 using Android.Util;
 using Android.Views;
 using Android.Content;

@@ -1,7 +1,6 @@
 using Android.App;
 using Android.Content;
 using Android.Content.Res;
-using Android.Support.V4.Content.Res;
 using Android.Util;
 
 namespace Tools
