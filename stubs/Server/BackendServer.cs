@@ -47,7 +47,7 @@ namespace Server
                 var form = await request.ReadFormAsync();
                 lock (server) return server.Handle(name, form) is string reply ? Results.Text(reply) : Results.NotFound();
             });
-            server.App.StartAsync().GetAwaiter().GetResult();
+            Task.Run(() => server.App.StartAsync()).GetAwaiter().GetResult();
             server.Url = server.App.Urls.First();
             return server;
         }
@@ -61,7 +61,7 @@ namespace Server
 
         public void Dispose()
         {
-            App.StopAsync().GetAwaiter().GetResult();
+            Task.Run(() => App.StopAsync()).GetAwaiter().GetResult();
             ((IDisposable)App).Dispose();
         }
 

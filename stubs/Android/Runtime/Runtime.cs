@@ -25,6 +25,7 @@ namespace Android.Runtime
     {
         static readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
         static int httpInFlight;
+        static IDisposable counter;
         public static Thread Thread { get; private set; }
         public static bool IsCurrent => Thread == Thread.CurrentThread;
 
@@ -40,7 +41,7 @@ namespace Android.Runtime
         {
             Thread = Thread.CurrentThread;
             SynchronizationContext.SetSynchronizationContext(new UiContext());
-            System.Diagnostics.DiagnosticListener.AllListeners.Subscribe(new HttpCounter());
+            counter ??= System.Diagnostics.DiagnosticListener.AllListeners.Subscribe(new HttpCounter());
         }
 
         /// <summary>Runs posted work until nothing is queued or in flight for quietMs, or timeoutMs passes.</summary>
