@@ -34,7 +34,7 @@ namespace Tests
             foreach (var command in commands)
             {
                 Screen = Phone.Run(command);
-                Assert.DoesNotContain("crash:", Screen);
+                Assert.False(Screen.StartsWith("crash:") || Screen.StartsWith("error:"), command + "\n" + Screen);
             }
             return Screen;
         }
@@ -42,8 +42,13 @@ namespace Tests
         /// <summary>Restarts the app on the same device folder, as a second start of the phone.</summary>
         public string Restart() => Screen = Phone.Start();
 
-        public string SignIn(string email, string password) =>
+        public string SignIn(string email, string password)
+        {
             Run("type username " + email, "type password " + password, "tap button_login");
+            // The splash stays until every loader has answered; a person waits for it.
+            for (int i = 0; i < 20 && Screen.TrimStart().StartsWith("SplashEventImage"); i++) Run("screen");
+            return Screen;
+        }
 
         public void Dispose() => Server.Dispose();
     }

@@ -1170,6 +1170,7 @@ namespace Adapters
                                                 if (Application.agendaData.personalAgenda.dayData[cureentFragment].calendarEvent[i].timeFrom == item.timeFrom)
                                                 {
                                                     Application.calendarManager.RemoveEvent(Application.agendaData.personalAgenda.dayData[cureentFragment], i);
+                                                    await ServerConnection.UserFunctions.UploadUserAgendaData(Application.userProfile.email, Application.userProfile.tokenSession, JsonConvert.SerializeObject(Application.agendaData.personalAgenda));
                                                     break;
                                                 }
                                             }

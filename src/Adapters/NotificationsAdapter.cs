@@ -111,10 +111,7 @@ namespace Adapters
                                 int selectedNotIndex = 0;
                                 for (int i = 0; i < newNotData.Count; i++)
                                 {
-                                    // This looks up position in Application.notifications, not in
-                                    // the adapter's list, so both lists are assumed to be in the
-                                    // same order.
-                                    if(newNotData[i].timePosted == Application.notifications[position].timePosted)
+                                    if(newNotData[i].timePosted == item.timePosted)
                                     {
                                         selectedNotIndex = i;
                                         canContinue = true;
@@ -206,10 +203,10 @@ namespace Adapters
                                 ProgressDialog.SetMessage("Retrieving user profile data");
                             });
 
-                            // The item is removed by reference from both the app-wide list and the
-                            // adapter list before the upload, so the server receives the list
-                            // without it.
-                            Application.notifications.Remove(item);
+                            // The item is removed from both the app-wide list (by timePosted, as it
+                            // may have been reloaded) and the adapter list before the upload, so
+                            // the server receives the list without it.
+                            Application.notifications.RemoveAll(n => n.timePosted == item.timePosted);
                             list.Remove(item);
                             NotifyDataSetChanged();
 
@@ -234,7 +231,7 @@ namespace Adapters
                                 ProgressDialog.SetMessage("Retrieving user profile data");
                             });
 
-                            Application.notifications.Remove(item);
+                            Application.notifications.RemoveAll(n => n.timePosted == item.timePosted);
                             list.Remove(item);
                             NotifyDataSetChanged();
 

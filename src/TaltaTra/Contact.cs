@@ -464,7 +464,6 @@ namespace TaltaTra
                     day = selectedCellDay,
                     selectedCell = selectedSelectedCell
                 });
-                string newContactNotificationsData = Newtonsoft.Json.JsonConvert.SerializeObject(contactNotificationsData);
 
 
                 // The same call with the user's own email loads the user's notification list and
@@ -479,6 +478,7 @@ namespace TaltaTra
                 // notifications point to, so they show up in everything serialized from it.
                 selectedSelectedCell.linkedNotificationTimeReceived = timeNow;
                 selectedSelectedCell.waitingForUser = contactProfile.email;   
+                string newContactNotificationsData = Newtonsoft.Json.JsonConvert.SerializeObject(contactNotificationsData);
 
                 NotificationsData notifData = new NotificationsData()
                 {

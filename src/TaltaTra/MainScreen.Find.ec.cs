@@ -454,7 +454,7 @@ namespace TaltaTra
                 {
                     // All seven search boxes are passed on every change, so one edit reapplies the
                     // full set of active terms together.
-                    finalListData = CombineListData(finalListData, _inputSearchBase.Text, _inputSearchName.Text, _inputSearchProfession.Text, _inputSearchEducation.Text, _inputSearchSkills.Text, _inputSearchLanguage.Text, _inputSearchInterests.Text);
+                    finalListData = CombineListData(finalTotalData, _inputSearchBase.Text, _inputSearchName.Text, _inputSearchProfession.Text, _inputSearchEducation.Text, _inputSearchSkills.Text, _inputSearchLanguage.Text, _inputSearchInterests.Text);
 
                     // A new adapter is built each time rather than updating the old one, so the
                     // list always reflects the current filtered data and display field.
@@ -468,7 +468,7 @@ namespace TaltaTra
                 _inputSearchName.TextChanged += (a, e) =>
                 {
                     // Same refilter as the base search box.
-                    finalListData = CombineListData(finalListData, _inputSearchBase.Text, _inputSearchName.Text, _inputSearchProfession.Text, _inputSearchEducation.Text, _inputSearchSkills.Text, _inputSearchLanguage.Text, _inputSearchInterests.Text);
+                    finalListData = CombineListData(finalTotalData, _inputSearchBase.Text, _inputSearchName.Text, _inputSearchProfession.Text, _inputSearchEducation.Text, _inputSearchSkills.Text, _inputSearchLanguage.Text, _inputSearchInterests.Text);
 
                     _adapter = new ProfileListAdapter(Activity, finalListData, extraInfo);
 
@@ -478,7 +478,7 @@ namespace TaltaTra
                 _inputSearchProfession.TextChanged += (a, e) =>
                 {
                     // Same refilter as the base search box.
-                    finalListData = CombineListData(finalListData, _inputSearchBase.Text, _inputSearchName.Text, _inputSearchProfession.Text, _inputSearchEducation.Text, _inputSearchSkills.Text, _inputSearchLanguage.Text, _inputSearchInterests.Text);
+                    finalListData = CombineListData(finalTotalData, _inputSearchBase.Text, _inputSearchName.Text, _inputSearchProfession.Text, _inputSearchEducation.Text, _inputSearchSkills.Text, _inputSearchLanguage.Text, _inputSearchInterests.Text);
 
                     _adapter = new ProfileListAdapter(Activity, finalListData, extraInfo);
 
@@ -488,7 +488,7 @@ namespace TaltaTra
                 _inputSearchEducation.TextChanged += (a, e) =>
                 {
                     // Same refilter as the base search box.
-                    finalListData = CombineListData(finalListData, _inputSearchBase.Text, _inputSearchName.Text, _inputSearchProfession.Text, _inputSearchEducation.Text, _inputSearchSkills.Text, _inputSearchLanguage.Text, _inputSearchInterests.Text);
+                    finalListData = CombineListData(finalTotalData, _inputSearchBase.Text, _inputSearchName.Text, _inputSearchProfession.Text, _inputSearchEducation.Text, _inputSearchSkills.Text, _inputSearchLanguage.Text, _inputSearchInterests.Text);
 
                     _adapter = new ProfileListAdapter(Activity, finalListData, extraInfo);
 
@@ -498,7 +498,7 @@ namespace TaltaTra
                 _inputSearchSkills.TextChanged += (a, e) =>
                 {
                     // Same refilter as the base search box.
-                    finalListData = CombineListData(finalListData, _inputSearchBase.Text, _inputSearchName.Text, _inputSearchProfession.Text, _inputSearchEducation.Text, _inputSearchSkills.Text, _inputSearchLanguage.Text, _inputSearchInterests.Text);
+                    finalListData = CombineListData(finalTotalData, _inputSearchBase.Text, _inputSearchName.Text, _inputSearchProfession.Text, _inputSearchEducation.Text, _inputSearchSkills.Text, _inputSearchLanguage.Text, _inputSearchInterests.Text);
 
                     _adapter = new ProfileListAdapter(Activity, finalListData, extraInfo);
 
@@ -508,7 +508,7 @@ namespace TaltaTra
                 _inputSearchLanguage.TextChanged += (a, e) =>
                 {
                     // Same refilter as the base search box.
-                    finalListData = CombineListData(finalListData, _inputSearchBase.Text, _inputSearchName.Text, _inputSearchProfession.Text, _inputSearchEducation.Text, _inputSearchSkills.Text, _inputSearchLanguage.Text, _inputSearchInterests.Text);
+                    finalListData = CombineListData(finalTotalData, _inputSearchBase.Text, _inputSearchName.Text, _inputSearchProfession.Text, _inputSearchEducation.Text, _inputSearchSkills.Text, _inputSearchLanguage.Text, _inputSearchInterests.Text);
 
                     _adapter = new ProfileListAdapter(Activity, finalListData, extraInfo);
 
@@ -518,7 +518,7 @@ namespace TaltaTra
                 _inputSearchInterests.TextChanged += (a, e) =>
                 {
                     // Same refilter as the base search box.
-                    finalListData = CombineListData(finalListData, _inputSearchBase.Text, _inputSearchName.Text, _inputSearchProfession.Text, _inputSearchEducation.Text, _inputSearchSkills.Text, _inputSearchLanguage.Text, _inputSearchInterests.Text);
+                    finalListData = CombineListData(finalTotalData, _inputSearchBase.Text, _inputSearchName.Text, _inputSearchProfession.Text, _inputSearchEducation.Text, _inputSearchSkills.Text, _inputSearchLanguage.Text, _inputSearchInterests.Text);
 
                     _adapter = new ProfileListAdapter(Activity, finalListData, extraInfo);
 
@@ -597,6 +597,7 @@ namespace TaltaTra
                 // Sorts by name with the default string comparer, so the order follows the current
                 // culture.
                 finalListData = finalListData.OrderBy(UserProfile => UserProfile.name).ToList();
+                finalTotalData = finalListData;
 
 
                 // SET SHOW SPINNER SELECTION

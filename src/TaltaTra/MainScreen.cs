@@ -233,6 +233,7 @@ namespace TaltaTra
                         Android.Net.Uri webpage = Android.Net.Uri.Parse("https://www.eventnetworking.example/#legal");
                         Intent webIntent = new Intent(Intent.ActionView, webpage);
                         StartActivity(webIntent);
+                        menuItemSelected = lastMenuItemSelected;
                         break;
 
                     //LOG OUT
@@ -760,9 +761,9 @@ namespace TaltaTra
                         }
                     }
 
-                    // This is the same list object, not a copy, so Reverse also reorders
-                    // Application.notifications. Each load flips the stored order again.
-                    notificationsListData = Application.notifications;
+                    // A copy, so Reverse does not reorder Application.notifications, which is
+                    // uploaded as it is.
+                    notificationsListData = new List<NotificationsData>(Application.notifications);
 
                     notificationsListData.Reverse();
                     adapter = new NotificationsAdapter(Activity, notificationsListData);

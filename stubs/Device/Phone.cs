@@ -81,6 +81,9 @@ namespace Device
                 // A progress dialog on screen means the app is still working.
                 if (!DeviceScreen.Dialogs.Any(d => d is ProgressDialog) || watch.ElapsedMilliseconds > 15000) break;
             }
+            // A frame: every visible view draws (custom views learn their size here, as on a phone).
+            try { foreach (var v in DeviceScreen.Dialogs.OfType<Dialog>().Select(d => d.Content).Prepend(DeviceScreen.Top?.ContentFrame).Where(r => r != null).SelectMany(Visible).ToList()) v.Draw(new Android.Graphics.Canvas()); }
+            catch (Exception e) { errors.AppendLine(Report(e)); }
             return errors + Screen();
         }
 
@@ -101,7 +104,7 @@ namespace Device
             var top = DeviceScreen.Top;
             s.AppendLine(top == null ? "(no activity: the app is closed)" : top.GetType().Name + (top.Title != null ? "  \"" + top.Title + "\"" : ""));
             var items = Enumerable.Range(0, top?.OptionsMenu.Size() ?? 0).Select(i => top.OptionsMenu.GetItem(i)).Where(i => i.IsVisible).ToList();
-            if (items.Count > 0) s.AppendLine("  menu: " + string.Join(" ", items.Select(i => AppResources.Name("Id", i.ItemId) + " \"" + i.TitleFormatted + "\"")));
+            if (items.Count > 0) s.AppendLine("  menu: " + string.Join(" ", items.Select(i => Name(i.ItemId) + " \"" + i.TitleFormatted + "\"")));
             if (top != null) Print(s, top.ContentFrame, 1, "");
             foreach (var d in DeviceScreen.Dialogs.ToList())
             {
@@ -121,6 +124,8 @@ namespace Device
             if (DeviceScreen.Picker != null) s.AppendLine("picker: waiting (result FILE)");
             return s.ToString();
         }
+
+        static string Name(int id) => id == Android.Resource.Id.Home ? "android:home" : AppResources.Name("Id", id);
 
         static string IdName(View v) => v.Id == -1 ? null : AppResources.Name("Id", v.Id);
 
@@ -222,7 +227,7 @@ namespace Device
 
         static void Menu(string name)
         {
-            var id = AppResources.Id("Id", name);
+            var id = name == "android:home" ? Android.Resource.Id.Home : AppResources.Id("Id", name);
             var drawer = DeviceScreen.Top == null ? null : Visible(DeviceScreen.Top.ContentFrame).OfType<NavigationView>().FirstOrDefault();
             if (id != 0 && drawer?.Menu.FindItem(id) != null) { drawer.SelectItem(id); return; }
             var item = id == 0 ? null : DeviceScreen.Top?.OptionsMenu.FindItem(id);
@@ -247,11 +252,12 @@ namespace Device
 
         static void Result(string file)
         {
-            if (DeviceScreen.Picker is not (Activity activity, int code)) throw new Problem("no picker is waiting");
+            if (DeviceScreen.Picker is not (object caller, int code)) throw new Problem("no picker is waiting");
             if (!File.Exists(file)) throw new Problem("no file " + file);
             DeviceScreen.Picker = null;
             var data = new Intent { Data = Android.Net.Uri.Parse(Path.GetFullPath(file)) };
-            typeof(Activity).GetMethod("OnActivityResult", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(activity, new object[] { code, Android.App.Result.Ok, data });
+            if (caller is Fragment fragment) fragment.OnActivityResult(code, Android.App.Result.Ok, data);
+            else typeof(Activity).GetMethod("OnActivityResult", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(caller, new object[] { code, Android.App.Result.Ok, data });
         }
 
         /// <summary>The console: --home DIR (or TALTATRA_HOME) is the phone's home folder.</summary>

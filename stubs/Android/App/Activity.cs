@@ -64,7 +64,9 @@ namespace Android.App
         public virtual void OnWindowFocusChanged(bool hasFocus) { }
 
         public void InvalidateOptionsMenu() => UiThread.Post(CreateOptionsMenu);
-        internal void CreateOptionsMenu() { optionsMenu.Clear(); OnCreateOptionsMenu(optionsMenu); }
+        // The action bar's home/up button is delivered as an options item, as on Android.
+        internal bool HomeAsUp;
+        internal void CreateOptionsMenu() { optionsMenu.Clear(); if (HomeAsUp) optionsMenu.Add(Android.Resource.Id.Home, "Navigate up"); OnCreateOptionsMenu(optionsMenu); }
         public void SetActionBar(Toolbar toolbar) { }
 
         public virtual void OnBackPressed() => Finish();
@@ -95,7 +97,7 @@ namespace Android.App
         public void SetTitle(int resId) => activity.Title = activity.GetString(resId);
         public void SetHomeButtonEnabled(bool enabled) { }
         public void SetDisplayShowTitleEnabled(bool showTitle) { }
-        public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) { }
+        public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) => activity.HomeAsUp = showHomeAsUp;
 
         public class LayoutParams : ViewGroup.MarginLayoutParams
         {

@@ -17,8 +17,8 @@ namespace Android.App
         public static List<string> Outside { get; } = new List<string>();
         public static string Snackbar { get; set; }
         public static string Toast { get; set; }
-        /// <summary>The picker an activity started for a result, answered by the device.</summary>
-        public static (Activity activity, int requestCode)? Picker { get; set; }
+        /// <summary>The picker an activity or fragment started for a result, answered by the device.</summary>
+        public static (Java.Lang.Object caller, int requestCode)? Picker { get; set; }
 
         public static Activity Top => Activities.LastOrDefault();
 
@@ -29,11 +29,11 @@ namespace Android.App
         }
 
         /// <summary>Starts the intent's activity on top (lifecycle as Android runs it), or records an outside intent.</summary>
-        public static void Start(Intent intent, Activity caller, int requestCode)
+        public static void Start(Intent intent, Activity caller, int requestCode, Fragment fragment = null)
         {
             if (intent.Component == null)
             {
-                if (requestCode >= 0 && caller != null) Picker = (caller, requestCode);
+                if (requestCode >= 0 && caller != null) Picker = ((Java.Lang.Object)fragment ?? caller, requestCode);
                 Outside.Add(((intent.Action ?? "") + " " + (intent.Data?.ToString() ?? intent.Type ?? "")).Trim());
                 return;
             }

@@ -31,7 +31,8 @@ namespace Android.App
         public virtual void OnDestroy() { }
         public virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
         public void StartActivity(Intent intent) => Activity.StartActivity(intent);
-        public void StartActivityForResult(Intent intent, int requestCode) => DeviceScreen.Start(intent, Activity, requestCode);
+        // As on Android, the result comes back to this fragment's OnActivityResult, not the activity's.
+        public void StartActivityForResult(Intent intent, int requestCode) => DeviceScreen.Start(intent, Activity, requestCode, this);
 
         /// <summary>Runs the fragment's lifecycle up to resumed and returns its view.</summary>
         internal View Attach(Activity activity, ViewGroup container)

@@ -26,6 +26,7 @@ namespace Android.Runtime
         static readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
         static int httpInFlight;
         static IDisposable counter;
+        static int idleWorkers;
         public static Thread Thread { get; private set; }
         public static bool IsCurrent => Thread == Thread.CurrentThread;
 
@@ -42,10 +43,19 @@ namespace Android.Runtime
             Thread = Thread.CurrentThread;
             SynchronizationContext.SetSynchronizationContext(new UiContext());
             counter ??= System.Diagnostics.DiagnosticListener.AllListeners.Subscribe(new HttpCounter());
+            idleWorkers = BusyWorkers();
+        }
+
+        /// <summary>Thread-pool threads at work; more than when the UI thread was attached means the app's background work runs.</summary>
+        static int BusyWorkers()
+        {
+            ThreadPool.GetMaxThreads(out var max, out _);
+            ThreadPool.GetAvailableThreads(out var available, out _);
+            return max - available;
         }
 
         /// <summary>Runs posted work until nothing is queued or in flight for quietMs, or timeoutMs passes.</summary>
-        public static void RunUntilIdle(int quietMs = 150, int timeoutMs = 20000)
+        public static void RunUntilIdle(int quietMs = 300, int timeoutMs = 20000)
         {
             var end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
             var quietSince = DateTime.UtcNow;
@@ -56,7 +66,7 @@ namespace Android.Runtime
                     action();
                     quietSince = DateTime.UtcNow;
                 }
-                else if (httpInFlight > 0)
+                else if (httpInFlight > 0 || ThreadPool.PendingWorkItemCount > 0 || BusyWorkers() > idleWorkers)
                     quietSince = DateTime.UtcNow;
                 else if ((DateTime.UtcNow - quietSince).TotalMilliseconds >= quietMs)
                     return;

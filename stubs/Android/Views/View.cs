@@ -102,6 +102,7 @@ namespace Android.Views
         protected internal virtual void Inflated(System.Xml.Linq.XElement element) { }
 
         protected virtual void OnDraw(Android.Graphics.Canvas canvas) { }
+        public void Draw(Android.Graphics.Canvas canvas) => OnDraw(canvas);
         public void SetLayerType(LayerType layerType, Android.Graphics.Paint paint) { }
         public void Invalidate() { }
         public void RequestLayout() { }

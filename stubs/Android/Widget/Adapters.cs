@@ -95,7 +95,8 @@ namespace Android.Widget
             }
         }
 
-        void Changed(object sender, EventArgs e) => Refresh();
+        // A change told from another thread is laid out later on the UI thread, as on Android.
+        void Changed(object sender, EventArgs e) { if (UiThread.Thread == null || UiThread.IsCurrent) Refresh(); else UiThread.Post(() => { if (sender == adapter) Refresh(); }); }
 
         /// <summary>Rebuilds the rows from the adapter.</summary>
         protected virtual void Refresh()
@@ -129,18 +130,30 @@ namespace Android.Widget
         public View SelectedView => GetChildAt(SelectedItemPosition);
         public Java.Lang.Object SelectedItem => SelectedItemPosition < 0 ? null : Adapter?.GetItem(SelectedItemPosition);
         readonly ListPopupWindow mPopup;
+        int notified = -1;
 
-        /// <summary>Selects an item and raises ItemSelected, posted as Android does.</summary>
+        /// <summary>A new adapter starts at item 0 and raises ItemSelected again, as Android's setAdapter does.</summary>
+        public override ISpinnerAdapter Adapter { get => base.Adapter; set { SelectedItemPosition = notified = -1; base.Adapter = value; } }
+
+        /// <summary>Selects an item; ItemSelected is posted, as Android does on its next layout, and raised only if
+        /// the selection changed and the spinner is on the screen (a view removed before its layout never reports).</summary>
         public void SetSelection(int position)
         {
             SelectedItemPosition = position;
-            UiThread.Post(() => ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, SelectedView, position, position)));
+            UiThread.Post(() =>
+            {
+                var root = RootView;
+                if (SelectedItemPosition == notified || SelectedItemPosition < 0 || SelectedItemPosition >= ChildCount
+                    || !Android.App.DeviceScreen.Activities.Any(a => a.ContentFrame == root) && !Android.App.DeviceScreen.Dialogs.OfType<Android.App.Dialog>().Any(d => d.Content == root)) return;
+                notified = SelectedItemPosition;
+                ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, SelectedView, notified, notified));
+            });
         }
 
         protected override void Refresh()
         {
             base.Refresh();
-            if (ChildCount == 0) SelectedItemPosition = -1;
+            if (ChildCount == 0) SelectedItemPosition = notified = -1;
             else if (SelectedItemPosition < 0 || SelectedItemPosition >= ChildCount) SetSelection(0);
         }
     }
