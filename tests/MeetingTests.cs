@@ -120,7 +120,9 @@ namespace Tests
             using var app = new AppSession();
             SendRequestFromAnaToBen(app);
 
-            var day = app.Run("menu Agenda", "tap textView_PersonalAg_In", "tap calendarLayout[1]");
+            // The Agenda page reopens on the tab last used (kept between sessions).
+            if (app.Run("menu Agenda").Contains("textView_PersonalAg_In")) app.Run("tap textView_PersonalAg_In");
+            var day = app.Run("tap calendarLayout[1]");
             Assert.Contains("\"Waiting meeting response from Ben Carter\"", day);
             Assert.Contains("snackbar: Meeting canceled", app.Run("tap agendaListView[3]/cancelEventButton", "button Yes"));
 

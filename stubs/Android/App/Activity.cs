@@ -21,18 +21,12 @@ namespace Android.App
         public string Theme { get; set; }
         public Android.Content.PM.ScreenOrientation ScreenOrientation { get; set; }
         public bool HardwareAccelerated { get; set; }
-        public bool NoHistory { get; set; }
-        public Android.Content.PM.ConfigChanges ConfigurationChanges { get; set; }
-        public Android.Views.SoftInput WindowSoftInputMode { get; set; }
     }
 
     public class Activity : ContextWrapper
     {
         FragmentManager fragmentManager;
         public Intent Intent { get; set; }
-        internal (Activity, int)? Caller { get; set; }
-        internal Result ResultCode { get; private set; } = Result.Canceled;
-        internal Intent ResultData { get; private set; }
         public bool IsFinishing { get; private set; }
         /// <summary>The window's content frame (Android.Resource.Id.Content).</summary>
         public FrameLayout ContentFrame { get; }
@@ -71,7 +65,6 @@ namespace Android.App
 
         public virtual void OnBackPressed() => Finish();
         public virtual void Finish() { IsFinishing = true; DeviceScreen.Finished(this); }
-        public void SetResult(Result resultCode, Intent data = null) { ResultCode = resultCode; ResultData = data; }
         /// <summary>Finishes this activity and the ones below it: the app closes.</summary>
         public void FinishAffinity() { foreach (var a in DeviceScreen.Activities.Take(DeviceScreen.Activities.IndexOf(this) + 1).ToList()) a.Finish(); }
         /// <summary>The app goes to the background: the home screen shows.</summary>
@@ -84,8 +77,6 @@ namespace Android.App
 
         public void RunOnUiThread(Action action) => UiThread.Run(action);
         public override void StartActivity(Intent intent) => DeviceScreen.Start(intent, this, -1);
-        public void StartActivityForResult(Intent intent, int requestCode) => DeviceScreen.Start(intent, this, requestCode);
-        public void OverridePendingTransition(int enterAnim, int exitAnim) { }
 
         public FragmentManager FragmentManager => fragmentManager ??= new FragmentManager(this);
     }

@@ -39,7 +39,6 @@ namespace Android.App
             }
             var activity = (Activity)Activator.CreateInstance(intent.Component, true);
             activity.Intent = intent;
-            activity.Caller = requestCode >= 0 ? (caller, requestCode) : null;
             var below = Top;
             Activities.Add(activity);
             below?.OnPause();
@@ -71,8 +70,6 @@ namespace Android.App
                 activity.OnStop();
             }
             activity.OnDestroy();
-            if (activity.Caller is (Activity caller, int code) && Activities.Contains(caller))
-                caller.OnActivityResult(code, activity.ResultCode, activity.ResultData);
         }
     }
 }

@@ -25,7 +25,6 @@ namespace Android.App
         public T FindViewById<T>(int id) where T : View => Window.DecorView.FindViewById(id) as T;
         public void SetTitle(string title) => Title = title;
         public void SetCancelable(bool flag) { }
-        public void SetCanceledOnTouchOutside(bool cancel) { }
         public virtual void Show() { if (!IsShowing) DeviceScreen.Dialogs.Add(this); }
         public virtual void Dismiss() => DeviceScreen.Dialogs.Remove(this);
         public void Hide() => Dismiss();
@@ -35,8 +34,6 @@ namespace Android.App
     public class DialogFragment : Fragment
     {
         public Dialog Dialog { get; private set; }
-        public bool Cancelable { get; set; } = true;
-        public bool ShowsDialog { get; set; } = true;
 
         public void SetStyle(DialogFragmentStyle style, int theme) { }
         public virtual Dialog OnCreateDialog(Bundle savedInstanceState) => new Dialog(Activity);
@@ -62,7 +59,6 @@ namespace Android.App
             Dialog?.Dismiss();
             Detach();
         }
-        public void DismissAllowingStateLoss() => Dismiss();
     }
 
     public class AlertDialog : Dialog
@@ -87,11 +83,9 @@ namespace Android.App
             public Builder(Context context, int theme) : this(context) { }
             public Builder SetTitle(string title) { dialog.SetTitle(title); return this; }
             public Builder SetMessage(string message) { dialog.Message = message; return this; }
-            public Builder SetView(View view) { dialog.SetContentView(view); return this; }
             public Builder SetCancelable(bool cancelable) => this;
             public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { dialog.Buttons[text] = handler; return this; }
             public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { dialog.Buttons[text] = handler; return this; }
-            public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) { dialog.Buttons[text] = handler; return this; }
             public AlertDialog Create() => dialog;
             public AlertDialog Show() { dialog.Show(); return dialog; }
         }

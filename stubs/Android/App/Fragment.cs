@@ -16,7 +16,6 @@ namespace Android.App
         public View View { get; internal set; }
         public FragmentManager FragmentManager => Activity?.FragmentManager;
         public Android.Content.Res.Resources Resources => Activity.Resources;
-        public bool IsAdded => Activity != null;
         public string GetString(int resId) => Activity.GetString(resId);
 
         public virtual void OnCreate(Bundle savedInstanceState) { }
@@ -60,7 +59,6 @@ namespace Android.App
         internal FragmentManager(Activity activity) { this.activity = activity; }
 
         public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
-        public bool ExecutePendingTransactions() { return true; }
     }
 
     public class FragmentTransaction : Java.Lang.Object
@@ -81,11 +79,8 @@ namespace Android.App
         });
         public FragmentTransaction SetCustomAnimations(int enter, int exit) => this;
         public FragmentTransaction SetCustomAnimations(int enter, int exit, int popEnter, int popExit) => this;
-        public FragmentTransaction SetTransition(FragmentTransit transit) => this;
-        public FragmentTransaction AddToBackStack(string name) => this;
 
         public int Commit() { UiThread.Post(() => steps.ForEach(s => s())); return 0; }
-        public int CommitAllowingStateLoss() => Commit();
 
         FragmentTransaction Step(Action step) { steps.Add(step); return this; }
 

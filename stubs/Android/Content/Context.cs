@@ -13,9 +13,7 @@ namespace Android.Content
         public virtual void StartActivity(Intent intent) => DeviceScreen.Start(intent, null, -1);
         public virtual void StartActivity(Type type) => StartActivity(new Intent(this, type));
         public virtual Android.Content.Res.Resources Resources => Android.Content.Res.Resources.System;
-        public virtual Context ApplicationContext => this;
         public virtual Android.Views.LayoutInflater LayoutInflater => new Android.Views.LayoutInflater(this);
-        public static string FilesDirPath => System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
         public virtual ContentResolver ContentResolver { get; } = new ContentResolver();
         public virtual Android.Content.PM.PackageManager PackageManager { get; } = new Android.Content.PM.PackageManager();
         public virtual string PackageName => AppResources.ResourceClass.Namespace.ToLowerInvariant();
@@ -35,7 +33,6 @@ namespace Android.Content
     {
         public const string ActionView = "android.intent.action.VIEW";
         public const string ActionGetContent = "android.intent.action.GET_CONTENT";
-        public const string ActionPick = "android.intent.action.PICK";
         readonly Dictionary<string, object> extras = new Dictionary<string, object>();
 
         public Intent() { }
@@ -55,7 +52,6 @@ namespace Android.Content
         public Intent PutExtra(string name, int value) { extras[name] = value; return this; }
         public Intent PutExtra(string name, bool value) { extras[name] = value; return this; }
         public string GetStringExtra(string name) => extras.TryGetValue(name, out var v) ? v as string : null;
-        public int GetIntExtra(string name, int defaultValue) => extras.TryGetValue(name, out var v) && v is int i ? i : defaultValue;
         public bool GetBooleanExtra(string name, bool defaultValue) => extras.TryGetValue(name, out var v) && v is bool b ? b : defaultValue;
 
         public static Intent CreateChooser(Intent target, string title) => target;

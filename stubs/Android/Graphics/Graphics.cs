@@ -10,7 +10,6 @@ namespace Android.Graphics
         public int ToArgb { get; }
         public static Color Transparent => new Color(0);
         public static Color White => new Color(unchecked((int)0xFFFFFFFF));
-        public static Color Black => new Color(unchecked((int)0xFF000000));
         public static Color Red => new Color(unchecked((int)0xFFFF0000));
         public static Color ParseColor(string text) => new Color(unchecked((int)Convert.ToUInt32(text.TrimStart('#').PadLeft(8, 'F'), 16)));
         public static implicit operator int(Color c) => c.ToArgb;

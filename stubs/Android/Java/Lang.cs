@@ -5,7 +5,6 @@ namespace Java.Lang
 {
     public class Object : IDisposable
     {
-        public IntPtr Handle => IntPtr.Zero;
         public void Dispose() { }
         public static implicit operator Object(string value) => new JavaString(value);
         public static implicit operator Object(int value) => new Integer(value);

@@ -12,13 +12,6 @@ using System.Xml.Linq;
 
 namespace Android.Runtime
 {
-    [AttributeUsage(AttributeTargets.All)]
-    public class RegisterAttribute : Attribute { public RegisterAttribute(string name) { } }
-
-    [AttributeUsage(AttributeTargets.All)]
-    public class PreserveAttribute : Attribute { public bool AllMembers { get; set; } }
-
-    public enum JniHandleOwnership { DoNotTransfer, TransferLocalRef }
 
     /// <summary>The one UI thread: work posted here runs in order on the thread that runs the loop.</summary>
     public static class UiThread
@@ -59,14 +52,18 @@ namespace Android.Runtime
         {
             var end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
             var quietSince = DateTime.UtcNow;
+            var lastWork = quietSince;
             while (DateTime.UtcNow < end)
             {
                 if (queue.TryTake(out var action, 10))
                 {
                     action();
-                    quietSince = DateTime.UtcNow;
+                    quietSince = lastWork = DateTime.UtcNow;
                 }
-                else if (httpInFlight > 0 || ThreadPool.PendingWorkItemCount > 0 || BusyWorkers() > idleWorkers)
+                else if (httpInFlight > 0 || ThreadPool.PendingWorkItemCount > 0)
+                    quietSince = lastWork = DateTime.UtcNow;
+                // A worker still busy counts for a few seconds only, so one stuck task can't stall the device.
+                else if (BusyWorkers() > idleWorkers && (DateTime.UtcNow - lastWork).TotalMilliseconds < 3000)
                     quietSince = DateTime.UtcNow;
                 else if ((DateTime.UtcNow - quietSince).TotalMilliseconds >= quietMs)
                     return;

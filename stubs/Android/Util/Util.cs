@@ -10,6 +10,5 @@ namespace Android.Util
         public static int Debug(string tag, string format, params object[] args) => Debug(tag, string.Format(format, args));
         public static int Info(string tag, string msg) => Debug(tag, msg);
         public static int Error(string tag, string msg) => Debug(tag, msg);
-        public static int Warn(string tag, string msg) => Debug(tag, msg);
     }
 }

@@ -65,7 +65,7 @@ namespace Android
     public class Resource
     {
         public class Id { public const int Content = 0x01020002; public const int Home = 0x0102002c; }
-        public class Layout { public const int SimpleSpinnerDropDownItem = 0x01090009; public const int SimpleSpinnerItem = 0x01090008; public const int SimpleListItem1 = 0x01090003; }
+        public class Layout { public const int SimpleSpinnerDropDownItem = 0x01090009; }
         public class Animation { public const int FadeIn = 0x010a0000; public const int FadeOut = 0x010a0001; }
         public class Style { public const int Theme = 0x01030005; }
     }

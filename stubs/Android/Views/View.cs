@@ -20,15 +20,8 @@ namespace Android.Views
         public int Id { get; set; } = -1;
         public ViewStates Visibility { get; set; }
         public bool Enabled { get; set; } = true;
-        public bool Clickable { get; set; } = true;
-        public Java.Lang.Object Tag { get; set; }
         public ViewGroup.LayoutParams LayoutParameters { get; set; }
         public IViewParent Parent { get; internal set; }
-        public float Alpha { get; set; } = 1;
-        public float TranslationX { get; set; }
-        public float TranslationY { get; set; }
-        public float ScaleX { get; set; } = 1;
-        public float ScaleY { get; set; } = 1;
         public virtual int Width => LayoutParameters?.Width >= 0 ? LayoutParameters.Width : MeasuredWidth > 0 ? MeasuredWidth : 1080;
         public virtual int Height => LayoutParameters?.Height >= 0 ? LayoutParameters.Height : MeasuredHeight > 0 ? MeasuredHeight : 1920;
         public int MeasuredWidth { get; private set; }
@@ -105,7 +98,6 @@ namespace Android.Views
         public void Draw(Android.Graphics.Canvas canvas) => OnDraw(canvas);
         public void SetLayerType(LayerType layerType, Android.Graphics.Paint paint) { }
         public void Invalidate() { }
-        public void RequestLayout() { }
         public bool Post(Action action) { UiThread.Post(action); return true; }
         public void SetBackgroundColor(Android.Graphics.Color color) { }
         public void SetBackgroundResource(int resid) { }
@@ -157,7 +149,6 @@ namespace Android.Views
             child.Parent = this;
         }
         public virtual void RemoveView(View child) { if (children.Remove(child)) child.Parent = null; }
-        public void RemoveViewAt(int index) => RemoveView(children[index]);
         public virtual void RemoveAllViews() { foreach (var c in children.ToList()) RemoveView(c); }
 
         public override View FindViewById(int id) => base.FindViewById(id) ?? children.Select(c => c.FindViewById(id)).FirstOrDefault(v => v != null);
@@ -179,7 +170,6 @@ namespace Android.Views
             public int TopMargin { get; set; }
             public int RightMargin { get; set; }
             public int BottomMargin { get; set; }
-            public void SetMargins(int left, int top, int right, int bottom) { LeftMargin = left; TopMargin = top; RightMargin = right; BottomMargin = bottom; }
         }
 
         /// <summary>Children measured by their layout sizes, stacked along StackedAxis (LinearLayout's).</summary>
@@ -230,7 +220,5 @@ namespace Android.Views
         public float GetY(int pointer) => y0;
         public int GetPointerId(int pointerIndex) => 0;
         public int FindPointerIndex(int pointerId) => pointerId == 0 ? 0 : -1;
-        public float RawX => x0;
-        public float RawY => y0;
     }
 }

@@ -23,13 +23,9 @@ namespace Android.Views
         /// <summary>A dialog's content; an activity's window shows the activity's content frame.</summary>
         public FrameLayout DecorView => context is Android.App.Activity a && this == a.Window ? a.ContentFrame : decor ??= new FrameLayout(context);
         public void AddFlags(WindowManagerFlags flags) { }
-        public void ClearFlags(WindowManagerFlags flags) { }
-        public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask) { }
         public bool RequestFeature(WindowFeatures feature) => true;
         public void SetLayout(int width, int height) { }
         public void SetBackgroundDrawable(Android.Graphics.Drawables.Drawable drawable) { }
-        public void SetSoftInputMode(SoftInput mode) { }
-        public void SetStatusBarColor(Android.Graphics.Color color) { }
         public View FindViewById(int id) => DecorView.FindViewById(id);
     }
 

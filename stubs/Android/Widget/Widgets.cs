@@ -112,7 +112,6 @@ namespace Android.Widget
         public object Image { get; private set; }
         public void SetImageBitmap(Android.Graphics.Bitmap bm) => Image = bm;
         public void SetImageResource(int resId) => Image = resId;
-        public void SetImageDrawable(Android.Graphics.Drawables.Drawable drawable) => Image = drawable;
     }
 
     public class ImageButton : ImageView { public ImageButton(Context context) : base(context) { } }
@@ -165,8 +164,6 @@ namespace Android.Widget
 
     public enum LayoutRules { CenterInParent = 13, CenterHorizontal = 14, CenterVertical = 15, AlignParentTop = 10, AlignParentBottom = 12, Below = 3, RightOf = 1 }
 
-    public class ScrollView : FrameLayout { public ScrollView(Context context) : base(context) { } }
-    public class HorizontalScrollView : FrameLayout { public HorizontalScrollView(Context context) : base(context) { } }
 
     public enum ToastLength { Short = 0, Long = 1 }
 
