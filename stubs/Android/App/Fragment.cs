@@ -98,6 +98,4 @@ namespace Android.App
             if (view != null) container.AddView(view);
         }
     }
-
-    public enum FragmentTransit { None = 0, FragmentOpen = 4097, FragmentClose = 8194, FragmentFade = 4099 }
 }

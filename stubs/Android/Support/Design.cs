@@ -12,7 +12,7 @@ namespace Android.Support.Design.Widget
 {
     public class Snackbar : Java.Lang.Object
     {
-        public const int LengthShort = -1, LengthLong = 0;
+        public const int LengthLong = 0;
         static Snackbar shown;
         string text;
 

@@ -27,7 +27,6 @@ namespace Android.Views.InputMethods
 namespace Android.Content.PM
 {
     public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1 }
-    [Flags] public enum ConfigChanges { Orientation = 128, ScreenSize = 1024, Keyboard = 16, KeyboardHidden = 32 }
     [Flags] public enum PackageInfoFlags { MetaData = 128 }
 
     public class PackageManager : Java.Lang.Object

@@ -13,7 +13,6 @@ namespace Android.Views
     [Flags] public enum WindowManagerFlags { DrawsSystemBarBackgrounds = unchecked((int)0x80000000), HardwareAccelerated = 0x1000000, Fullscreen = 0x400, TranslucentStatus = 0x4000000 }
     public enum WindowFeatures { NoTitle = 1 }
     public enum LayerType { None = 0, Software = 1, Hardware = 2 }
-    [Flags] public enum SoftInput { AdjustResize = 16, AdjustPan = 32, StateHidden = 2, StateAlwaysHidden = 3 }
 
     public class Window : Java.Lang.Object
     {
