@@ -57,9 +57,14 @@ namespace Tests
             var stored = Assert.Single(StoredEntries(app, "ana@example.com", 0));
             Assert.Equal((102, "11:00:00", "12:00:00"), ((int)stored["linkedID"], (string)stored["timeFrom"], (string)stored["timeTo"]));
 
+            // A session of the second arena keeps its arena, so its title is found there.
+            screen = app.Run("tap textView_EventAg_In", "tap linearLayout_Days[1]", "pick spinner_Arenas 1", "tap agendaListView[1]/cancelEventButton");
+            Assert.Contains("\"Chat: starting up\"", screen);
+
             app.Run("menu logout");
             app.SignIn("ana@example.com", "ana123");
             Assert.Contains("\"Panel: the future of events\"", OpenAgenda(app, true));
+            Assert.Contains("\"Chat: starting up\"", app.Run("tap calendarLayout[1]"));
         }
 
         [Fact]

@@ -441,7 +441,7 @@ namespace Adapters
                                         timeFrom = selectedCell.timeFrom,
                                         timeTo = selectedCell.timeTo,
                                         linkedID = selectedCell.linkedID,
-                                        eventArea = MainScreen.Map.selectedArea
+                                        eventArea = MainScreen.Agenda.EventCalendarFragment.selectedArena
                                     };
 
                                     bool showSnack = false;
@@ -2296,7 +2296,7 @@ namespace Adapters
                             timeFrom = selectedCell.timeFrom,
                             timeTo = selectedCell.timeTo,
                             linkedID = selectedCell.linkedID,
-                            eventArea = MainScreen.Map.selectedArea
+                            eventArea = MainScreen.Agenda.EventCalendarFragment.selectedArena
                         };
 
                         bool showSnack = false;

@@ -307,11 +307,11 @@ public class CalendarManager
 								Console.WriteLine(_calendarData.calendarEvent[i].timeTo);
 								if (_data.timeTo == _calendarData.calendarEvent[i].timeTo)
 								{
-									_calendarData.calendarEvent[i] = CreateAssistCell(_data.timeFrom, _data.timeTo, _data.title, _data.description, _data.linkedID);
+									_calendarData.calendarEvent[i] = CreateAssistCell(_data.timeFrom, _data.timeTo, _data.title, _data.description, _data.linkedID, _data.eventArea);
 								}
 								else
 								{
-									_calendarData.calendarEvent[i] = CreateAssistCell(_data.timeFrom, _data.timeTo,_data.title,_data.description, _data.linkedID);
+									_calendarData.calendarEvent[i] = CreateAssistCell(_data.timeFrom, _data.timeTo,_data.title,_data.description, _data.linkedID, _data.eventArea);
 									// The remainder runs up to one minute before the following
 									// cell. With free 09:00-12:00 followed by a cell at 12:01 and
 									// an event of 09:00-10:00, the remainder is 10:01-12:00.
@@ -324,7 +324,7 @@ public class CalendarManager
 								// The free cell is split by inserting its left part at i, which
 								// moves the original to i+1, where the event then replaces it.
 								_calendarData.calendarEvent.Insert(i, CreateBasicNothingCell(_calendarData.calendarEvent[i].timeFrom, _data.timeFrom - new TimeSpan(0, 1, 0)));
-								_calendarData.calendarEvent[i + 1] = CreateAssistCell(_data.timeFrom, _data.timeTo, _data.title, _data.description, _data.linkedID);
+								_calendarData.calendarEvent[i + 1] = CreateAssistCell(_data.timeFrom, _data.timeTo, _data.title, _data.description, _data.linkedID, _data.eventArea);
 							}
 							else
 							{
@@ -332,7 +332,7 @@ public class CalendarManager
                                 // The event is inserted before cell i is shortened, because the
                                 // fallback at the end of the list still reads cell i's original
                                 // timeTo as the end of the trailing free piece.
-                                _calendarData.calendarEvent.Insert(i + 1, CreateAssistCell(_data.timeFrom, _data.timeTo, _data.title, _data.description, _data.linkedID));
+                                _calendarData.calendarEvent.Insert(i + 1, CreateAssistCell(_data.timeFrom, _data.timeTo, _data.title, _data.description, _data.linkedID, _data.eventArea));
                                 if(_calendarData.calendarEvent.Count != i + 2)
 								{
 									_calendarData.calendarEvent.Insert(i + 2, CreateBasicNothingCell(_data.timeTo + new TimeSpan(0, 1, 0), _calendarData.calendarEvent[i + 2].timeFrom - new TimeSpan(0, 1, 0)));
@@ -715,7 +715,7 @@ public class CalendarManager
 		return _event;
 	}
 
-	public AgendaData.DayData.CalendarEvent CreateAssistCell(TimeSpan _timeFrom,TimeSpan _timeTo,string _title,string _description, int _linkedID = 0)
+	public AgendaData.DayData.CalendarEvent CreateAssistCell(TimeSpan _timeFrom,TimeSpan _timeTo,string _title,string _description, int _linkedID = 0, int _eventArea = 0)
 	{
 		AgendaData.DayData.CalendarEvent _event = new AgendaData.DayData.CalendarEvent
 		{
@@ -725,6 +725,7 @@ public class CalendarManager
 			title = _title,
 			description = _description,
 			linkedID = _linkedID,
+			eventArea = _eventArea,
 		};
 
 		return _event;
@@ -878,7 +879,7 @@ public class CalendarManager
 
 				if (personalAgenda.dayData[i].calendarEvent[j].dataType == 3)
 				{
-					AddEvent(collatedAgenda.dayData[i], CreateAssistCell(personalAgenda.dayData[i].calendarEvent[j].timeFrom, personalAgenda.dayData[i].calendarEvent[j].timeTo, personalAgenda.dayData[i].calendarEvent[j].title,personalAgenda.dayData[i].calendarEvent[j].description, personalAgenda.dayData[i].calendarEvent[j].linkedID));
+					AddEvent(collatedAgenda.dayData[i], CreateAssistCell(personalAgenda.dayData[i].calendarEvent[j].timeFrom, personalAgenda.dayData[i].calendarEvent[j].timeTo, personalAgenda.dayData[i].calendarEvent[j].title,personalAgenda.dayData[i].calendarEvent[j].description, personalAgenda.dayData[i].calendarEvent[j].linkedID, personalAgenda.dayData[i].calendarEvent[j].eventArea));
 				}
 
 				if(personalAgenda.dayData[i].calendarEvent[j].dataType == 9)
