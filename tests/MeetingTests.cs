@@ -134,6 +134,15 @@ namespace Tests
             Assert.DoesNotContain("Waiting meeting response", ana[1]);
             app.Run("menu logout");
             Assert.Contains("Ana Lopez has canceled the meeting", app.SignIn("ben@example.com", "ben123"));
+
+            // A notice without a meeting cell in the list must not stop Ben declining the next request.
+            app.Run("menu logout");
+            SendRequestFromAnaToBen(app);
+            app.Run("menu logout");
+            app.SignIn("ben@example.com", "ben123");
+            Assert.DoesNotContain("progress:", app.Run("tap notificationsList[0]", "tap confirmRequestButton", "button Yes"));
+            Assert.DoesNotContain("Meeting_request", Stored(app, "ben@example.com")[0]);
+            Assert.DoesNotContain("Waiting", Stored(app, "ana@example.com")[0]);
         }
     }
 }

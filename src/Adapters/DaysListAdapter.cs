@@ -586,7 +586,7 @@ namespace Adapters
                                             // whether a match was found.
                                             for (int i = 0; i < selfNotificationsData.Count; i++)
                                             {
-                                                if (selfNotificationsData[i].selectedCell.waitingForUser == item.waitingForUser)
+                                                if (selfNotificationsData[i].selectedCell != null && selfNotificationsData[i].selectedCell.waitingForUser == item.waitingForUser)
                                                 {
                                                     if (selfNotificationsData[i].timePosted == item.linkedNotificationTimeReceived)
                                                     {
@@ -796,7 +796,7 @@ namespace Adapters
                                     // through MainScreen.Home.selectedNotification. The last match
                                     // wins.
                                     for (int i = 0; i < Application.notifications.Count; i++)
-                                        if (Application.notifications[i].selectedCell.timeFrom == item.timeFrom && Application.notifications[i].selectedCell.timeTo == item.timeTo)
+                                        if (Application.notifications[i].selectedCell != null && Application.notifications[i].selectedCell.timeFrom == item.timeFrom && Application.notifications[i].selectedCell.timeTo == item.timeTo)
                                         {
                                             Console.WriteLine(item.timeFrom);
                                             Console.WriteLine(Application.notifications[i].selectedCell.linkedID);
@@ -854,7 +854,7 @@ namespace Adapters
                                                 Console.WriteLine("");
                                                 for (int i = 0; i < selfNotificationsData.Count; i++)
                                                 {
-                                                    if (selfNotificationsData[i].selectedCell.waitingForUser == item.waitingForUser)
+                                                    if (selfNotificationsData[i].selectedCell != null && selfNotificationsData[i].selectedCell.waitingForUser == item.waitingForUser)
                                                     {
                                                         if (selfNotificationsData[i].timePosted == item.linkedNotificationTimeReceived)
                                                         {
@@ -1100,7 +1100,7 @@ namespace Adapters
                                         {
                                             for (int i = 0; i < selfNotificationsData.Count; i++)
                                             {
-                                                if (selfNotificationsData[i].selectedCell.waitingForUser == item.waitingForUser)
+                                                if (selfNotificationsData[i].selectedCell != null && selfNotificationsData[i].selectedCell.waitingForUser == item.waitingForUser)
                                                 {
                                                     Console.WriteLine(selfNotificationsData[i].timePosted);
                                                     Console.WriteLine(item.linkedNotificationTimeReceived);
@@ -1216,7 +1216,7 @@ namespace Adapters
                                 iView.Click += (s, e) =>
                                 {
                                     for (int i = 0; i < Application.notifications.Count; i++)
-                                        if (Application.notifications[i].selectedCell.linkedID == item.linkedID)
+                                        if (Application.notifications[i].selectedCell != null && Application.notifications[i].timePosted == item.linkedNotificationTimeReceived && Application.notifications[i].selectedCell.waitingForUser == item.waitingForUser)
                                             MainScreen.Home.selectedNotification = Application.notifications[i];
 
                                     Intent intent = new Intent(context, typeof(IncomingMeetingRequest));

@@ -1068,14 +1068,14 @@ namespace TaltaTra
                 string _timePosted = "";
 
                 // The matching loop below removes items from the list while iterating forward, so
-                // the item after each removed one is not checked. The try block returns at the
-                // first exception, for example if a notification has no selectedCell.
+                // the item after each removed one is not checked. Notifications without a
+                // selectedCell (a cancel notice) are skipped.
                 int currentCount = selfNotificationsData.Count;
                 try
                 {
                     for (int i = 0; i < selfNotificationsData.Count; i++)
                     {
-                        if (selfNotificationsData[i].selectedCell.waitingForUser == selectedSelectedCell.waitingForUser)
+                        if (selfNotificationsData[i].selectedCell != null && selfNotificationsData[i].selectedCell.waitingForUser == selectedSelectedCell.waitingForUser)
                         {
                             // The notification is matched on the waiting user and on the time it
                             // was posted, which is linked to the selected slot. _timePosted keeps
