@@ -42,6 +42,22 @@ namespace Tests
         }
 
         [Fact]
+        public void AStaleSavedLoginIsRefusedAndForgotten()
+        {
+            using var app = new AppSession();
+            app.Run("type username ben@example.com", "type password ben123", "tap rememberMeCheckBox", "tap button_login");
+            lock (app.Server) app.Server.Accounts["ben@example.com"].Password = "changed";
+            // A new start of the phone is a new process: no activity is current yet.
+            TaltaTra.Application.CurrentActivity = null;
+
+            var screen = app.Restart();
+
+            Assert.StartsWith("MainActivity", screen.TrimStart());
+            Assert.Contains("snackbar: Email and/ors password failed.", screen);
+            Assert.DoesNotContain("snackbar", app.Restart());
+        }
+
+        [Fact]
         public void RestorePasswordSendsTheEmailForAKnownAddress()
         {
             using var app = new AppSession();

@@ -71,6 +71,7 @@ namespace TaltaTra
         private static ProgressDialog ProgressDialog { get; set; }
         protected override void OnCreate(Bundle bundle)
         {
+            Application.CurrentActivity = this;
             try
             {
                 var autoLogInData = AutoLoginDB.LoadAutoLogin();
@@ -80,7 +81,6 @@ namespace TaltaTra
             SetContentView(Resource.Layout.activity_login);
 
             Window.AddFlags(WindowManagerFlags.DrawsSystemBarBackgrounds);
-            Application.CurrentActivity = this;
             Android.Widget.Toolbar toolbar = FindViewById<Android.Widget.Toolbar>(Resource.Id.main_toolbar_view);
             mSubmit = FindViewById<TextView>(Resource.Id.button_login);
             restorePasswordLink = FindViewById<TextView>(Resource.Id.restorePasswordButton);

@@ -31,6 +31,8 @@ namespace Android.App
         /// <summary>Starts the intent's activity on top (lifecycle as Android runs it), or records an outside intent.</summary>
         public static void Start(Intent intent, Activity caller, int requestCode, Fragment fragment = null)
         {
+            // As on Android, a start from another thread is done on the UI thread.
+            if (!UiThread.IsCurrent) { UiThread.Post(() => Start(intent, caller, requestCode, fragment)); return; }
             if (intent.Component == null)
             {
                 if (requestCode >= 0 && caller != null) Picker = ((Java.Lang.Object)fragment ?? caller, requestCode);

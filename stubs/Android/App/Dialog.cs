@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using Android.Content;
 using Android.OS;
+using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 
@@ -26,7 +27,8 @@ namespace Android.App
         public void SetTitle(string title) => Title = title;
         public void SetCancelable(bool flag) { }
         public virtual void Show() { if (!IsShowing) DeviceScreen.Dialogs.Add(this); }
-        public virtual void Dismiss() => DeviceScreen.Dialogs.Remove(this);
+        // As on Android, a dismiss from another thread is done on the UI thread.
+        public virtual void Dismiss() => UiThread.Run(() => DeviceScreen.Dialogs.Remove(this));
         public void Hide() => Dismiss();
         public void Cancel() => Dismiss();
     }
@@ -54,11 +56,11 @@ namespace Android.App
             Dialog.Show();
         }
 
-        public virtual void Dismiss()
+        public virtual void Dismiss() => UiThread.Run(() =>
         {
             Dialog?.Dismiss();
             Detach();
-        }
+        });
     }
 
     public class AlertDialog : Dialog
