@@ -21,7 +21,8 @@ namespace Tests
             Assert.Contains("Ana Lopez", screen);
             Assert.Contains("Ben Carter", screen);
 
-            screen = app.Run("tap backButton", "tap StandsIdsListView[1]");
+            // The phone's Back closes the stand's dialog as its own button does: the list opens the next stand.
+            screen = app.Run("back", "tap StandsIdsListView[1]");
             Assert.Matches("standCompanyName +TextView +\"Blue Print\"", screen);
             Assert.Contains("Carla Rossi", screen);
 

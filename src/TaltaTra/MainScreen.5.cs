@@ -529,6 +529,12 @@ namespace TaltaTra
                     return view;
                 }
 
+                public override void OnDismiss(IDialogInterface dialog)
+                {
+                    base.OnDismiss(dialog);
+                    Map.poupUpUp = false;
+                }
+
                 public override void OnResume()
                 {
                     // The window is sized in OnResume because the dialog window exists only by

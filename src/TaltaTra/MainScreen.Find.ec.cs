@@ -66,8 +66,9 @@ namespace TaltaTra
             /// </summary>
             public async Task ScanAsync()
             {
-                // CLEAR ALL USERS
-                currentActivity.RunOnUiThread(() => { Application.usersList.Clear(); });
+                // CLEAR ALL USERS (the list in place now, not the one the download puts in place)
+                var previousUsersList = Application.usersList;
+                currentActivity.RunOnUiThread(() => { previousUsersList.Clear(); });
 
                 // Get ALL Event Users
                 GetEventUsers eventUsersRequest = new GetEventUsers(Activity, new CancellationTokenSource().Token);

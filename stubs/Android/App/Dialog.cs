@@ -12,7 +12,7 @@ namespace Android.App
 {
     public enum DialogFragmentStyle { Normal = 0, NoTitle = 1, NoFrame = 2, Input = 3 }
 
-    public class Dialog : Java.Lang.Object
+    public class Dialog : Java.Lang.Object, IDialogInterface
     {
         public Dialog(Context context) { Context = context; Window = new Window(context); }
         public Context Context { get; }
@@ -28,7 +28,9 @@ namespace Android.App
         public void SetCancelable(bool flag) { }
         public virtual void Show() { if (!IsShowing) DeviceScreen.Dialogs.Add(this); }
         // As on Android, a dismiss from another thread is done on the UI thread.
-        public virtual void Dismiss() => UiThread.Run(() => DeviceScreen.Dialogs.Remove(this));
+        public virtual void Dismiss() => UiThread.Run(() => { if (DeviceScreen.Dialogs.Remove(this)) dismissed?.Invoke(this); });
+        /// <summary>Told when the dialog leaves the screen, however it is dismissed (its DialogFragment's OnDismiss).</summary>
+        internal Action<IDialogInterface> dismissed;
         public void Hide() => Dismiss();
         public void Cancel() => Dismiss();
     }
@@ -48,6 +50,7 @@ namespace Android.App
             Activity = activity;
             OnCreate(null);
             Dialog = OnCreateDialog(null);
+            Dialog.dismissed = OnDismiss;
             View = OnCreateView(activity.LayoutInflater, Dialog.Window.DecorView, null);
             if (View != null) { Dialog.SetContentView(View); OnViewCreated(View, null); }
             OnActivityCreated(null);
@@ -55,6 +58,8 @@ namespace Android.App
             OnResume();
             Dialog.Show();
         }
+
+        public virtual void OnDismiss(IDialogInterface dialog) { }
 
         public virtual void Dismiss() => UiThread.Run(() =>
         {

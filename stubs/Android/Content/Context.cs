@@ -1,4 +1,4 @@
-// Stand-in of Android.Content: Context, ContentResolver and Intent. Starting an activity is handed to the stand-in's
+// Stand-in of Android.Content: Context, ContentResolver, Intent and IDialogInterface. Starting an activity is handed to the stand-in's
 // activity stack (Android.App.DeviceScreen); outside intents are recorded for the screen.
 using System;
 using System.Collections.Generic;
@@ -7,6 +7,8 @@ using Android.Runtime;
 
 namespace Android.Content
 {
+    public interface IDialogInterface { }
+
     public abstract class Context : Java.Lang.Object
     {
         public virtual string GetString(int resId) => AppResources.Value("String", resId)?.Value;
