@@ -30,7 +30,7 @@ namespace Tests
             app.SignIn("ana@example.com", "ana123");
 
             var find = app.Run("menu find");
-            Assert.Matches("(?s)\"Ben Carter\".*\"Carla Rossi\"", find);
+            Assert.Matches("(?s)loadingText +TextView +\"Results\".*\"Ben Carter\".*\"Carla Rossi\"", find);
             Assert.DoesNotContain("Ana Lopez", find);
             Assert.DoesNotContain("Dan Meyer", find);
             Assert.Equal(1, Rows(app.Run("type inputSearchBase carla")));

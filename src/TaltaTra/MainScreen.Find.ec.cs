@@ -618,7 +618,7 @@ namespace TaltaTra
 
                 _adapter = new ProfileListAdapter(Activity, finalListData, extraInfo);
 
-                Activity.RunOnUiThread(() => { listView.Adapter = _adapter; });
+                Activity.RunOnUiThread(ShowResults);
                 #endregion
 
             }
