@@ -77,6 +77,18 @@ namespace Tests
         }
 
         [Fact]
+        public void AProfileFromTheServerIsStoredAndAnUpdateRewritesTheStoredRow()
+        {
+            using var app = new AppSession();
+            var store = TaltaTra.Application.localDataBase.userProfileDatabase;
+            store.SaveUserProfile(new DataClasses.RetrievedUserProfile { name = "Ana", profession = "Host" });
+            Assert.Equal("Host", Saved(app).profession);
+            TaltaTra.Application.userProfile.profession = "Producer";
+            Assert.True(store.UpdateTableUserProfile(TaltaTra.Application.userProfile));
+            Assert.Equal("Producer", Saved(app).profession);
+        }
+
+        [Fact]
         public void ChangedPasswordSignsInAndTheOldOneNoLonger()
         {
             using var app = new AppSession();

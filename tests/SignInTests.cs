@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using Xunit;
 
 namespace Tests
@@ -81,11 +83,19 @@ namespace Tests
         public void RegisterCreatesAnAccountThatSignsIn()
         {
             using var app = new AppSession();
-
-            var screen = app.Run("tap registerButton", "type registerEmail eva@example.com", "type registerPassword eva123",
-                "type registerName Eva", "type registerLastname Diaz", "type registerProfessionSince 2019", "tap registerSendButton");
+            var log = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(log);
+            string screen;
+            try
+            {
+                screen = app.Run("tap registerButton", "type registerEmail eva@example.com", "type registerPassword eva123",
+                    "type registerName Eva", "type registerLastname Diaz", "type registerProfessionSince 2019", "tap registerSendButton");
+            }
+            finally { Console.SetOut(console); }
 
             Assert.Contains("toast: Account created", screen);
+            Assert.DoesNotContain("eva123", log.ToString());
             lock (app.Server) Assert.Equal(2019, (int)app.Server.Accounts["eva@example.com"].Profile["professionSince"]);
             Assert.Matches("name +TextView +\"Eva\"", app.SignIn("eva@example.com", "eva123"));
         }

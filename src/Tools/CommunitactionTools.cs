@@ -832,8 +832,6 @@ namespace Tools
                                 new KeyValuePair<string, string>("registrationInfo", JsonConvert.SerializeObject(registerData)),
                             });
 
-                            // This writes the full serialised registration data to the console.
-                            Console.WriteLine(JsonConvert.SerializeObject(registerData));
                             Console.WriteLine();
                             using (var response = await client.PostAsync(register_sendAllInfo.ToString(), formContent))
                             {

@@ -255,10 +255,9 @@ namespace Tools
                 TaltaTra.Application.userProfile.skill_2 = userProf.skill_2;
                 TaltaTra.Application.userProfile.skill_3 = userProf.skill_3;
                 TaltaTra.Application.userProfile.skill_4 = userProf.skill_4;
-                // This overload only clears the stored table and inserts nothing, so the database
-                // stays empty until SaveUserProfile() with no arguments runs.
                 CreateDataBase();
                 DeleteTableUserProfile();
+                InsertIntoTableUserProfile(TaltaTra.Application.userProfile);
             }
 
             /// <summary>
@@ -372,10 +371,8 @@ namespace Tools
                 {
                     using (var connection = new SQLiteConnection(Path.Combine(folder, "UserFile.db")))
                     {
-                        // The SQL has twenty-three placeholders but only twenty-one arguments are
-                        // passed, and from interest_1 onward the columns lack "=?". Check both
-                        // counts against each other before changing anything here.
-                        connection.Query<UserProfile>("Update UserProfile set id=?, name=?, lastName=?, age=?, profession=?, nationality_1=?, nationality_2=?, language_1=?, language_2=?, language_3=?, language_4=?, interest_1, interest_1_more, interest_2, interest_2_more, interest_3, interest_3_more, interest_4, interest_4_more, lvl, timesUsed, rating Where localID=?",userProfile.id, userProfile.name, userProfile.lastName, userProfile.profession, userProfile.nationality_1, userProfile.nationality_2, userProfile.language_1, userProfile.language_2, userProfile.language_3, userProfile.language_4, userProfile.interest_1, userProfile.interest_1_more, userProfile.interest_2, userProfile.interest_2_more, userProfile.interest_3, userProfile.interest_3_more, userProfile.interest_4, userProfile.interest_4_more, userProfile.lvl, userProfile.timesUsed, userProfile.rating);
+                        // One placeholder per argument; the stored row is found by the profile's id.
+                        connection.Query<UserProfile>("Update UserProfile set id=?, name=?, lastName=?, profession=?, nationality_1=?, nationality_2=?, language_1=?, language_2=?, language_3=?, language_4=?, interest_1=?, interest_1_more=?, interest_2=?, interest_2_more=?, interest_3=?, interest_3_more=?, interest_4=?, interest_4_more=?, lvl=?, timesUsed=?, rating=? Where id=?",userProfile.id, userProfile.name, userProfile.lastName, userProfile.profession, userProfile.nationality_1, userProfile.nationality_2, userProfile.language_1, userProfile.language_2, userProfile.language_3, userProfile.language_4, userProfile.interest_1, userProfile.interest_1_more, userProfile.interest_2, userProfile.interest_2_more, userProfile.interest_3, userProfile.interest_3_more, userProfile.interest_4, userProfile.interest_4_more, userProfile.lvl, userProfile.timesUsed, userProfile.rating, userProfile.id);
                         return true;
                     }
                 }

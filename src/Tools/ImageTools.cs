@@ -49,17 +49,16 @@ namespace Tools
             Android.Views.ViewGroup.LayoutParams layoutContainer = new Android.Widget.FrameLayout.LayoutParams(imageView.Width, imageView.Height);
             if (image.Height > image.Width)
             {
-                // Integer division keeps only the whole ratio: a 300x200 image gives 1, a 500x200
-                // image gives 2.
-                int newScaling = image.Height*100/image.Width/100;
-                int newWidth = imageView.Width*newScaling;
+                // The ratio is kept in hundredths: a 300x200 image gives 150, a 500x200 image 250.
+                int newScaling = image.Height*100/image.Width;
+                int newWidth = imageView.Width*newScaling/100;
                 layoutContainer.Height = newWidth;
                 imageView.LayoutParameters = layoutContainer;
             }
             else if (image.Height < image.Width)
             {
-                int newScaling = image.Width*100/image.Height/100;
-                int heightContainer = imageView.Height*newScaling;
+                int newScaling = image.Width*100/image.Height;
+                int heightContainer = imageView.Height*newScaling/100;
                 layoutContainer.Width = heightContainer;
                 // Only the current layout params are changed here, unlike the portrait branch,
                 // which replaces them with FrameLayout params.

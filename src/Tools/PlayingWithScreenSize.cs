@@ -13,8 +13,7 @@ namespace Tools
             var displayMetrics = Resources.System.DisplayMetrics;
             var widthPixels = displayMetrics.WidthPixels;
             var dpWidth = new UnitsTransformation().IntPixelToDip(context, widthPixels);
-            // Dividing by 100 first truncates: 360 dp at 50 percent gives 150, not 180.
-            return dpWidth / 100 * percent;
+            return dpWidth * percent / 100;
         }
 
         public static int GetPxWidthPerPercentage(Context context, int percent)
@@ -22,14 +21,14 @@ namespace Tools
             var displayMetrics = Resources.System.DisplayMetrics;
             var widthPixels = displayMetrics.WidthPixels;
             // Uses the system display metrics, so the context argument is not read.
-            return widthPixels / 100 * percent;
+            return widthPixels * percent / 100;
         }
 
         public static int GetPxHeightPerPercentage(Context context, int percent)
         {
             var displayMetrics = Resources.System.DisplayMetrics;
             var heightPixels = displayMetrics.HeightPixels;
-            return heightPixels / 100 * percent;
+            return heightPixels * percent / 100;
         }
     }
 }

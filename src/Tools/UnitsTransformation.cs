@@ -17,9 +17,7 @@ namespace Tools
 
         public int IntPixelToDip(Context _context, int _pixels)
         {
-            // Density is truncated to an integer, so 1.5 becomes 1 and 0.75 becomes 0, which makes
-            // the division throw.
-            int _density = (int)_context.Resources.DisplayMetrics.Density;
+            float _density = _context.Resources.DisplayMetrics.Density;
             int _dips = (int)((_pixels / _density) + 0.5f);
             return _dips;
         }
@@ -33,16 +31,14 @@ namespace Tools
 
         public float DipToPixel(int _dips)
         {
-            // Converts as scaled text units, so the result follows the user's font scale as well
-            // as density.
-            int _pixels = (int)TypedValue.ApplyDimension(ComplexUnitType.Sp, _dips, Resources.System.DisplayMetrics);
+            int _pixels = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, _dips, Resources.System.DisplayMetrics);
             return _pixels;
         }
 
         public int IntDipToPixel(Context _context, int _dips)
         {
-            int _density = (int)_context.Resources.DisplayMetrics.Density;
-            int _pixels = _dips * _density;
+            float _density = _context.Resources.DisplayMetrics.Density;
+            int _pixels = (int)((_dips * _density) + 0.5f);
             return _pixels;
         }
     }
