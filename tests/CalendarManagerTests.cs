@@ -37,6 +37,48 @@ namespace Tests
             Assert.Equal("3:09:00-10:00 7:10:01-12:00 4:12:01-13:00", Cells(day));
         }
 
+        [Theory]
+        [InlineData(3, 9, "3:09:00-09:30 7:09:31-12:00")]
+        [InlineData(4, 9, "4:09:00-09:30 7:09:31-12:00")]
+        [InlineData(5, 9, "5:09:00-09:30 7:09:31-12:00")]
+        [InlineData(9, 9, "9:09:00-09:30 7:09:31-12:00")]
+        [InlineData(4, 10, "7:09:00-09:59 4:10:00-10:30 7:10:31-12:00")]
+        [InlineData(5, 10, "7:09:00-09:59 5:10:00-10:30 7:10:31-12:00")]
+        public void IntroduceEventInTheDaysLastFreeCellKeepsTheRestOfItFree(int type, int hour, string cells)
+        {
+            var day = new AgendaData.DayData { calendarEvent = { manager.CreateBasicNothingCell(T(9, 0), T(12, 0)) } };
+
+            manager.IntroduceEvent(day, new Cell { dataType = type, timeFrom = T(hour, 0), timeTo = T(hour, 30) });
+
+            Assert.Equal(cells, Cells(day));
+        }
+
+        [Theory]
+        [InlineData(3)]
+        [InlineData(4)]
+        [InlineData(5)]
+        [InlineData(8)]
+        [InlineData(9)]
+        public void AddEventLeavesTheRestOfTheDayFree(int type)
+        {
+            var day = new AgendaData.DayData { calendarEvent = { manager.CreateBasicEmptyCell(T(0, 0), T(23, 59)) } };
+
+            manager.AddEvent(day, new Cell { dataType = type, timeFrom = T(10, 0), timeTo = T(11, 0) });
+            manager.AddEvent(day, new Cell { dataType = type, timeFrom = T(14, 0), timeTo = T(15, 0) });
+
+            Assert.Equal($"6:00:00-09:59 {type}:10:00-11:00 7:11:01-13:59 {type}:14:00-15:00 7:15:01-23:59", Cells(day));
+        }
+
+        [Fact]
+        public void AnEntryOfAnHourOrLessFromMidHourFillsItsFirstHourUpToTheNext()
+        {
+            string Hours(TimeSpan from, TimeSpan to) => string.Join(" ", new HoursManager().ReturnNewHoursData(new Cell { dataType = 3, timeFrom = from, timeTo = to }).ConvertAll(h => $"{h.hour}:{h.height}"));
+
+            Assert.Equal("9:50 10:10", Hours(T(9, 10), T(10, 10)));
+            Assert.Equal("9:50 10:5", Hours(T(9, 10), T(10, 5)));
+            Assert.Equal("9:54", Hours(T(9, 5), T(9, 59)));
+        }
+
         [Fact]
         public void IntroduceEventLeavesTheDayWhenNoFreeCellHoldsTheEntry()
         {

@@ -80,12 +80,12 @@ public class CalendarManager
 
 					_calendarData.calendarEvent[0].timeFrom = new TimeSpan(0, 0, 0);
 
-					if (_calendarData.calendarEvent[0].dataType == 1 || _calendarData.calendarEvent[0].dataType == 0)
+					if (_calendarData.calendarEvent[0].dataType != 1 && _calendarData.calendarEvent[0].dataType != 0)
 					{
 						_calendarData.calendarEvent[0].timeTo = _data.timeFrom - new TimeSpan(0, 1, 0);
 					}
 
-					_calendarData.calendarEvent.Add(CreateAssistCell(_data.timeTo + new TimeSpan(0, 1, 0), new TimeSpan(23, 59, 0),_data.title,_data.description,_data.linkedID));
+					_calendarData.calendarEvent.Add(CreateBasicNothingCell(_data.timeTo + new TimeSpan(0, 1, 0), new TimeSpan(23, 59, 0)));
 				}
 				else if (_calendarData.calendarEvent.Count > 1)
 				{
@@ -124,12 +124,12 @@ public class CalendarManager
 
 					_calendarData.calendarEvent[0].timeFrom = new TimeSpan(0, 0, 0);
 
-					if (_calendarData.calendarEvent[0].dataType == 1 || _calendarData.calendarEvent[0].dataType == 0)
+					if (_calendarData.calendarEvent[0].dataType != 1 && _calendarData.calendarEvent[0].dataType != 0)
 					{
 						_calendarData.calendarEvent[0].timeTo = _data.timeFrom - new TimeSpan(0, 1, 0);
 					}
 					
-					_calendarData.calendarEvent.Add(CreateAssistCell(_data.timeTo + new TimeSpan(0, 1, 0), new TimeSpan(23, 59, 0), _data.title, _data.description));
+					_calendarData.calendarEvent.Add(CreateBasicNothingCell(_data.timeTo + new TimeSpan(0, 1, 0), new TimeSpan(23, 59, 0)));
 				}
 				else if (_calendarData.calendarEvent.Count > 1)
 				{
@@ -162,7 +162,7 @@ public class CalendarManager
 
 					_calendarData.calendarEvent[0].timeFrom = new TimeSpan(0, 0, 0);
 
-					if (_calendarData.calendarEvent[0].dataType == 1 || _calendarData.calendarEvent[0].dataType == 0)
+					if (_calendarData.calendarEvent[0].dataType != 1 && _calendarData.calendarEvent[0].dataType != 0)
 					{
 						_calendarData.calendarEvent[0].timeTo = _data.timeFrom - new TimeSpan(0, 1, 0);
 					}
@@ -199,14 +199,12 @@ public class CalendarManager
 
 					_calendarData.calendarEvent[0].timeFrom = new TimeSpan(0, 0, 0);
 
-					if (_calendarData.calendarEvent[0].dataType == 1 || _calendarData.calendarEvent[0].dataType == 0)
+					if (_calendarData.calendarEvent[0].dataType != 1 && _calendarData.calendarEvent[0].dataType != 0)
 					{
 						_calendarData.calendarEvent[0].timeTo = _data.timeFrom - new TimeSpan(0, 1, 0);
 					}
 
-					// Types 8 and 9 append the event object itself rather than a new filler, so
-					// the same instance can sit in the list more than once.
-					_calendarData.calendarEvent.Add(_data);
+					_calendarData.calendarEvent.Add(CreateBasicNothingCell(_data.timeTo + new TimeSpan(0, 1, 0), new TimeSpan(23, 59, 0)));
 				}
 				else if (_calendarData.calendarEvent.Count > 1)
 				{
@@ -226,7 +224,7 @@ public class CalendarManager
 
 					if (_data.timeTo != new TimeSpan(23, 59, 0))
 					{
-						_calendarData.calendarEvent.Add(_data);
+						_calendarData.calendarEvent.Add(CreateBasicNothingCell(_data.timeTo + new TimeSpan(0, 1, 0), new TimeSpan(23, 59, 0)));
 					}
 
 
@@ -239,7 +237,7 @@ public class CalendarManager
 
 					_calendarData.calendarEvent[0].timeFrom = new TimeSpan(0, 0, 0);
 
-					if (_calendarData.calendarEvent[0].dataType == 1 || _calendarData.calendarEvent[0].dataType == 0)
+					if (_calendarData.calendarEvent[0].dataType != 1 && _calendarData.calendarEvent[0].dataType != 0)
 					{
 						_calendarData.calendarEvent[0].timeTo = _data.timeFrom - new TimeSpan(0, 1, 0);
 					}
@@ -311,11 +309,12 @@ public class CalendarManager
 								}
 								else
 								{
+									TimeSpan _saveTime = _calendarData.calendarEvent[i].timeTo;
 									_calendarData.calendarEvent[i] = CreateAssistCell(_data.timeFrom, _data.timeTo,_data.title,_data.description, _data.linkedID, _data.eventArea);
-									// The remainder runs up to one minute before the following
-									// cell. With free 09:00-12:00 followed by a cell at 12:01 and
-									// an event of 09:00-10:00, the remainder is 10:01-12:00.
-									_calendarData.calendarEvent.Insert(i + 1, CreateBasicNothingCell(_data.timeTo + new TimeSpan(0, 1, 0), _calendarData.calendarEvent[i + 1].timeFrom - new TimeSpan(0, 1, 0)));
+									// The remainder runs up to the free cell's end, saved before the
+									// cell is replaced, so no following cell is needed. With free
+									// 09:00-12:00 and an event of 09:00-10:00, it is 10:01-12:00.
+									_calendarData.calendarEvent.Insert(i + 1, CreateBasicNothingCell(_data.timeTo + new TimeSpan(0, 1, 0), _saveTime));
 
 								}
 							}
@@ -372,8 +371,9 @@ public class CalendarManager
 								}
 								else
 								{
+									TimeSpan _saveTime = _calendarData.calendarEvent[i].timeTo;
 									_calendarData.calendarEvent[i] = CreateOccupedCell(_data.timeFrom, _data.timeTo, _data.title, _data.description, _data.linkedNotificationTimeReceived, _data.waitingForUser);
-									_calendarData.calendarEvent.Insert(i + 1, CreateBasicNothingCell(_data.timeTo + new TimeSpan(0, 1, 0), _calendarData.calendarEvent[i + 1].timeFrom - new TimeSpan(0, 1, 0)));
+									_calendarData.calendarEvent.Insert(i + 1, CreateBasicNothingCell(_data.timeTo + new TimeSpan(0, 1, 0), _saveTime));
 
 								}
 							}
@@ -386,11 +386,11 @@ public class CalendarManager
 							{
 
 								// Cell i is shortened before the inserts. The free piece at i+2
-								// takes its end from the cell that now sits at i+3, one minute
-								// before its start.
+								// takes cell i's end, saved before the shortening.
+								TimeSpan _saveTime = _calendarData.calendarEvent[i].timeTo;
 								_calendarData.calendarEvent[i].timeTo = _data.timeFrom - new TimeSpan(0, 1, 0);
 								_calendarData.calendarEvent.Insert(i + 1, CreateOccupedCell(_data.timeFrom, _data.timeTo, _data.title, _data.description, _data.linkedNotificationTimeReceived, _data.waitingForUser));
-								_calendarData.calendarEvent.Insert(i + 2, CreateBasicNothingCell(_data.timeTo + new TimeSpan(0, 1, 0), _calendarData.calendarEvent[i + 2].timeFrom - new TimeSpan(0, 1, 0)));
+								_calendarData.calendarEvent.Insert(i + 2, CreateBasicNothingCell(_data.timeTo + new TimeSpan(0, 1, 0), _saveTime));
 
 							}
 
@@ -416,8 +416,9 @@ public class CalendarManager
 								}
 								else
 								{
+									TimeSpan _saveTime = _calendarData.calendarEvent[i].timeTo;
 									_calendarData.calendarEvent[i] = _data;
-									_calendarData.calendarEvent.Insert(i + 1, CreateBasicNothingCell(_data.timeTo + new TimeSpan(0, 1, 0), _calendarData.calendarEvent[i + 1].timeFrom - new TimeSpan(0, 1, 0)));
+									_calendarData.calendarEvent.Insert(i + 1, CreateBasicNothingCell(_data.timeTo + new TimeSpan(0, 1, 0), _saveTime));
 
 								}
 							}
@@ -429,9 +430,10 @@ public class CalendarManager
 							else
 							{
 
+								TimeSpan _saveTime = _calendarData.calendarEvent[i].timeTo;
 								_calendarData.calendarEvent[i].timeTo = _data.timeFrom - new TimeSpan(0, 1, 0);
 								_calendarData.calendarEvent.Insert(i + 1, _data);
-								_calendarData.calendarEvent.Insert(i + 2, CreateBasicNothingCell(_data.timeTo + new TimeSpan(0, 1, 0), _calendarData.calendarEvent[i + 2].timeFrom - new TimeSpan(0, 1, 0)));
+								_calendarData.calendarEvent.Insert(i + 2, CreateBasicNothingCell(_data.timeTo + new TimeSpan(0, 1, 0), _saveTime));
 
 							}
 
@@ -518,8 +520,9 @@ public class CalendarManager
 								}
 								else
 								{
+									TimeSpan _saveTime = _calendarData.calendarEvent[i].timeTo;
 									_calendarData.calendarEvent[i] = _data;
-									_calendarData.calendarEvent.Insert(i + 1, CreateBasicNothingCell(_data.timeTo + new TimeSpan(0, 1, 0), _calendarData.calendarEvent[i + 1].timeFrom - new TimeSpan(0, 1, 0)));
+									_calendarData.calendarEvent.Insert(i + 1, CreateBasicNothingCell(_data.timeTo + new TimeSpan(0, 1, 0), _saveTime));
 
 								}
 							}

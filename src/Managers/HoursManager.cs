@@ -91,9 +91,9 @@ namespace Managers
                                 }
                                 else
                                 {
-                                    // This simplifies to the span's Minutes minus
-                                    // fromTime.Minutes; 9:10 to 10:05 (55 min) gives 55 - 10 = 45.
-                                    _temporaryHours.Add(new CalendarHour(i, (60 - fromTime.Minutes) - (60 - (toTime - fromTime).Minutes), true));
+                                    // The minutes left in the starting hour, or the whole span if
+                                    // it ends within that hour; 9:10 to 10:05 gives 50.
+                                    _temporaryHours.Add(new CalendarHour(i, Math.Min(60 - fromTime.Minutes, (int)(toTime - fromTime).TotalMinutes), true));
                                 }
                             }
                             // else just the first one 
