@@ -1,6 +1,13 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
+using Android.Views;
+using Android.Widget;
+using DataClasses;
+using Newtonsoft.Json;
 using Xunit;
+using Cell = DataClasses.AgendaData.DayData.CalendarEvent;
 
 namespace Tests
 {
@@ -80,6 +87,13 @@ namespace Tests
 
             Assert.Contains("snackbar: You have events in your personal agenda at the Selected Time", screen);
             Assert.Equal(101, (int)Assert.Single(StoredEntries(app, "ana@example.com", 0))["linkedID"]);
+
+            // The panel (11:00-12:00) holds a whole personal event, 11:15-11:45 in the free slot after the keynote.
+            app.Run("tap textView_PersonalAg_In", "tap calendarLayout[0]", "tap agendaListView[4]/buttonRound", "type titleText_AddEvent Coffee",
+                "pick fromHour_Spinner 1", "pick fromMinutes_Spinner 15", "pick toHour_Spinner 1", "pick toMinutes_Spinner 45", "tap addButton");
+            screen = app.Run("tap textView_EventAg_In", "pick spinner_Arenas 0", "tap agendaListView[2]/cancelEventButton");
+            Assert.Contains("snackbar: You have events in your personal agenda at the Selected Time", screen);
+            Assert.DoesNotContain(StoredEntries(app, "ana@example.com", 0), e => (int)e["linkedID"] == 102);
         }
 
         [Fact]
@@ -103,6 +117,57 @@ namespace Tests
             Assert.Contains("snackbar: Event deleted", screen);
             Assert.DoesNotContain("Lunch with team", screen);
             Assert.Empty(StoredEntries(app, "ana@example.com", 0));
+
+            // Starting in the slot's last hour (17) offers that hour's minutes from 0.
+            app.Run("tap agendaListView[2]/buttonRound", "type titleText_AddEvent Wrap-up", "pick fromHour_Spinner 8", "pick fromMinutes_Spinner 0",
+                "pick toHour_Spinner 8", "pick toMinutes_Spinner 30", "tap addButton");
+            stored = Assert.Single(StoredEntries(app, "ana@example.com", 0));
+            Assert.Equal(("17:00:00", "17:30:00"), ((string)stored["timeFrom"], (string)stored["timeTo"]));
+        }
+
+        [Fact]
+        public void DeletingAboveTodaysPreviewRowRemovesThatEntry()
+        {
+            using var app = new AppSession();
+            TimeSpan T(int m) => new TimeSpan(0, m, 0);
+            // Today holds a personal event and a session before a free slot; from 00:06 on, the list shows a preview row in that slot.
+            var today = new AgendaData.DayData { dayMonth = DateTime.Now.Month, dayNumber = DateTime.Now.Day, calendarEvent = {
+                new Cell { dataType = 6, timeFrom = T(0), timeTo = T(0) }, new Cell { dataType = 3, title = "Breakfast", timeFrom = T(1), timeTo = T(2) },
+                new Cell { dataType = 3, linkedID = 101, timeFrom = T(3), timeTo = T(4) }, new Cell { dataType = 7, timeFrom = T(5), timeTo = new TimeSpan(23, 59, 0) } } };
+            var next = new AgendaData.DayData { dayMonth = 12, dayNumber = 31, calendarEvent = { new Cell { dataType = 7, timeFrom = T(0), timeTo = new TimeSpan(23, 59, 0) } } };
+            lock (app.Server) app.Server.Accounts["ana@example.com"].Agenda = JsonConvert.SerializeObject(new AgendaData.PersonalAgenda { dayData = { today, next } });
+            app.SignIn("ana@example.com", "ana123");
+            OpenAgenda(app, true);
+
+            Assert.Contains("snackbar: Event deleted", app.Run("tap agendaListView[1]/cancelEventButton"));
+            Assert.Equal(101, (int)Assert.Single(StoredEntries(app, "ana@example.com", 0))["linkedID"]);
+            Assert.Contains("snackbar: Event deleted", app.Run("tap agendaListView[2]", "tap deleteButton"));
+            Assert.Empty(StoredEntries(app, "ana@example.com", 0));
+        }
+
+        [Fact]
+        public void DeletingASessionOnTheMeetingScreenRemovesThatSession()
+        {
+            using var app = new AppSession();
+            app.SignIn("carla@example.com", "carla123");
+            OpenAgenda(app, false);
+            // Carla takes the keynote on day 30 and leaves her agenda on day 31, then deletes it from Ana's meeting screen on day 30.
+            app.Run("tap agendaListView[1]/cancelEventButton", "tap calendarLayout[1]", "menu find", "tap listView_[0]/buttonRow", "tap ContactActivity_ButtonsContainer[0]");
+
+            Assert.Contains("snackbar: Event deleted", app.Run("tap ContactActivity_CalendarFragmentDay_ListView[3]/cancelEventButton"));
+            Assert.Empty(StoredEntries(app, "carla@example.com", 0));
+            lock (app.Server) Assert.Contains(JsonNode.Parse(app.Server.Accounts["carla@example.com"].Agenda)["dayData"][1]["calendarEvent"].AsArray(), e => (string)e["title"] == "Doors close");
+        }
+
+        [Fact]
+        public void AnHourRowShowsItsLabelInAViewAnEmptyRowHid()
+        {
+            var adapter = new Adapters.HoursAdapter(new Android.App.Activity(), new List<AgendaData.CalendarHour> { new(9, 60, true), new(10, 60) });
+
+            var row = adapter.GetView(1, adapter.GetView(0, null, null), null);
+
+            Assert.Equal(ViewStates.Visible, row.FindViewById<TextView>(TaltaTra.Resource.Id.hourLabel).Visibility);
+            Assert.Equal(ViewStates.Visible, row.FindViewById<TextView>(TaltaTra.Resource.Id.horizontalLine).Visibility);
         }
 
         [Fact]

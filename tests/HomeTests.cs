@@ -106,6 +106,18 @@ namespace Tests
         }
 
         [Fact]
+        public void AMeetingRequestWhenTheServerHoldsNoListOpensNothing()
+        {
+            using var app = new AppSession();
+            Give(app, "ana@example.com", Note("Meeting_request", "Ben Carter wants to meet you", "08:00:00"));
+            app.SignIn("ana@example.com", "ana123");
+            // The server's list has changed (new token) and is now missing.
+            lock (app.Server) { app.Server.Accounts["ana@example.com"].Notifications = "null"; app.Server.Accounts["ana@example.com"].NotificationsToken = "changed"; }
+
+            Assert.StartsWith("MainScreen", app.Run("tap notificationsList[0]").TrimStart());
+        }
+
+        [Fact]
         public void PushPostsTheNotificationAndReloadsHome()
         {
             using var app = new AppSession();

@@ -144,5 +144,18 @@ namespace Tests
             Assert.DoesNotContain("Meeting_request", Stored(app, "ben@example.com")[0]);
             Assert.DoesNotContain("Waiting", Stored(app, "ana@example.com")[0]);
         }
+
+        [Fact]
+        public void CancellingAWaitingRowWhoseNoticeIsGoneClosesTheProgress()
+        {
+            using var app = new AppSession();
+            SendRequestFromAnaToBen(app);
+            // Meanwhile Ana's waiting notice has left the server (Ben answered the request).
+            lock (app.Server) app.Server.Accounts["ana@example.com"].Notifications = "[]";
+
+            if (app.Run("menu Agenda").Contains("textView_PersonalAg_In")) app.Run("tap textView_PersonalAg_In");
+            app.Run("tap calendarLayout[1]");
+            Assert.DoesNotContain("progress:", app.Run("tap agendaListView[3]/cancelEventButton", "button Yes"));
+        }
     }
 }

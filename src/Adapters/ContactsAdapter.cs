@@ -125,10 +125,10 @@ namespace Adapters
                             TaltaTra.Application.contactsData = JsonConvert.DeserializeObject<List<ContactData>>(retrievedContacts.contactsData);
                         if (retrievedContacts.tokenContacts != null)
                             TaltaTra.Application.userProfile.tokenContacts = retrievedContacts.tokenContacts;
-                        // Contacts are matched on both email and phone. Removing an item while
-                        // indexing forward skips the element that moves into slot i, so a directly
-                        // following duplicate stays in the list.
-                        for (int i = 0; i < TaltaTra.Application.contactsData.Count; i++)
+                        // Contacts are matched on both email and phone. The list is walked from
+                        // the end, so a removal never skips the element that follows it and every
+                        // duplicate goes.
+                        for (int i = TaltaTra.Application.contactsData.Count - 1; i >= 0; i--)
                         {
                             if (TaltaTra.Application.contactsData[i].email == userContactList[position].email && TaltaTra.Application.contactsData[i].phoneNumber == userContactList[position].phoneNumber)
                                 TaltaTra.Application.contactsData.Remove(TaltaTra.Application.contactsData[i]);
@@ -140,8 +140,8 @@ namespace Adapters
                         if (TaltaTra.Application.CurrentFragment == TaltaTra.MainScreen.Contacts.currentFragment)
                             context.RunOnUiThread(async () => await ((TaltaTra.MainScreen.Contacts)TaltaTra.MainScreen.Contacts.currentFragment).LoadData());
 
-                        // This is called from the background task, not from the UI thread.
-                        NotifyDataSetChanged();//This will notify the list view object that your underlying data has been changed 
+                        // Posted to the UI thread, as the list view must be told there.
+                        context.RunOnUiThread(() => NotifyDataSetChanged());//This will notify the list view object that your underlying data has been changed 
                     });
                 });
                 builder.SetNegativeButton("No", (object x, DialogClickEventArgs v) =>

@@ -328,21 +328,31 @@ namespace Adapters
                                     {
                                         // The adapter list may hold type 10 preview rows that are
                                         // not stored in the personal agenda. One is subtracted for
-                                        // each preview anywhere in the list to map the row to its
-                                        // agenda index. Example: row 4 with one preview gives
-                                        // index 3.
+                                        // each preview above this row to map the row to its
+                                        // agenda index. Example: row 4 with one preview above it
+                                        // gives index 3.
                                         var fixedPosition = _position;
-                                        for (int i = 0; i < list.Count; i++)
+                                        for (int i = 0; i < _position; i++)
                                             if (list[i].dataType == 10)
                                                 fixedPosition--;
 
+                                        // The Contact screen lists its own day with the contact's
+                                        // busy times merged in, so there the entry is found in
+                                        // Contact.selectedDay by its start time.
+                                        var agendaDay = Application.selectedDay;
+                                        if (Application.CurrentActivity == Contact.currentContactClass)
+                                        {
+                                            agendaDay = Contact.selectedDay;
+                                            fixedPosition = Application.agendaData.personalAgenda.dayData[agendaDay].calendarEvent.FindIndex(c => c.dataType == 3 && c.timeFrom == item.timeFrom);
+                                        }
+
                                         // The cell is kept before removal so it can be put back if
                                         // the upload fails.
-                                        var preDeletedCell = Application.agendaData.personalAgenda.dayData[Application.selectedDay].calendarEvent[fixedPosition];
+                                        var preDeletedCell = Application.agendaData.personalAgenda.dayData[agendaDay].calendarEvent[fixedPosition];
 
                                         // The change is applied locally first and then the whole
                                         // personal agenda is uploaded as JSON.
-                                        calendarManager.RemoveEvent(Application.agendaData.personalAgenda.dayData[Application.selectedDay], fixedPosition);
+                                        calendarManager.RemoveEvent(Application.agendaData.personalAgenda.dayData[agendaDay], fixedPosition);
                                         var responseFromUpload = await ServerConnection.UserFunctions.UploadUserAgendaData(Application.userProfile.email, Application.userProfile.tokenSession, JsonConvert.SerializeObject(Application.agendaData.personalAgenda));
 
                                         // Only this exact reply string counts as failure. Any
@@ -361,7 +371,7 @@ namespace Adapters
                                         {
                                             // Rolls back the local removal so the local agenda
                                             // matches what the server still holds.
-                                            Application.calendarManager.IntroduceEvent(Application.agendaData.personalAgenda.dayData[Application.selectedDay], preDeletedCell);
+                                            Application.calendarManager.IntroduceEvent(Application.agendaData.personalAgenda.dayData[agendaDay], preDeletedCell);
                                             UserSnackBar.SetText("Could not connect to the server. Please, try again in a while").Show();
                                         }
 
@@ -446,12 +456,12 @@ namespace Adapters
 
                                     bool showSnack = false;
                                     // Overlap check: the session clashes if its start or its end
-                                    // falls inside an existing personal entry. Edges count, so an
-                                    // entry ending at 10:00 blocks a session starting at 10:00.
-                                    // Type 7 free slots never block.
+                                    // falls inside an existing personal entry, or if it holds a
+                                    // whole entry. Edges count, so an entry ending at 10:00 blocks
+                                    // a session starting at 10:00. Type 7 free slots never block.
                                     for (int i = 0; i < Application.agendaData.personalAgenda.dayData[Application.selectedDay].calendarEvent.Count; i++)
                                     {
-                                        if ((eventData.timeFrom >= Application.agendaData.personalAgenda.dayData[Application.selectedDay].calendarEvent[i].timeFrom && eventData.timeFrom <= Application.agendaData.personalAgenda.dayData[Application.selectedDay].calendarEvent[i].timeTo) || (eventData.timeTo >= Application.agendaData.personalAgenda.dayData[Application.selectedDay].calendarEvent[i].timeFrom && eventData.timeTo <= Application.agendaData.personalAgenda.dayData[Application.selectedDay].calendarEvent[i].timeTo))
+                                        if ((eventData.timeFrom >= Application.agendaData.personalAgenda.dayData[Application.selectedDay].calendarEvent[i].timeFrom && eventData.timeFrom <= Application.agendaData.personalAgenda.dayData[Application.selectedDay].calendarEvent[i].timeTo) || (eventData.timeTo >= Application.agendaData.personalAgenda.dayData[Application.selectedDay].calendarEvent[i].timeFrom && eventData.timeTo <= Application.agendaData.personalAgenda.dayData[Application.selectedDay].calendarEvent[i].timeTo) || (eventData.timeFrom <= Application.agendaData.personalAgenda.dayData[Application.selectedDay].calendarEvent[i].timeFrom && eventData.timeTo >= Application.agendaData.personalAgenda.dayData[Application.selectedDay].calendarEvent[i].timeTo))
                                         {
                                             if (Application.agendaData.personalAgenda.dayData[Application.selectedDay].calendarEvent[i].dataType != 7)
                                             {
@@ -753,11 +763,12 @@ namespace Adapters
                                                     await ServerConnection.UserFunctions.UploadUserAgendaData(Application.userProfile.email, Application.userProfile.tokenSession, JsonConvert.SerializeObject(Application.agendaData.personalAgenda));
 
                                                     // Also removes the row from the displayed contact
-                                                    // day by position, so the next refresh shows it
-                                                    // gone.
-                                                    calendarManager.RemoveEvent(dayDatas, _position);
-
-                                                    NotifyDataSetChanged();
+                                                    // day by position, on the UI thread that draws
+                                                    // it, so the next refresh shows it gone.
+                                                    context.RunOnUiThread(() => {
+                                                        calendarManager.RemoveEvent(dayDatas, _position);
+                                                        NotifyDataSetChanged();
+                                                    });
 
                                                     context.RunOnUiThread(() => {
                                                         // Tells the Contact screen to rebuild its calendar
@@ -768,9 +779,10 @@ namespace Adapters
                                                 });
                                             if (Application.CurrentActivity == IncomingMeetingRequest.CurrentMeetingRequestActivity)
                                                 Task.Run(async () => {
-                                                    calendarManager.RemoveEvent(dayDatas, _position);
-
-                                                    NotifyDataSetChanged();
+                                                    context.RunOnUiThread(() => {
+                                                        calendarManager.RemoveEvent(dayDatas, _position);
+                                                        NotifyDataSetChanged();
+                                                    });
 
                                                     IncomingMeetingRequest.needsToRecreate = true;
                                                     await IncomingMeetingRequest.CurrentMeetingRequestActivity.Refresh();
@@ -905,9 +917,12 @@ namespace Adapters
                                             var newNotificationsData = JsonConvert.SerializeObject(contactNotificationsData);
 
                                             // Nothing is sent when no matching notification was
-                                            // found.
+                                            // found, and the progress dialog is closed.
                                             if (!canContinue)
+                                            {
+                                                context.RunOnUiThread(() => ((AlertDialog)ProgressDialog).Dismiss());
                                                 return;
+                                            }
 
                                             if (responseFromContactToken_II != "Something failed checking the tokenSession")
                                             {
@@ -1149,7 +1164,10 @@ namespace Adapters
                                         var newNotificationsData = JsonConvert.SerializeObject(contactNotificationsData);
 
                                         if (!canContinue)
+                                        {
+                                            context.RunOnUiThread(() => ((AlertDialog)ProgressDialog).Dismiss());
                                             return;
+                                        }
 
                                         if (responseFromContactToken_II != "Something failed checking the tokenSession")
                                         {
@@ -1186,17 +1204,19 @@ namespace Adapters
                                             if (Application.CurrentActivity == Contact.currentContactClass)
                                                 Task.Run(async () =>
                                                 {
-                                                    calendarManager.RemoveEvent(dayDatas, _position);
-
-                                                    NotifyDataSetChanged();
+                                                    context.RunOnUiThread(() => {
+                                                        calendarManager.RemoveEvent(dayDatas, _position);
+                                                        NotifyDataSetChanged();
+                                                    });
 
                                                     await Contact.currentContactClass.Refresh();
                                                 });
                                             if (Application.CurrentActivity == IncomingMeetingRequest.CurrentMeetingRequestActivity)
                                                 Task.Run(async () => {
-                                                    calendarManager.RemoveEvent(dayDatas, _position);
-
-                                                    NotifyDataSetChanged();
+                                                    context.RunOnUiThread(() => {
+                                                        calendarManager.RemoveEvent(dayDatas, _position);
+                                                        NotifyDataSetChanged();
+                                                    });
 
                                                     await IncomingMeetingRequest.CurrentMeetingRequestActivity.Refresh();
                                                 });
@@ -1706,7 +1726,7 @@ namespace Adapters
                                         title = "Selected Time",
                                         description = "",
                                         retrievedDay = IncomingMeetingRequest.selectedCellDay,
-                                        retrievedMonth = Application.agendaData.eventAgenda.dayData[Contact.selectedCellDay].dayMonth
+                                        retrievedMonth = Application.agendaData.eventAgenda.dayData[IncomingMeetingRequest.selectedCellDay].dayMonth
                                     };
                                     // Marks the request screen as changed so it knows a new time
                                     // was picked.
@@ -1873,13 +1893,16 @@ namespace Adapters
                         try
                         {
                             // Here the range includes the end minute, for example 20 to 40 gives
-                            // 21 values. A negative size throws, and the exception is only logged,
-                            // which keeps the previous list.
-                            var minutesAlloedDiferenceF = (60 - (60 - item.timeTo.Minutes)) - item.timeFrom.Minutes + 1;
+                            // 21 values. It starts at the start minute only when the last hour is
+                            // also the first one, else at 0: 09:20 to 11:40 in hour 11 gives 0 to
+                            // 40. A negative size throws, and the exception is only logged, which
+                            // keeps the previous list.
+                            var firstMinute = fromHourSelected == fromHoursAlowed.First() ? item.timeFrom.Minutes : 0;
+                            var minutesAlloedDiferenceF = (60 - (60 - item.timeTo.Minutes)) - firstMinute + 1;
                             fromMinutesAlowed = new int[minutesAlloedDiferenceF];
                             for (var i = 0; i < minutesAlloedDiferenceF; i++)
                             {
-                                fromMinutesAlowed[i] = item.timeFrom.Minutes + i;
+                                fromMinutesAlowed[i] = firstMinute + i;
                             }
                         } catch(Exception ex)
                         {
@@ -2239,9 +2262,9 @@ namespace Adapters
                         if (!_isRetrieve)
                         {
                             var fixedPosition = _position;
-                            // Counts type 10 previews across the whole list, the same mapping the
-                            // row delete button uses.
-                            for (int i = 0; i < _list.Count; i++)
+                            // Counts type 10 previews above this row, the same mapping the row
+                            // delete button uses.
+                            for (int i = 0; i < _position; i++)
                                 if (_list[i].dataType == 10)
                                     fixedPosition--;
 
@@ -2301,10 +2324,11 @@ namespace Adapters
 
                         bool showSnack = false;
                         // Same overlap rule as the row button: a clash is a start or end inside an
-                        // existing non-free entry, edges included.
+                        // existing non-free entry, or a whole such entry inside the session, edges
+                        // included.
                         for (int i = 0; i < Application.agendaData.personalAgenda.dayData[Application.selectedDay].calendarEvent.Count; i++)
                         {
-                            if ((eventData.timeFrom >= Application.agendaData.personalAgenda.dayData[Application.selectedDay].calendarEvent[i].timeFrom && eventData.timeFrom <= Application.agendaData.personalAgenda.dayData[Application.selectedDay].calendarEvent[i].timeTo) || (eventData.timeTo >= Application.agendaData.personalAgenda.dayData[Application.selectedDay].calendarEvent[i].timeFrom && eventData.timeTo <= Application.agendaData.personalAgenda.dayData[Application.selectedDay].calendarEvent[i].timeTo))
+                            if ((eventData.timeFrom >= Application.agendaData.personalAgenda.dayData[Application.selectedDay].calendarEvent[i].timeFrom && eventData.timeFrom <= Application.agendaData.personalAgenda.dayData[Application.selectedDay].calendarEvent[i].timeTo) || (eventData.timeTo >= Application.agendaData.personalAgenda.dayData[Application.selectedDay].calendarEvent[i].timeFrom && eventData.timeTo <= Application.agendaData.personalAgenda.dayData[Application.selectedDay].calendarEvent[i].timeTo) || (eventData.timeFrom <= Application.agendaData.personalAgenda.dayData[Application.selectedDay].calendarEvent[i].timeFrom && eventData.timeTo >= Application.agendaData.personalAgenda.dayData[Application.selectedDay].calendarEvent[i].timeTo))
                             {
                                 if (Application.agendaData.personalAgenda.dayData[Application.selectedDay].calendarEvent[i].dataType != 7)
                                 {

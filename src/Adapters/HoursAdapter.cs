@@ -61,12 +61,14 @@ namespace Adapters
             var size = new ActionBar.LayoutParams(ViewGroup.LayoutParams.MatchParent, new Tools.UnitsTransformation().IntDipToPixel(context, list[position].height));
 
             view.LayoutParameters = size;
-            // A non-empty row sets its label text but never sets Visible, so a recycled view that
-            // was hidden by an empty row keeps its label and line hidden.
+            // A non-empty row sets its label text and shows the label and line again, since a
+            // recycled view may have been hidden by an empty row.
             if (list[position].empty == false)
             {
            
                 hourTV.Text = list[position].hour;
+                hourTV.Visibility = ViewStates.Visible;
+                horizontaLine.Visibility = ViewStates.Visible;
               
                 return view;
             }

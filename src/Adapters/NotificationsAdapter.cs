@@ -106,7 +106,9 @@ namespace Adapters
                                 // The request screen opens only if the tapped notification,
                                 // matched by timePosted, is still in the server list. Otherwise
                                 // the data is refreshed and nothing opens.
-                                List<NotificationsData> newNotData = JsonConvert.DeserializeObject<List<NotificationsData>>(retrivedNotificationsData.notificationsData);
+                                // A missing server list (null, empty or the literal "null")
+                                // counts as an empty one.
+                                List<NotificationsData> newNotData = JsonConvert.DeserializeObject<List<NotificationsData>>(retrivedNotificationsData.notificationsData ?? "") ?? new List<NotificationsData>();
                                 bool canContinue = false;
                                 int selectedNotIndex = 0;
                                 for (int i = 0; i < newNotData.Count; i++)
@@ -170,8 +172,9 @@ namespace Adapters
                             Application.userProfile.tokenNotifications = retrivedNotificationsData.tokenNotifications;
 
                             // Entries are matched on timePosted, which serves as the
-                            // notification's identity here, rather than on object reference.
-                            for (int i = 0; i < Application.notifications.Count; i++)
+                            // notification's identity here, rather than on object reference. The
+                            // list is walked from the end so no entry after a removal is skipped.
+                            for (int i = Application.notifications.Count - 1; i >= 0; i--)
                                 if (Application.notifications[i].timePosted == item.timePosted)
                                     Application.notifications.Remove(Application.notifications[i]);
 
