@@ -77,6 +77,20 @@ namespace Tests
         }
 
         [Fact]
+        public void FinalEventAlertShowsTheOtherUserAndSharesTheTypedContact()
+        {
+            using var app = new AppSession();
+            app.SignIn("ana@example.com", "ana123");
+            TaltaTra.Application.sharingContactTo = "ben@example.com";
+
+            Android.App.DeviceScreen.Start(new Android.Content.Intent(null, Type.GetType("TaltaTra.FinalEventAlert, TaltaTra")), null, -1);
+            Assert.Matches("name_text +TextView +\"Ben Carter\"", app.Run("screen"));
+            app.Run("tap checkbox", "type editText1 ana.work@example.com", "type phoneTexEdit 600123123", "tap done_button");
+
+            lock (app.Server) Assert.Contains("\"email\":\"ana.work@example.com\",\"phoneNumber\":\"600123123\"", app.Server.Accounts["ben@example.com"].Contacts);
+        }
+
+        [Fact]
         public void RejectedAndCanceledAreRemovedOnTheServerAndTheListKeepsItsOrder()
         {
             using var app = new AppSession();

@@ -1,3 +1,4 @@
+using System;
 using Xunit;
 
 namespace Tests
@@ -74,6 +75,21 @@ namespace Tests
                 Assert.DoesNotContain("ben@example.com", app.Server.Accounts["ana@example.com"].Contacts);
                 Assert.Contains("carla@example.com", app.Server.Accounts["ana@example.com"].Contacts);
             }
+        }
+
+        [Fact]
+        public void ASharedProfileThatCannotBeLoadedIsReported()
+        {
+            using var app = new AppSession();
+            lock (app.Server) app.Server.Accounts["ana@example.com"].Contacts =
+                "[" + Card("ben@example.com", "Ben", "Carter", "555 0101") + "," + Card("zoe@example.com", "Zoe", "Gone", "555 0303") + "]";
+            app.SignIn("ana@example.com", "ana123");
+
+            // Zoe's account is gone: the server answers with an error text.
+            Assert.Contains("snackbar: Could not connect to the server", app.Run("menu contacts", "tap connectionsListView[1]"));
+            // The server out of reach: no profile at all.
+            Environment.SetEnvironmentVariable("TALTATRA_SERVER", "http://127.0.0.1:9");
+            Assert.Contains("snackbar: Could not connect to the server", app.Run("back", "tap connectionsListView[0]"));
         }
 
         [Fact]

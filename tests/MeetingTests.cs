@@ -1,3 +1,4 @@
+using System;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -7,13 +8,15 @@ namespace Tests
     {
         // Ana asks Ben to meet on the second day, 10:00-11:30, at the map's "Cafe" (meeting point 1 of
         // area 0: x 0.1-0.2, y 0.8-0.9; the 1x1 map fills the 1920 px high view, so 288,1632 is inside).
-        static string SendRequestFromAnaToBen(AppSession app)
+        static string SendRequestFromAnaToBen(AppSession app, Action beforeSending = null)
         {
             app.SignIn("ana@example.com", "ana123");
-            return app.Run("menu find", "tap listView_[0]/buttonRow", "tap ContactActivity_ButtonsContainer[1]",
+            app.Run("menu find", "tap listView_[0]/buttonRow", "tap ContactActivity_ButtonsContainer[1]",
                 "tap ContactActivity_CalendarFragmentDay_ListView[2]/buttonRound", "pick fromHour_Spinner 1", "pick fromMinutes_Spinner 0",
                 "pick toHour_Spinner 2", "pick toMinutes_Spinner 30", "tap addButton",
-                "tap ContactActivity_WhereExpandableSubtitle", "touch ContactActivity_MapImage 288 1632", "tap ContactActivity_cydariaButton");
+                "tap ContactActivity_WhereExpandableSubtitle", "touch ContactActivity_MapImage 288 1632");
+            beforeSending?.Invoke();
+            return app.Run("tap ContactActivity_cydariaButton");
         }
 
         static string[] Stored(AppSession app, string email)
@@ -56,6 +59,43 @@ namespace Tests
             var contact = app.Run("tap TaltaTraButton");
             Assert.StartsWith("Contact", contact.TrimStart());
             Assert.Matches("ContactActivity_NameTextView +TextView +\"Ben Carter\"", contact);
+        }
+
+        [Fact]
+        public void AttendeeCardShowsLaterMeritsAndSkillsWhenTheFirstIsEmpty()
+        {
+            using var app = new AppSession();
+            lock (app.Server) { var ben = app.Server.Accounts["ben@example.com"].Profile; ben["merit_1"] = ""; ben["merit_2"] = "Speaker 2030"; ben["skill_1"] = ""; }
+            app.SignIn("ana@example.com", "ana123");
+
+            var card = app.Run("menu find", "tap listView_[0]");
+            Assert.Matches("Merit_2 +TextView +\"Speaker 2030\"", card);
+            Assert.Matches("Skill_2 +TextView +\"Design\"", card);
+        }
+
+        [Fact]
+        public void TheMeetingScreenRebuildsWhenThePersonalAgendaIsAlreadyUpToDate()
+        {
+            using var app = new AppSession();
+            app.SignIn("ana@example.com", "ana123");
+            app.Run("menu find", "tap listView_[0]/buttonRow", "back");
+            // As a cancelled meeting row asks; the reload now finds the personal agenda current.
+            TaltaTra.Contact.needsToRecreate = true;
+
+            Assert.Matches("ContactActivity_NameTextView +TextView +\"Ben Carter\"", app.Run("tap listView_[0]/buttonRow"));
+        }
+
+        [Fact]
+        public void MeetingRequestWithARefusedSessionSaysSoAndSendsNothing()
+        {
+            using var app = new AppSession();
+            // Ben has no picture: his screen still opens.
+            lock (app.Server) app.Server.Accounts["ben@example.com"].Profile["imageUrl"] = null;
+
+            var screen = SendRequestFromAnaToBen(app, () => TaltaTra.Application.userProfile.tokenSession = "expired");
+
+            Assert.Contains("snackbar: Could not connect to the server", screen);
+            Assert.Equal("[]", Stored(app, "ben@example.com")[0]);
         }
 
         [Fact]
@@ -112,6 +152,24 @@ namespace Tests
             Assert.DoesNotContain("Waiting meeting response", ana[1]);
             app.Run("menu logout");
             Assert.Contains("The other user has cancelled the request", app.Run("type username ana@example.com", "type password ana123", "tap button_login", "tap notificationsList[0]"));
+        }
+
+        [Fact]
+        public void ARequestFromSomeoneWithNoPictureOpensAndADeclineWithARefusedSessionSaysSo()
+        {
+            using var app = new AppSession();
+            SendRequestFromAnaToBen(app);
+            lock (app.Server) app.Server.Accounts["ana@example.com"].Profile["imageUrl"] = null;
+            app.Run("menu logout");
+            app.SignIn("ben@example.com", "ben123");
+
+            Assert.Matches("meetingRequestName +TextView +\"Ana Lopez\"", app.Run("tap notificationsList[0]"));
+            TaltaTra.Application.userProfile.tokenSession = "expired";
+            var screen = app.Run("tap confirmRequestButton", "button Yes");
+
+            Assert.Contains("snackbar: Could not connect to the server", screen);
+            Assert.DoesNotContain("progress:", screen);
+            Assert.Contains("Meeting_request", Stored(app, "ben@example.com")[0]);
         }
 
         [Fact]

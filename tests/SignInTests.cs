@@ -80,6 +80,18 @@ namespace Tests
         }
 
         [Fact]
+        public void RestorePasswordWithTheServerOutOfReachSaysSo()
+        {
+            using var app = new AppSession();
+            Environment.SetEnvironmentVariable("TALTATRA_SERVER", "http://127.0.0.1:9");
+
+            var screen = app.Run("tap restorePasswordButton", "type editTextEmail ben@example.com", "tap buttonDoneRestorePassword");
+
+            Assert.DoesNotContain("progress:", screen);
+            Assert.Contains("snackbar: Could not connect to the server", screen);
+        }
+
+        [Fact]
         public void RegisterCreatesAnAccountThatSignsIn()
         {
             using var app = new AppSession();

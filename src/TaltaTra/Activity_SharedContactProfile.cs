@@ -132,9 +132,20 @@ namespace TaltaTra
             InstantiateViews();
 
             // RunOnUiThread with an async lambda means the UI is updated after the await with no
-            // extra marshalling. Nothing catches failures from the download or the
-            // deserialization.
-            RunOnUiThread(async () => await UpdateInfo());
+            // extra marshalling. A failed download or a reply that is not a profile is caught
+            // here and the user is told.
+            RunOnUiThread(async () =>
+            {
+                try
+                {
+                    await UpdateInfo();
+                }
+                catch (JsonException ex)
+                {
+                    Console.WriteLine(ex);
+                    Application.UserSnackBar.SetText("Could not connect to the server. Please, try again in a while").Show();
+                }
+            });
 
         }
         public void InstantiateViews()
@@ -223,10 +234,10 @@ namespace TaltaTra
         private async System.Threading.Tasks.Task UpdateInfo()
         {
 
-            // The server returns JSON for the whole profile. If the returned JSON is "null",
-            // _userProfile is null and the first member access below throws.
+            // The server returns JSON for the whole profile. A failed download ("") or a "null"
+            // reply gives no profile, which is thrown to the caller like any other bad reply.
             string contactProfileString = await Tools.CommunitactionTools.ServerConnection.ContactFunctions.DownloadContactProfile(Application.userProfile.email, Application.userProfile.tokenSession, Application.selectedSharedContact);
-            _userProfile = JsonConvert.DeserializeObject<UserProfile>(contactProfileString);
+            _userProfile = JsonConvert.DeserializeObject<UserProfile>(contactProfileString) ?? throw new JsonSerializationException("No profile in the reply: \"" + contactProfileString + "\"");
             nameView.Text = "caca";
             Console.WriteLine(_userProfile.name);
             Console.WriteLine("");
@@ -301,9 +312,8 @@ namespace TaltaTra
             {
                 language_4View.Text = _userProfile.language_4;
             }
-            // The whole section is hidden only when every field is exactly empty. A null field
-            // fails the == "" test and leaves the section visible.
-            if (_userProfile.language_1 == "" && _userProfile.language_2 == "" && _userProfile.language_3 == "" && _userProfile.language_4 == "")
+            // The whole section is hidden only when every field is empty or null.
+            if (string.IsNullOrEmpty(_userProfile.language_1) && string.IsNullOrEmpty(_userProfile.language_2) && string.IsNullOrEmpty(_userProfile.language_3) && string.IsNullOrEmpty(_userProfile.language_4))
             {
                 languagesLayout.Visibility = ViewStates.Gone;
             }
@@ -358,9 +368,8 @@ namespace TaltaTra
                 else
                     acExpTimeTo_3View.Text = "";
             }
-            // The section is only collapsed when all three names are "", so null names keep it on
-            // screen.
-            if (_userProfile.acExpName_1 == "" && _userProfile.acExpName_2 == "" && _userProfile.acExpName_3 == "")
+            // The section is only collapsed when all three names are empty or null.
+            if (string.IsNullOrEmpty(_userProfile.acExpName_1) && string.IsNullOrEmpty(_userProfile.acExpName_2) && string.IsNullOrEmpty(_userProfile.acExpName_3))
             {
                 academicExperienceLayout.Visibility = ViewStates.Gone;
             }
@@ -411,15 +420,15 @@ namespace TaltaTra
                 else
                     wExpTimeTo_3View.Text = "";
             }
-            // This uses the same empty-string-only rule as the academic section above.
-            if (_userProfile.wExpName_1 == "" && _userProfile.wExpName_2 == "" && _userProfile.wExpName_3 == "")
+            // This uses the same empty-or-null rule as the academic section above.
+            if (string.IsNullOrEmpty(_userProfile.wExpName_1) && string.IsNullOrEmpty(_userProfile.wExpName_2) && string.IsNullOrEmpty(_userProfile.wExpName_3))
             {
                 workExperienceLayout.Visibility = ViewStates.Gone;
             }
             //Merits
             if (_userProfile.merit_1 == "" || _userProfile.merit_1 == null)
             {
-                meritsLayout.Visibility = ViewStates.Gone;
+                merit_1View.Visibility = ViewStates.Gone;
             }
             else
             {
@@ -449,16 +458,15 @@ namespace TaltaTra
             {
                 merit_4View.Text = _userProfile.merit_4;
             }
-            // This check adds nothing beyond the merit_1 test above when every value is "",
-            // because that case is already covered.
-            if (_userProfile.merit_1 == "" && _userProfile.merit_2 == "" && _userProfile.merit_3 == "" && _userProfile.merit_4 == "")
+            // The section is hidden only when every merit is empty or null.
+            if (string.IsNullOrEmpty(_userProfile.merit_1) && string.IsNullOrEmpty(_userProfile.merit_2) && string.IsNullOrEmpty(_userProfile.merit_3) && string.IsNullOrEmpty(_userProfile.merit_4))
             {
                 meritsLayout.Visibility = ViewStates.Gone;
             }
             //Skills
             if (_userProfile.skill_1 == "" || _userProfile.skill_1 == null)
             {
-                skillsLayout.Visibility = ViewStates.Gone;
+                skill_1View.Visibility = ViewStates.Gone;
             }
             else
             {
@@ -488,7 +496,7 @@ namespace TaltaTra
             {
                 skill_4View.Text = _userProfile.skill_4;
             }
-            if (_userProfile.skill_1 == "" && _userProfile.skill_2 == "" && _userProfile.skill_3 == "" && _userProfile.skill_4 == "")
+            if (string.IsNullOrEmpty(_userProfile.skill_1) && string.IsNullOrEmpty(_userProfile.skill_2) && string.IsNullOrEmpty(_userProfile.skill_3) && string.IsNullOrEmpty(_userProfile.skill_4))
             {
                 skillsLayout.Visibility = ViewStates.Gone;
             }
@@ -508,7 +516,15 @@ namespace TaltaTra
                 {
                     var uri = Android.Net.Uri.Parse(_userProfile.linkedInURL);
                     var intent = new Intent(Intent.ActionView, uri);
-                    StartActivity(intent);
+                    // A link with no scheme, or one no app handles, cannot be started.
+                    try
+                    {
+                        StartActivity(intent);
+                    }
+                    catch (Exception ex)
+                    {
+                        Console.WriteLine(ex);
+                    }
                 };
             }
 

@@ -60,7 +60,7 @@ namespace TaltaTra
             get
             {
                 if (userSnackBar != null) userSnackBar.Dismiss();
-                developerSnackBar = Snackbar.Make(CurrentActivity.FindViewById(Android.Resource.Id.Content).RootView, "", Snackbar.LengthLong).SetActionTextColor(Resource.Color.fui_bgGithub);
+                developerSnackBar = Snackbar.Make(CurrentActivity.FindViewById(Android.Resource.Id.Content).RootView, "", Snackbar.LengthLong).SetActionTextColor(Android.Support.V4.Content.ContextCompat.GetColor(CurrentActivity, Resource.Color.fui_bgGithub));
 
                 return developerSnackBar;
             }

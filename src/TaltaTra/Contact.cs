@@ -108,9 +108,9 @@ namespace TaltaTra
             currentContactClass = this;
 
             ImageView contactAvatar = FindViewById<ImageView>(Resource.Id.ContactActivity_Avatar);
-            // imageUrl holds the avatar as base64 image bytes, not a link; an empty value keeps
-            // the layout's default image.
-            if (contactProfile.imageUrl != "")
+            // imageUrl holds the avatar as base64 image bytes, not a link; an empty or null value
+            // keeps the layout's default image.
+            if (contactProfile.imageUrl != "" && contactProfile.imageUrl != null)
             {
                 byte[] bytesFromImage = Convert.FromBase64String(contactProfile.imageUrl);
                 Bitmap bitmapFromImage = BitmapFactory.DecodeByteArray(bytesFromImage, 0, bytesFromImage.Length);
@@ -445,63 +445,63 @@ namespace TaltaTra
                 // Despite its name, the response is a JSON object holding the notifications list
                 // of the contact and the token for that list.
                 string retrievedContactNotificationsToken = await Tools.CommunitactionTools.ServerConnection.ContactFunctions.RetrieveContactNotificationsToken(Application.userProfile.email, Application.userProfile.tokenSession, contactProfile.email);
-                RetrievedNotificationsData retrievedContactNotificationsData = Newtonsoft.Json.JsonConvert.DeserializeObject<RetrievedNotificationsData>(retrievedContactNotificationsToken);
-
-                List<NotificationsData> contactNotificationsData = Newtonsoft.Json.JsonConvert.DeserializeObject<List<NotificationsData>>(retrievedContactNotificationsData.notificationsData);
-                string contactNotificationsToken = retrievedContactNotificationsData.tokenNotifications;
-
-                // Full list of the contact's notifications plus the new request; the whole list is
-                // sent back, not just the new item.
-                contactNotificationsData.Add(new NotificationsData()
-                {
-                    title = Application.userProfile.name + " " + Application.userProfile.lastName + " wants to meet you",
-                    subTitle = "Tap to see details",
-                    timePosted = timeNow,
-                    sender = Application.userProfile.email,
-                    area = selectedMeetingPlaceArea,
-                    place = selectedMeetingPlace,
-                    message = "Meeting_request",
-                    day = selectedCellDay,
-                    selectedCell = selectedSelectedCell
-                });
-
-
-                // The same call with the user's own email loads the user's notification list and
-                // its token.
-                string retrievedSelfNotificationsJson = await Tools.CommunitactionTools.ServerConnection.ContactFunctions.RetrieveContactNotificationsToken(Application.userProfile.email, Application.userProfile.tokenSession, Application.userProfile.email);
-                RetrievedNotificationsData retrievedselfNotificationsData = Newtonsoft.Json.JsonConvert.DeserializeObject<RetrievedNotificationsData>(retrievedSelfNotificationsJson);
-
-                List<NotificationsData> selfNotificationsData = Newtonsoft.Json.JsonConvert.DeserializeObject<List<NotificationsData>>(retrievedselfNotificationsData.notificationsData);
-                string selfNotificationsToken = retrievedselfNotificationsData.tokenNotifications;
-
-                // These changes are made on the shared selectedSelectedCell object, which both
-                // notifications point to, so they show up in everything serialized from it.
-                selectedSelectedCell.linkedNotificationTimeReceived = timeNow;
-                selectedSelectedCell.waitingForUser = contactProfile.email;   
-                string newContactNotificationsData = Newtonsoft.Json.JsonConvert.SerializeObject(contactNotificationsData);
-
-                NotificationsData notifData = new NotificationsData()
-                {
-                    title = "Waiting response from " + contactProfile.name +  " " + contactProfile.lastName,
-                    subTitle = "Tap to see details",
-                    timePosted = timeNow,
-                    sender = contactProfile.email,
-                    place = selectedMeetingPlace,
-                    area = selectedMeetingPlaceArea,
-                    message = "Waiting_meeting_request",
-                    day = selectedCellDay,
-                    selectedCell = selectedSelectedCell
-                };
-                notifData.selectedCell.waitingForUser = contactProfile.email;
-
-                selfNotificationsData.Add(notifData);
-                string newSelfNotificationsData = Newtonsoft.Json.JsonConvert.SerializeObject(selfNotificationsData);
-
                 // This compares the contact's notifications reply with the server's session error
-                // text. That reply has already been deserialized above, so here it only chooses
-                // between sending and showing the snackbar.
+                // text before it is deserialized, so it chooses between sending and showing the
+                // snackbar.
                 if (retrievedContactNotificationsToken != "Something failed checking the tokenSession")
                 {
+                    RetrievedNotificationsData retrievedContactNotificationsData = Newtonsoft.Json.JsonConvert.DeserializeObject<RetrievedNotificationsData>(retrievedContactNotificationsToken);
+
+                    List<NotificationsData> contactNotificationsData = Newtonsoft.Json.JsonConvert.DeserializeObject<List<NotificationsData>>(retrievedContactNotificationsData.notificationsData);
+                    string contactNotificationsToken = retrievedContactNotificationsData.tokenNotifications;
+
+                    // Full list of the contact's notifications plus the new request; the whole list is
+                    // sent back, not just the new item.
+                    contactNotificationsData.Add(new NotificationsData()
+                    {
+                        title = Application.userProfile.name + " " + Application.userProfile.lastName + " wants to meet you",
+                        subTitle = "Tap to see details",
+                        timePosted = timeNow,
+                        sender = Application.userProfile.email,
+                        area = selectedMeetingPlaceArea,
+                        place = selectedMeetingPlace,
+                        message = "Meeting_request",
+                        day = selectedCellDay,
+                        selectedCell = selectedSelectedCell
+                    });
+
+
+                    // The same call with the user's own email loads the user's notification list and
+                    // its token.
+                    string retrievedSelfNotificationsJson = await Tools.CommunitactionTools.ServerConnection.ContactFunctions.RetrieveContactNotificationsToken(Application.userProfile.email, Application.userProfile.tokenSession, Application.userProfile.email);
+                    RetrievedNotificationsData retrievedselfNotificationsData = Newtonsoft.Json.JsonConvert.DeserializeObject<RetrievedNotificationsData>(retrievedSelfNotificationsJson);
+
+                    List<NotificationsData> selfNotificationsData = Newtonsoft.Json.JsonConvert.DeserializeObject<List<NotificationsData>>(retrievedselfNotificationsData.notificationsData);
+                    string selfNotificationsToken = retrievedselfNotificationsData.tokenNotifications;
+
+                    // These changes are made on the shared selectedSelectedCell object, which both
+                    // notifications point to, so they show up in everything serialized from it.
+                    selectedSelectedCell.linkedNotificationTimeReceived = timeNow;
+                    selectedSelectedCell.waitingForUser = contactProfile.email;   
+                    string newContactNotificationsData = Newtonsoft.Json.JsonConvert.SerializeObject(contactNotificationsData);
+
+                    NotificationsData notifData = new NotificationsData()
+                    {
+                        title = "Waiting response from " + contactProfile.name +  " " + contactProfile.lastName,
+                        subTitle = "Tap to see details",
+                        timePosted = timeNow,
+                        sender = contactProfile.email,
+                        place = selectedMeetingPlace,
+                        area = selectedMeetingPlaceArea,
+                        message = "Waiting_meeting_request",
+                        day = selectedCellDay,
+                        selectedCell = selectedSelectedCell
+                    };
+                    notifData.selectedCell.waitingForUser = contactProfile.email;
+
+                    selfNotificationsData.Add(notifData);
+                    string newSelfNotificationsData = Newtonsoft.Json.JsonConvert.SerializeObject(selfNotificationsData);
+
                     string response = await Tools.CommunitactionTools.ServerConnection.MeetingFunctions.SendMeetingRequest(Application.userProfile.email, Application.userProfile.tokenSession, contactProfile.email
                     , contactTokenPersAgenda, contactNotificationsToken, newContactNotificationsData
                     , selfNotificationsToken, newSelfNotificationsData
@@ -573,7 +573,7 @@ namespace TaltaTra
                 else
                 {
                     RunOnUiThread(() => ProgressDialog.Hide());
-                    UserSnackbar.SetText("You have to select a meeting time and place to continue").Show();
+                    UserSnackbar.SetText("Could not connect to the server. Please, try again in a while").Show();
                 }
 
                 // After either branch the app returns to MainScreen and the selection is reset to
@@ -603,7 +603,7 @@ namespace TaltaTra
             contactProfile = Newtonsoft.Json.JsonConvert.DeserializeObject<UserProfile>(contactProfileString);
 
             ImageView contactAvatar = FindViewById<ImageView>(Resource.Id.ContactActivity_Avatar);
-            if (contactProfile.imageUrl != "")
+            if (contactProfile.imageUrl != "" && contactProfile.imageUrl != null)
             {
                 byte[] bytesFromImage = Convert.FromBase64String(contactProfile.imageUrl);
                 Bitmap bitmapFromImage = BitmapFactory.DecodeByteArray(bytesFromImage, 0, bytesFromImage.Length);
@@ -674,12 +674,17 @@ namespace TaltaTra
                 collatedAgenda = new AgendaData.PersonalAgenda();
 
                 string response_downloadUserAgenda = await Tools.CommunitactionTools.ServerConnection.UserFunctions.DownloadUserAgendaData(Application.userProfile.email, Application.userProfile.tokenSession, Application.userProfile.tokenUserAgenda);
-                RetrievedUserAgenda retrievedUserAgenda = Newtonsoft.Json.JsonConvert.DeserializeObject<RetrievedUserAgenda>(response_downloadUserAgenda);
+                // As in ContactCalendarDataRetrieve, this reply means the cached personal agenda
+                // is already current and is used as it is.
+                if (response_downloadUserAgenda != "Personal agenda allready updated")
+                {
+                    RetrievedUserAgenda retrievedUserAgenda = Newtonsoft.Json.JsonConvert.DeserializeObject<RetrievedUserAgenda>(response_downloadUserAgenda);
 
-                if (retrievedUserAgenda.tokenPersAgenda != "")
-                    Application.userProfile.tokenUserAgenda = retrievedUserAgenda.tokenPersAgenda;
-                if (retrievedUserAgenda.personalAgendaJson != "")
-                    Application.agendaData.personalAgenda = Newtonsoft.Json.JsonConvert.DeserializeObject<AgendaData.PersonalAgenda>(retrievedUserAgenda.personalAgendaJson);
+                    if (retrievedUserAgenda.tokenPersAgenda != "")
+                        Application.userProfile.tokenUserAgenda = retrievedUserAgenda.tokenPersAgenda;
+                    if (retrievedUserAgenda.personalAgendaJson != "")
+                        Application.agendaData.personalAgenda = Newtonsoft.Json.JsonConvert.DeserializeObject<AgendaData.PersonalAgenda>(retrievedUserAgenda.personalAgendaJson);
+                }
 
                 // Same empty-agenda seeding as in SendMeetingRequest.
                 if (Application.agendaData.personalAgenda.dayData.Count == 0)
@@ -1639,9 +1644,9 @@ namespace TaltaTra
                 {
                     language_4View.Text = contactProfile.language_4;
                 }
-                // A missing language (null) does not count as empty here, so the block is hidden
-                // only when all four are empty strings.
-                if (contactProfile.language_1 == "" && contactProfile.language_2 == "" && contactProfile.language_3 == "" && contactProfile.language_4 == "")
+                // A missing language (null) counts as empty here, so the block is hidden when all
+                // four are empty or null.
+                if (string.IsNullOrEmpty(contactProfile.language_1) && string.IsNullOrEmpty(contactProfile.language_2) && string.IsNullOrEmpty(contactProfile.language_3) && string.IsNullOrEmpty(contactProfile.language_4))
                 {
                     languagesLayout.Visibility = ViewStates.Gone;
                 }
@@ -1694,7 +1699,7 @@ namespace TaltaTra
                         acExpTimeTo_3View.Text = "";
                 }
 
-                if (contactProfile.acExpName_1 == "" && contactProfile.acExpName_2 == "" && contactProfile.acExpName_3 == "")
+                if (string.IsNullOrEmpty(contactProfile.acExpName_1) && string.IsNullOrEmpty(contactProfile.acExpName_2) && string.IsNullOrEmpty(contactProfile.acExpName_3))
                 {
                     academicExperienceLayout.Visibility = ViewStates.Gone;
                 }
@@ -1746,7 +1751,7 @@ namespace TaltaTra
                         wExpTimeTo_3View.Text = "";
                 }
 
-                if (contactProfile.wExpName_1 == "" && contactProfile.wExpName_2 == "" && contactProfile.wExpName_3 == "")
+                if (string.IsNullOrEmpty(contactProfile.wExpName_1) && string.IsNullOrEmpty(contactProfile.wExpName_2) && string.IsNullOrEmpty(contactProfile.wExpName_3))
                 {
                     workExperienceLayout.Visibility = ViewStates.Gone;
                 }
@@ -1754,7 +1759,7 @@ namespace TaltaTra
                 //merits
                 if (contactProfile.merit_1 == "" || contactProfile.merit_1 == null)
                 {
-                    meritsLayout.Visibility = ViewStates.Gone;
+                    merit_1View.Visibility = ViewStates.Gone;
                 }
                 else
                 {
@@ -1784,14 +1789,14 @@ namespace TaltaTra
                 {
                     merit_4View.Text = contactProfile.merit_4;
                 }
-                if (contactProfile.merit_1 == "" && contactProfile.merit_2 == "" && contactProfile.merit_3 == "" && contactProfile.merit_4 == "")
+                if (string.IsNullOrEmpty(contactProfile.merit_1) && string.IsNullOrEmpty(contactProfile.merit_2) && string.IsNullOrEmpty(contactProfile.merit_3) && string.IsNullOrEmpty(contactProfile.merit_4))
                 {
                     meritsLayout.Visibility = ViewStates.Gone;
                 }
                 //skills
                 if (contactProfile.skill_1 == "" || contactProfile.skill_1 == null)
                 {
-                    skillsLayout.Visibility = ViewStates.Gone;
+                    skill_1View.Visibility = ViewStates.Gone;
                 }
                 else
                 {
@@ -1821,7 +1826,7 @@ namespace TaltaTra
                 {
                     skill_4View.Text = contactProfile.skill_4;
                 }
-                if (contactProfile.skill_1 == "" && contactProfile.skill_2 == "" && contactProfile.skill_3 == "" && contactProfile.skill_4 == "")
+                if (string.IsNullOrEmpty(contactProfile.skill_1) && string.IsNullOrEmpty(contactProfile.skill_2) && string.IsNullOrEmpty(contactProfile.skill_3) && string.IsNullOrEmpty(contactProfile.skill_4))
                 {
                     skillsLayout.Visibility = ViewStates.Gone;
                 }

@@ -439,15 +439,19 @@ namespace TaltaTra
 
             cydariaButton.Click += (sender, e) =>
             {
-                SendRejectRequest();
+                // The decline acts on the sender's data, so it waits for the profile download.
+                if (contactProfile != null)
+                    SendRejectRequest();
             };
 
             LinearLayout profileButton = FindViewById<LinearLayout>(Resource.Id.profileButton);
             profileButton.Click += (sender, e) =>
             {
                 // Shows the full profile of the sender in a dialog. contactProfile is filled in by
-                // the async RetrieveContactData, so it can still be null if the user taps before
-                // the download finishes.
+                // the async RetrieveContactData, so a tap before the download finishes does
+                // nothing.
+                if (contactProfile == null)
+                    return;
                 Dialog_ContactProfile contactProfileDialog = new Dialog_ContactProfile(this, contactProfile);
                 contactProfileDialog.Show(FragmentManager, "Send ContactDialog");
             };
@@ -551,7 +555,9 @@ namespace TaltaTra
             FindViewById<TextView>(Resource.Id.meetingRequestLocation).Text = Application.mapInfo.areaInfo[selectedNotification.area].areaName;
 
             // The download is awaited inside a lambda run on the UI thread, so the views it fills
-            // are touched on the UI thread.
+            // are touched on the UI thread. Until it finishes there is no sender's profile, not
+            // the one of an earlier request.
+            contactProfile = null;
             RunOnUiThread(async () => await RetrieveContactData(selectedNotification.sender));
         }
                 
@@ -572,9 +578,9 @@ namespace TaltaTra
 
             profileImage = FindViewById<ImageView>(Resource.Id.profileImageView);
 
-            // imageUrl holds base64 image data, not a link. A null value passes this check, and
-            // Convert.FromBase64String would then throw.
-            if (contactProfile.imageUrl != "")
+            // imageUrl holds base64 image data, not a link. An empty or null value keeps the
+            // layout's default image.
+            if (contactProfile.imageUrl != "" && contactProfile.imageUrl != null)
             {
                 byte[] imageBytes = Convert.FromBase64String(contactProfile.imageUrl);
 
@@ -975,14 +981,19 @@ namespace TaltaTra
                                                                     Application.userProfile.tokenSession,
                                                                     Application.userProfile.tokenUserAgenda);
 
-                RetrievedUserAgenda retrievedUserAgenda = JsonConvert.DeserializeObject<RetrievedUserAgenda>(response_downloadUserAgenda);
-                // An empty token or agenda JSON from the server leaves the cached values
-                // unchanged.
-                if (retrievedUserAgenda.tokenPersAgenda != "")
-                    Application.userProfile.tokenUserAgenda = retrievedUserAgenda.tokenPersAgenda;
+                // This reply means the cached personal agenda is already current and is used as
+                // it is.
+                if (response_downloadUserAgenda != "Personal agenda allready updated")
+                {
+                    RetrievedUserAgenda retrievedUserAgenda = JsonConvert.DeserializeObject<RetrievedUserAgenda>(response_downloadUserAgenda);
+                    // An empty token or agenda JSON from the server leaves the cached values
+                    // unchanged.
+                    if (retrievedUserAgenda.tokenPersAgenda != "")
+                        Application.userProfile.tokenUserAgenda = retrievedUserAgenda.tokenPersAgenda;
 
-                if (retrievedUserAgenda.personalAgendaJson != "")
-                    Application.agendaData.personalAgenda = JsonConvert.DeserializeObject<PersonalAgenda>(retrievedUserAgenda.personalAgendaJson);
+                    if (retrievedUserAgenda.personalAgendaJson != "")
+                        Application.agendaData.personalAgenda = JsonConvert.DeserializeObject<PersonalAgenda>(retrievedUserAgenda.personalAgendaJson);
+                }
 
                 if (Application.agendaData.personalAgenda.dayData.Count == 0)
                 {
@@ -1036,8 +1047,9 @@ namespace TaltaTra
             {
                 bool canContinue = true;
 
-                // The progress dialog is shown before the network calls and hidden only at the
-                // end. The two early returns below leave it showing.
+                // The progress dialog is shown before the network calls and hidden at the end or
+                // when a refused session or an unreadable send reply returns early. The return in
+                // the first catch below leaves it showing.
                 RunOnUiThread(() =>
                 {
                     ProgressDialog.SetMessage("Sending request...");
@@ -1048,6 +1060,15 @@ namespace TaltaTra
                 string contactAgendaString = await ContactFunctions.DownloadContactAgenda(Application.userProfile.email,
                                                                 Application.userProfile.tokenSession,
                                                                 contactProfile.email);
+
+                // The first reply already shows a refused session; it is not JSON, so nothing is
+                // parsed or sent and the user is told.
+                if (contactAgendaString == "Something failed checking the tokenSession")
+                {
+                    RunOnUiThread(delegate { ProgressDialog.Hide(); });
+                    UserSnackbar.SetText("Could not connect to the server. Please, try again in a while").Show();
+                    return;
+                }
 
                 RetrievedUserAgenda retrievedContactAgenda = JsonConvert.DeserializeObject<RetrievedUserAgenda>(contactAgendaString);
 
@@ -1194,6 +1215,8 @@ namespace TaltaTra
                     catch (Exception r)
                     {
                         Console.WriteLine(r);
+                        RunOnUiThread(delegate { ProgressDialog.Hide(); });
+                        UserSnackbar.SetText("Could not connect to the server. Please, try again in a while").Show();
                         return;
                     }
                 }
@@ -1929,10 +1952,9 @@ namespace TaltaTra
                     language_4View.Text = contactProfile.language_4;
                 }
 
-                // A whole section is hidden only when every entry in it is "". Null values do not
-                // pass these checks, so a section made up of null entries stays visible.
-                if (contactProfile.language_1 == "" && contactProfile.language_2 == "" &&
-                    contactProfile.language_3 == "" && contactProfile.language_4 == "")
+                // A whole section is hidden only when every entry in it is "" or null.
+                if (string.IsNullOrEmpty(contactProfile.language_1) && string.IsNullOrEmpty(contactProfile.language_2) &&
+                    string.IsNullOrEmpty(contactProfile.language_3) && string.IsNullOrEmpty(contactProfile.language_4))
                 {
                     languagesLayout.Visibility = ViewStates.Gone;
                 }
@@ -1989,7 +2011,7 @@ namespace TaltaTra
                         acExpTimeTo_3View.Text = "";
                 }
 
-                if (contactProfile.acExpName_1 == "" && contactProfile.acExpName_2 == "" && contactProfile.acExpName_3 == "")
+                if (string.IsNullOrEmpty(contactProfile.acExpName_1) && string.IsNullOrEmpty(contactProfile.acExpName_2) && string.IsNullOrEmpty(contactProfile.acExpName_3))
                 {
                     academicExperienceLayout.Visibility = ViewStates.Gone;
                 }
@@ -2044,16 +2066,16 @@ namespace TaltaTra
                         wExpTimeTo_3View.Text = "";
                 }
 
-                if (contactProfile.wExpName_1 == "" && contactProfile.wExpName_2 == "" && contactProfile.wExpName_3 == "")
+                if (string.IsNullOrEmpty(contactProfile.wExpName_1) && string.IsNullOrEmpty(contactProfile.wExpName_2) && string.IsNullOrEmpty(contactProfile.wExpName_3))
                 {
                     workExperienceLayout.Visibility = ViewStates.Gone;
                 }
 
-                // An empty first merit hides the whole merits section, even if later merits are
-                // filled in. The same applies to the first skill.
+                // An empty first merit hides only its own view; the section is hidden below when
+                // every merit is empty. The same applies to the first skill.
                 if (contactProfile.merit_1 == "" || contactProfile.merit_1 == null)
                 {
-                    meritsLayout.Visibility = ViewStates.Gone;
+                    merit_1View.Visibility = ViewStates.Gone;
                 }
                 else
                 {
@@ -2087,14 +2109,14 @@ namespace TaltaTra
                     merit_4View.Text = contactProfile.merit_4;
                 }
 
-                if (contactProfile.merit_1 == "" && contactProfile.merit_2 == "" && contactProfile.merit_3 == "" && contactProfile.merit_4 == "")
+                if (string.IsNullOrEmpty(contactProfile.merit_1) && string.IsNullOrEmpty(contactProfile.merit_2) && string.IsNullOrEmpty(contactProfile.merit_3) && string.IsNullOrEmpty(contactProfile.merit_4))
                 {
                     meritsLayout.Visibility = ViewStates.Gone;
                 }
 
                 if (contactProfile.skill_1 == "" || contactProfile.skill_1 == null)
                 {
-                    skillsLayout.Visibility = ViewStates.Gone;
+                    skill_1View.Visibility = ViewStates.Gone;
                 }
                 else
                 {
@@ -2128,7 +2150,7 @@ namespace TaltaTra
                     skill_4View.Text = contactProfile.skill_4;
                 }
 
-                if (contactProfile.skill_1 == "" && contactProfile.skill_2 == "" && contactProfile.skill_3 == "" && contactProfile.skill_4 == "")
+                if (string.IsNullOrEmpty(contactProfile.skill_1) && string.IsNullOrEmpty(contactProfile.skill_2) && string.IsNullOrEmpty(contactProfile.skill_3) && string.IsNullOrEmpty(contactProfile.skill_4))
                 {
                     skillsLayout.Visibility = ViewStates.Gone;
                 }

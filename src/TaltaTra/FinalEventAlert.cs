@@ -45,8 +45,12 @@ namespace TaltaTra
             mToolbar = FindViewById<Android.Widget.Toolbar>(Resource.Id.toolbar);
             SetActionBar(mToolbar);
 
+            // The other participant is the one whose email was stored in
+            // Application.sharingContactTo; the profile shown is the one in the event's users list.
+            contactProfile = Application.usersList.Find(user => user.email == Application.sharingContactTo);
+
             var avatarImage = FindViewById<ImageView>(Resource.Id.avatar_image);
-            if(contactProfile.imageUrl != "")
+            if(contactProfile.imageUrl != "" && contactProfile.imageUrl != null)
             {
                 // imageUrl holds Base64-encoded image bytes, not a link, so it is decoded straight
                 // into a bitmap.
@@ -79,6 +83,8 @@ namespace TaltaTra
             }
             contactDetailsExpandable = FindViewById<LinearLayout>(Resource.Id.contact_details_expandable);
             checkBox = FindViewById<CheckBox>(Resource.Id.checkbox);
+            emailTextBox = FindViewById<EditText>(Resource.Id.editText1);
+            phoneTextBox = FindViewById<EditText>(Resource.Id.phoneTexEdit);
 
             // The email and phone section stays hidden until the box is ticked, and checkBoxState
             // mirrors the box for the background task.

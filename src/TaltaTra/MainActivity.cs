@@ -626,9 +626,13 @@ namespace TaltaTra
                                             Dismiss();
                                             break;
                                         default:
-                                            emailSended = true;
-                                            Activity.RunOnUiThread(() => ProgressDialog.Hide());
-                                            Dismiss();
+                                            // Any other reply is a failure: the dialog stays open
+                                            // for another try.
+                                            Activity.RunOnUiThread(() =>
+                                            {
+                                                ProgressDialog.Hide();
+                                                Application.UserSnackBar.SetText("Could not connect to the server. Please, try again in a while").Show();
+                                            });
                                             break;
 
                                     }
@@ -641,6 +645,11 @@ namespace TaltaTra
                         }
                         catch (Exception)
                         {
+                            Activity.RunOnUiThread(() =>
+                            {
+                                ProgressDialog.Hide();
+                                Application.UserSnackBar.SetText("Could not connect to the server. Please, try again in a while").Show();
+                            });
                             return "";
                         }
                     });

@@ -15,12 +15,11 @@ namespace TaltaTra
     public class MyFirebaseListenerService : FirebaseMessagingService
     {
         const string TAG = "MyFirebaseMsgService";
-        // Assumes a notification payload: a data-only message has no notification part, and
-        // reading its Body would throw.
+        // A data-only message has no notification part: its title and body are then left empty.
         public override void OnMessageReceived(RemoteMessage message)
         {
             Log.Debug(TAG, "From: " + message.From);
-            Log.Debug(TAG, "Notification Message Body: " + message.GetNotification().Body);
+            Log.Debug(TAG, "Notification Message Body: " + message.GetNotification()?.Body);
             // The notification is posted right after the base call, whatever the app's state.
             base.OnMessageReceived(message);
             SendNotification(message);
@@ -35,8 +34,8 @@ namespace TaltaTra
             var notificationBuilder = new Android.Support.V4.App.NotificationCompat.Builder(this)
                                                                                     .SetLargeIcon(largeIcon)
                                                                                     .SetSmallIcon(Resource.Drawable.Logo)
-                                                                                    .SetContentTitle(message.GetNotification().Title)
-                                                                                    .SetContentText(message.GetNotification().Body)
+                                                                                    .SetContentTitle(message.GetNotification()?.Title)
+                                                                                    .SetContentText(message.GetNotification()?.Body)
                                                                                     .SetAutoCancel(true)
                                                                                     .SetSound(defaultSoundUri)
                                                                                     .SetContentIntent(pendingIntent);
@@ -50,12 +49,16 @@ namespace TaltaTra
             System.Threading.Tasks.Task.Run(async () =>
             {
                 string response_downloadUserAgenda = await Tools.CommunitactionTools.ServerConnection.UserFunctions.DownloadUserAgendaData(Application.userProfile.email, Application.userProfile.tokenSession, Application.userProfile.tokenUserAgenda);
-                DataClasses.RetrievedUserAgenda retrievedUserAgenda = Newtonsoft.Json.JsonConvert.DeserializeObject<DataClasses.RetrievedUserAgenda>(response_downloadUserAgenda);
+                // This reply means the local personal agenda is already current and is kept.
+                if (response_downloadUserAgenda != "Personal agenda allready updated")
+                {
+                    DataClasses.RetrievedUserAgenda retrievedUserAgenda = Newtonsoft.Json.JsonConvert.DeserializeObject<DataClasses.RetrievedUserAgenda>(response_downloadUserAgenda);
 
-                // Empty token or agenda strings leave the current values in place, so an empty
-                // reply never erases local data.
-                if (retrievedUserAgenda.tokenPersAgenda != "") Application.userProfile.tokenUserAgenda = retrievedUserAgenda.tokenPersAgenda;
-                if (retrievedUserAgenda.personalAgendaJson != "") Application.agendaData.personalAgenda = Newtonsoft.Json.JsonConvert.DeserializeObject<DataClasses.AgendaData.PersonalAgenda>(retrievedUserAgenda.personalAgendaJson);
+                    // Empty token or agenda strings leave the current values in place, so an empty
+                    // reply never erases local data.
+                    if (retrievedUserAgenda.tokenPersAgenda != "") Application.userProfile.tokenUserAgenda = retrievedUserAgenda.tokenPersAgenda;
+                    if (retrievedUserAgenda.personalAgendaJson != "") Application.agendaData.personalAgenda = Newtonsoft.Json.JsonConvert.DeserializeObject<DataClasses.AgendaData.PersonalAgenda>(retrievedUserAgenda.personalAgendaJson);
+                }
 
                 // With no personal agenda, one day is built for each event-agenda day, copying its
                 // number and month, and the result is uploaded.

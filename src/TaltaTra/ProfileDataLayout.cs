@@ -164,10 +164,15 @@ namespace TaltaTra
                 linkedInButton.Visibility = ViewStates.Visible;
                 linkedInButton.Click += (sender, e) => {
                     // The stored URL is parsed as is, with no scheme check; whatever activity
-                    // handles ACTION_VIEW for it is launched.
+                    // handles ACTION_VIEW for it is launched. A link with no scheme, or one no app
+                    // handles, cannot be started.
                     Uri webpage = Uri.Parse(_userProfile.linkedInURL);
                     Intent myIntent = new Intent(Intent.ActionView, webpage);
-                    StartActivity(myIntent);
+                    try {
+                        StartActivity(myIntent);
+                    } catch (Exception ex) {
+                        Console.WriteLine(ex);
+                    }
                 };              
             }
             #endregion
@@ -255,7 +260,7 @@ namespace TaltaTra
 
         /// <summary>
         /// Fills the card from _userProfile. A blank optional entry hides its view; a section hides
-        /// as a whole only when all its entries are "".
+        /// as a whole only when all its entries are "" or null.
         /// </summary>
         public void UpdateInfo() {
             // Name     
@@ -313,9 +318,8 @@ namespace TaltaTra
             } else {
                 language_4View.Text = _userProfile.language_4;
             }
-            // The whole-section checks compare only with "", so all-null entries leave the section
-            // header visible even though each row is hidden.
-            if (_userProfile.language_1 == "" && _userProfile.language_2 == "" && _userProfile.language_3 == "" && _userProfile.language_4 == "") {
+            // The whole-section checks count null entries as empty, like the row checks above.
+            if (string.IsNullOrEmpty(_userProfile.language_1) && string.IsNullOrEmpty(_userProfile.language_2) && string.IsNullOrEmpty(_userProfile.language_3) && string.IsNullOrEmpty(_userProfile.language_4)) {
                 languagesLayout.Visibility = ViewStates.Gone;
             }
             // academicExperience
@@ -350,9 +354,9 @@ namespace TaltaTra
                     acExpTimeTo_3View.Text = _userProfile.acExpTimeTo_3.ToString();
                 else acExpTimeTo_3View.Text = "";
             }
-            // Academic rows 2 and 3 hide on null or empty names, but this section test needs all
-            // three names to be exactly "".
-            if (_userProfile.acExpName_1 == "" && _userProfile.acExpName_2 == "" && _userProfile.acExpName_3 == "") {
+            // Academic rows 2 and 3 hide on null or empty names, and so does this section when all
+            // three names are null or empty.
+            if (string.IsNullOrEmpty(_userProfile.acExpName_1) && string.IsNullOrEmpty(_userProfile.acExpName_2) && string.IsNullOrEmpty(_userProfile.acExpName_3)) {
                 academicExperienceLayout.Visibility = ViewStates.Gone;
             }
             // workExperience
@@ -385,13 +389,13 @@ namespace TaltaTra
                     wExpTimeTo_3View.Text = _userProfile.wExpTimeTo_3.ToString();
                 else wExpTimeTo_3View.Text = "";
             }
-            if (_userProfile.wExpName_1 == "" && _userProfile.wExpName_2 == "" && _userProfile.wExpName_3 == "") {
+            if (string.IsNullOrEmpty(_userProfile.wExpName_1) && string.IsNullOrEmpty(_userProfile.wExpName_2) && string.IsNullOrEmpty(_userProfile.wExpName_3)) {
                 workExperienceLayout.Visibility = ViewStates.Gone;
             }
             // merits
 
             if (_userProfile.merit_1 == "" || _userProfile.merit_1 == null) {
-                meritsLayout.Visibility = ViewStates.Gone;
+                merit_1View.Visibility = ViewStates.Gone;
             } else {
                 merit_1View.Text = _userProfile.merit_1;
             }
@@ -410,13 +414,13 @@ namespace TaltaTra
             } else {
                 merit_4View.Text = _userProfile.merit_4;
             }
-            if(_userProfile.merit_1 == "" && _userProfile.merit_2 == "" && _userProfile.merit_3 == "" && _userProfile.merit_4 == "") {
+            if(string.IsNullOrEmpty(_userProfile.merit_1) && string.IsNullOrEmpty(_userProfile.merit_2) && string.IsNullOrEmpty(_userProfile.merit_3) && string.IsNullOrEmpty(_userProfile.merit_4)) {
                 meritsLayout.Visibility = ViewStates.Gone;
             }
             // skills
 
             if (_userProfile.skill_1 == "" || _userProfile.skill_1 == null) {
-                skillsLayout.Visibility = ViewStates.Gone;
+                skill_1View.Visibility = ViewStates.Gone;
             } else {
                 skill_1View.Text = _userProfile.skill_1;
             }
@@ -435,7 +439,7 @@ namespace TaltaTra
             } else {
                 skill_4View.Text = _userProfile.skill_4;
             }
-            if (_userProfile.skill_1 == "" && _userProfile.skill_2 == "" && _userProfile.skill_3 == "" && _userProfile.skill_4 == "") {
+            if (string.IsNullOrEmpty(_userProfile.skill_1) && string.IsNullOrEmpty(_userProfile.skill_2) && string.IsNullOrEmpty(_userProfile.skill_3) && string.IsNullOrEmpty(_userProfile.skill_4)) {
                 skillsLayout.Visibility = ViewStates.Gone;
             }
         }
