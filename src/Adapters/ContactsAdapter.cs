@@ -102,7 +102,15 @@ namespace Adapters
             {
                 var uri = Android.Net.Uri.Parse(userContactList[position].linkedInURL);
                 var intent = new Intent(Intent.ActionView, uri);
-                context.StartActivity(intent);
+                // A link with no scheme, or one no app handles, cannot be started.
+                try
+                {
+                    context.StartActivity(intent);
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine(ex);
+                }
             };
             // Cancel button code
 

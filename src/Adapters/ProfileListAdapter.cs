@@ -130,14 +130,18 @@ namespace Adapters
 
                     System.Console.WriteLine(userContactList[position].linkedInURL);
                     // Android.Net.Uri.Parse does not validate; a URL without a scheme reaches
-                    // StartActivity, which throws ActivityNotFoundException if no app handles it.
+                    // StartActivity, whose ActivityNotFoundException when no app handles it is
+                    // logged.
                     var uri = Android.Net.Uri.Parse(userContactList[position].linkedInURL);
                     var intent = new Intent(Intent.ActionView, uri);
 
                     
 
-                    
-                    context.StartActivity(intent);
+                    try {
+                        context.StartActivity(intent);
+                    } catch (System.Exception e) {
+                        System.Console.WriteLine(e);
+                    }
 
                 };
 
@@ -323,7 +327,11 @@ namespace Adapters
                     var uri = Android.Net.Uri.Parse(item.linkedInURL);
                     var intent = new Intent(Intent.ActionView, uri);
 
-                    context.StartActivity(intent);
+                    try {
+                        context.StartActivity(intent);
+                    } catch (System.Exception e) {
+                        System.Console.WriteLine(e);
+                    }
 
                 };
             }
