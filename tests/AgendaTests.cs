@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json.Nodes;
+using Android.App;
 using Android.Views;
 using Android.Widget;
 using DataClasses;
@@ -41,6 +43,9 @@ namespace Tests
             var screen = app.Run("tap linearLayout_Days[1]", "pick spinner_Arenas 1");
             Assert.Contains("\"Chat: starting up\"", screen);
             Assert.DoesNotContain("Product demos", screen);
+            // The arena spinner keeps one handler however many days were picked.
+            var arenas = DeviceScreen.Top.FindViewById<Spinner>(TaltaTra.Resource.Id.spinner_Arenas);
+            Assert.Single(((System.Delegate)typeof(Spinner).GetField("ItemSelected", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(arenas)).GetInvocationList());
 
             screen = app.Run("tap agendaListView[1]");
             Assert.Matches("titleLabel +TextView +\"Chat: starting up\"", screen);
@@ -48,6 +53,33 @@ namespace Tests
             Assert.Matches("timeToLabel +TextView +\"13:00\"", screen);
             Assert.Contains("\"Founders share their stories.\"", screen);
             Assert.Matches("nameTextView +TextView +\"Ben Carter\"", screen);
+        }
+
+        [Fact]
+        public void ADayPickedInALongerPersonalAgendaLeavesTheEventTabWithNoDaySelected()
+        {
+            using var app = new AppSession();
+            lock (app.Server) app.Server.Accounts["ana@example.com"].Agenda = "{\"dayData\":[" + string.Join(",", new[] { "30,12", "31,12", "1,1" }
+                .Select(d => "{\"dayNumber\":" + d.Split(',')[0] + ",\"dayMonth\":" + d.Split(',')[1] + ",\"calendarEvent\":[]}")) + "]}";
+            app.SignIn("ana@example.com", "ana123");
+            OpenAgenda(app, true);
+
+            var screen = app.Run("tap calendarLayout[2]", "tap textView_EventAg_In");
+            Assert.Matches("textView_EventAg_Title +TextView", screen);
+            Assert.Contains("\"Opening keynote\"", app.Run("tap linearLayout_Days[0]", "pick spinner_Arenas 0"));
+        }
+
+        [Fact]
+        public void APersonalAgendaThatCannotBeDownloadedStillClosesItsProgressDialog()
+        {
+            using var app = new AppSession();
+            app.SignIn("ana@example.com", "ana123");
+            OpenAgenda(app, false);
+            System.Threading.Tasks.Task.Run(() => app.Server.App.StopAsync()).Wait();
+
+            var screen = app.Run("tap textView_PersonalAg_In", "screen");
+            Assert.DoesNotContain("progress:", screen);
+            Assert.Matches("textView_PersonalAg_Title +TextView", screen);
         }
 
         [Fact]

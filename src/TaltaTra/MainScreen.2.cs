@@ -600,6 +600,7 @@ namespace TaltaTra
 				Button lastButtonPushed;
 				AgendaData.EventAgenda calendarData;
 				Spinner arenaSelector;
+				EventHandler<AdapterView.ItemSelectedEventArgs> arenaSelected;
 
 				public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle bundle)
 				{
@@ -639,10 +640,10 @@ namespace TaltaTra
 					// click has a "previous" button to reset.
 					lastButtonPushed = new Button(Activity);
 
-					if (myButtons != null)
+					if (Application.selectedDay < myButtons.Count)
 					{
-						// Selects the day stored in Application.selectedDay. It must be a valid
-						// index, below the number of days; with no days this throws.
+						// Selects the day stored in Application.selectedDay. With no days, or a
+						// stored day past the last one, no day is selected.
 						myButtons[Application.selectedDay].PerformClick();
 					}
 

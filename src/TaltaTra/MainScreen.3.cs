@@ -76,7 +76,10 @@ namespace TaltaTra
                             var adapter = new ArrayAdapter<string>(Activity, Resource.Layout.searchResults_listRowTextView, spinnerItems);
                             adapter.SetDropDownViewResource(Android.Resource.Layout.SimpleSpinnerDropDownItem);
                             arenaSelector.Adapter = adapter;
-                            arenaSelector.ItemSelected += (sender, g) =>
+                            // The handler added on an earlier day click is removed, so each arena
+                            // change replaces the day list once.
+                            arenaSelector.ItemSelected -= arenaSelected;
+                            arenaSelector.ItemSelected += arenaSelected = (sender, g) =>
                             {
                                 selectedArena = g.Position;
                                 FragmentTransaction transaction = FragmentManager.BeginTransaction();
@@ -121,40 +124,49 @@ namespace TaltaTra
                             MainScreen.currentActivity.ProgressDialog.Show();
                         });
 
-                        var response_downloadUserAgenda = await UserFunctions.DownloadUserAgendaData(Application.userProfile.email, Application.userProfile.tokenSession, Application.userProfile.tokenUserAgenda);
-                        Console.WriteLine(response_downloadUserAgenda);
-                        System.Console.WriteLine("");
-                        // The server answers with this exact text when the stored agenda token is
-                        // current. Any other reply is parsed as a RetrievedUserAgenda, so an error
-                        // text would reach the JSON parser.
-                        if (response_downloadUserAgenda != "Personal agenda allready updated")
+                        // A failed download or a reply that is not an agenda is written out, and
+                        // the dialog is still hidden below; the agenda held so far stays.
+                        try
                         {
-                            var retrievedUserAgenda = Newtonsoft.Json.JsonConvert.DeserializeObject<DataClasses.RetrievedUserAgenda>(response_downloadUserAgenda);
-                            // An empty token or empty agenda JSON means the server sent no new
-                            // value, and the local one is kept.
-                            if (retrievedUserAgenda.tokenPersAgenda != "") Application.userProfile.tokenUserAgenda = retrievedUserAgenda.tokenPersAgenda;
-                            if (retrievedUserAgenda.personalAgendaJson != "") Application.agendaData.personalAgenda = Newtonsoft.Json.JsonConvert.DeserializeObject<DataClasses.AgendaData.PersonalAgenda>(retrievedUserAgenda.personalAgendaJson);
-
-                            // A personal agenda with no days is seeded with one day per event day,
-                            // matching its day number and month. Each day is filled from that
-                            // day's first arena, so every event day needs at least one arena. The
-                            // seeded agenda is then uploaded.
-                            if (Application.agendaData.personalAgenda.dayData.Count == 0)
+                            var response_downloadUserAgenda = await UserFunctions.DownloadUserAgendaData(Application.userProfile.email, Application.userProfile.tokenSession, Application.userProfile.tokenUserAgenda);
+                            Console.WriteLine(response_downloadUserAgenda);
+                            System.Console.WriteLine("");
+                            // The server answers with this exact text when the stored agenda token is
+                            // current. Any other reply is parsed as a RetrievedUserAgenda, so an error
+                            // text would reach the JSON parser.
+                            if (response_downloadUserAgenda != "Personal agenda allready updated")
                             {
-                                for (int i = 0; i < Application.agendaData.eventAgenda.dayData.Count; i++)
+                                var retrievedUserAgenda = Newtonsoft.Json.JsonConvert.DeserializeObject<DataClasses.RetrievedUserAgenda>(response_downloadUserAgenda);
+                                // An empty token or empty agenda JSON means the server sent no new
+                                // value, and the local one is kept.
+                                if (retrievedUserAgenda.tokenPersAgenda != "") Application.userProfile.tokenUserAgenda = retrievedUserAgenda.tokenPersAgenda;
+                                if (retrievedUserAgenda.personalAgendaJson != "") Application.agendaData.personalAgenda = Newtonsoft.Json.JsonConvert.DeserializeObject<DataClasses.AgendaData.PersonalAgenda>(retrievedUserAgenda.personalAgendaJson);
+
+                                // A personal agenda with no days is seeded with one day per event day,
+                                // matching its day number and month. Each day is filled from that
+                                // day's first arena, so every event day needs at least one arena. The
+                                // seeded agenda is then uploaded.
+                                if (Application.agendaData.personalAgenda.dayData.Count == 0)
                                 {
-                                    Application.agendaData.personalAgenda.dayData.Add(new AgendaData.DayData
+                                    for (int i = 0; i < Application.agendaData.eventAgenda.dayData.Count; i++)
                                     {
-                                        dayNumber = Application.agendaData.eventAgenda.dayData[i].dayNumber,
-                                        dayMonth = Application.agendaData.eventAgenda.dayData[i].dayMonth
-                                    });
-                                    // NewUserDay returns the day to store, and that result
-                                    // replaces the placeholder added just above at the same index
-                                    // i.
-                                    Application.agendaData.personalAgenda.dayData[i] = Application.calendarManager.NewUserDay(Application.agendaData.eventAgenda.dayData[i].arenaData[0].eventData, Application.agendaData.personalAgenda.dayData[i]);
+                                        Application.agendaData.personalAgenda.dayData.Add(new AgendaData.DayData
+                                        {
+                                            dayNumber = Application.agendaData.eventAgenda.dayData[i].dayNumber,
+                                            dayMonth = Application.agendaData.eventAgenda.dayData[i].dayMonth
+                                        });
+                                        // NewUserDay returns the day to store, and that result
+                                        // replaces the placeholder added just above at the same index
+                                        // i.
+                                        Application.agendaData.personalAgenda.dayData[i] = Application.calendarManager.NewUserDay(Application.agendaData.eventAgenda.dayData[i].arenaData[0].eventData, Application.agendaData.personalAgenda.dayData[i]);
+                                    }
+                                    await UserFunctions.UploadUserAgendaData(Application.userProfile.email, Application.userProfile.tokenSession, Newtonsoft.Json.JsonConvert.SerializeObject(Application.agendaData.personalAgenda));
                                 }
-                                await UserFunctions.UploadUserAgendaData(Application.userProfile.email, Application.userProfile.tokenSession, Newtonsoft.Json.JsonConvert.SerializeObject(Application.agendaData.personalAgenda));
                             }
+                        }
+                        catch (System.Exception e)
+                        {
+                            Console.WriteLine(e);
                         }
 
                         MainScreen.currentActivity.RunOnUiThread(() =>
@@ -187,9 +199,8 @@ namespace TaltaTra
                     // reset and never matches a real day button.
                     lastButtonPushed = new Button(Activity);
                     #endregion
-                    // myButtons is always assigned above. Application.selectedDay must be below
-                    // the number of day buttons, otherwise the index throws.
-                    if (myButtons != null) {
+                    // With no days, or a stored day past the last one, no day is selected.
+                    if (Application.selectedDay < myButtons.Count) {
                         // Clicking the saved day highlights it and loads its DayFragment. This is
                         // how the day list first appears.
                         myButtons[Application.selectedDay].PerformClick();
@@ -359,7 +370,9 @@ namespace TaltaTra
                 public override void OnDestroy()
                 {
                     base.OnDestroy();
-                    currentDayFragment = null;
+                    // A replacing fragment may already be registered when this one goes.
+                    if (currentDayFragment == this)
+                        currentDayFragment = null;
                 }
 
                 /// <summary>

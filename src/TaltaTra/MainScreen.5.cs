@@ -719,6 +719,13 @@ namespace TaltaTra
                 }
                 return eventView;
             }
+
+            public override void OnDestroy()
+            {
+                base.OnDestroy();
+                // Unsubscribes so a destroyed fragment is not called when the event info loads.
+                Application.LoadingStates.OnEventInfoLoaded -= Init;
+            }
             #endregion
 
             #region Methods

@@ -548,13 +548,14 @@ namespace TaltaTra
                             int mExpandedHeight = mLinearLayout.MeasuredHeight;
                             int mCollapsedHeight = 0;
 
-                            // Animate the expand
+                            // Animate the expand, on the panel shown from a height of 0
                             var mExpandAnimator = SlideAnimator(mCollapsedHeight, mExpandedHeight);
+                            mLinearLayout.Visibility = ViewStates.Visible;
                             mExpandAnimator.Start();
                             mExpandAnimator.AnimationEnd += delegate (Object IntentSender, EventArgs arg)
                             {
-                                // Visibility is only restored after the height animation
-                                // completes.
+                                // The panel is already visible; it stays so once the height
+                                // animation completes.
                                 mLinearLayout.Visibility = ViewStates.Visible;
                             };
                         }

@@ -665,8 +665,9 @@ namespace TaltaTra
                 // upload branch, which sent the old token.
                 Application.userProfile.tokenNotifications = retrievedNotificationsData.tokenNotifications;
 
-                // Activity is null if the fragment was detached before the server answered.
-                Activity.RunOnUiThread(() =>
+                // Activity is null if the fragment was detached before the server answered; the
+                // list is then not shown.
+                Activity?.RunOnUiThread(() =>
                 {
                     // Only the local time of day is used. The date parts are compared separately
                     // below.
@@ -680,13 +681,13 @@ namespace TaltaTra
                             {
                                 int m = DateTime.Now.ToLocalTime().Month;
                                 // A meeting counts as past when its month is earlier than the
-                                // current month. In the same or a later month, the agenda day
-                                // number is compared with today. On the same day, the meeting ends
-                                // when timeTo <= now. For example, at 14:30 on day 12, a meeting
-                                // on day 12 ending at 14:00 becomes "Meeting_end". Years are never
-                                // compared, so a meeting in December is not seen as past in
-                                // January.
-                                if (Application.notifications[i].selectedCell.retrievedMonth >= m)
+                                // current month, and never in a later month. In the current month,
+                                // the agenda day number is compared with today. On the same day,
+                                // the meeting ends when timeTo <= now. For example, at 14:30 on
+                                // day 12, a meeting on day 12 ending at 14:00 becomes
+                                // "Meeting_end". Years are never compared, so a meeting in
+                                // December is not seen as past in January.
+                                if (Application.notifications[i].selectedCell.retrievedMonth == m)
                                 {
 
 
