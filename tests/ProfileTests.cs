@@ -104,6 +104,20 @@ namespace Tests
         }
 
         [Fact]
+        public void ProfileSaveAndPasswordChangeSayWhenTheServerIsOutOfReach()
+        {
+            using var app = new AppSession();
+            app.SignIn("ana@example.com", "ana123");
+            Environment.SetEnvironmentVariable("TALTATRA_SERVER", "http://127.0.0.1:9");
+
+            Assert.Contains("snackbar: Could not connect to the server", app.Run("menu profile", "tap button_Edit_Basic_Info", "tap button_Edit_Basic_Info", "menu save_layout"));
+            var screen = app.Run("tap changePasswordButton", "type editText_OldPass_Settings ana123",
+                "type editText_NewPass1_Settings secret9", "type editText_NewPass2_Settings secret9", "tap button_Done_Settings");
+            Assert.Contains("snackbar: Could not connect to the server", screen);
+            Assert.Contains("button_Done_Settings", screen);
+        }
+
+        [Fact]
         public void PasswordDialogRefusesEmptyUnmatchedAndWrongOldPasswords()
         {
             using var app = new AppSession();

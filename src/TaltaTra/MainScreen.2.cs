@@ -438,7 +438,10 @@ namespace TaltaTra
                 Application.localDataBase.userProfileDatabase.SaveUserProfile();
 
                 Activity.RunOnUiThread(() => ProgressDialog.Hide());
-                UserSnackbar.SetText("Profile Saved on cloud!").Show();
+                // A failed upload answers "", "HttpClient error" or "couldnt upload profile", and the
+                // user is told the profile was not sent.
+                string reply = Application.userProfile.tokenProfile;
+                UserSnackbar.SetText(reply == "" || reply == "HttpClient error" || reply == "couldnt upload profile" ? "Could not connect to the server. Please, try again in a while" : "Profile Saved on cloud!").Show();
             }
 
             /// <summary>
@@ -515,10 +518,10 @@ namespace TaltaTra
 
 
 									string str = await Tools.CommunitactionTools.ServerConnection.UserFunctions.ChangePassword(Application.userProfile.email, Application.userProfile.tokenSession,oldPass.Text, newPass1.Text);
-                                    // Only this exact reply string counts as a wrong old password.
-                                    // Any other reply, including an empty one, is treated as
-                                    // success and closes the dialog.
-                                    if (str != "old password doesnt match")
+                                    // Only this exact reply string counts as a wrong old password,
+                                    // and an empty one as a failed request. Any other reply is
+                                    // treated as success and closes the dialog.
+                                    if (str != "old password doesnt match" && str != "")
                                     {
                                         context.RunOnUiThread(() =>
                                         {
@@ -531,7 +534,7 @@ namespace TaltaTra
                                     else
                                     {
                                         context.RunOnUiThread(() => ProgressDialog.Hide());
-                                        Application.UserSnackBar.SetText("Your old password doesn't match").Show();
+                                        Application.UserSnackBar.SetText(str == "" ? "Could not connect to the server. Please, try again in a while" : "Your old password doesn't match").Show();
                                     }
                                 }
                                 else
