@@ -914,8 +914,6 @@ public class CalendarManager
     {
 		AgendaData.PersonalAgenda _outPut = preCollatedAgenda;
 
-		CalendarManager _calendarManager = new CalendarManager();
-
 		for (int i = 0; i < preCollatedAgenda.dayData.Count; i++)
 		{
             for (int j = 0; j < preCollatedAgenda.dayData[i].calendarEvent.Count; j++)
