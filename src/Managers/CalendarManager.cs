@@ -689,15 +689,13 @@ public class CalendarManager
 	/// </summary>
 	public AgendaData.DayData.CalendarEvent CreateBasicEmptyCell(TimeSpan _timeFrom,TimeSpan _timeTo)
 	{
-		AgendaData.DayData.CalendarEvent _event = new AgendaData.DayData.CalendarEvent
+		return new AgendaData.DayData.CalendarEvent
 		{
 			dataType = 6,
 			timeFrom = _timeFrom,
 			timeTo = _timeTo,
 			description = "Empty cell"
 		};
-
-		return _event;
 	}
 
 	/// <summary>
@@ -706,7 +704,7 @@ public class CalendarManager
 	/// </summary>
 	public AgendaData.DayData.CalendarEvent CreateBasicNothingCell(TimeSpan _timeFrom,TimeSpan _timeTo)
 	{
-		AgendaData.DayData.CalendarEvent _event = new AgendaData.DayData.CalendarEvent
+		return new AgendaData.DayData.CalendarEvent
 		{
 			dataType = 7,
 			timeFrom = _timeFrom,
@@ -714,13 +712,11 @@ public class CalendarManager
 			title = "Free time",
 			description = "You have no events at this time"
 		};
-
-		return _event;
 	}
 
 	public AgendaData.DayData.CalendarEvent CreateAssistCell(TimeSpan _timeFrom,TimeSpan _timeTo,string _title,string _description, int _linkedID = 0, int _eventArea = 0)
 	{
-		AgendaData.DayData.CalendarEvent _event = new AgendaData.DayData.CalendarEvent
+		return new AgendaData.DayData.CalendarEvent
 		{
 			dataType = 3,
 			timeFrom = _timeFrom,
@@ -730,8 +726,6 @@ public class CalendarManager
 			linkedID = _linkedID,
 			eventArea = _eventArea,
 		};
-
-		return _event;
 	}
 
 	/// <summary>
@@ -762,7 +756,7 @@ public class CalendarManager
 	}
 	public AgendaData.DayData.CalendarEvent CreateSelectedCell(TimeSpan _timeFrom,TimeSpan _timeTo)
 	{
-		AgendaData.DayData.CalendarEvent _event = new AgendaData.DayData.CalendarEvent
+		return new AgendaData.DayData.CalendarEvent
 		{
 			dataType = 8,
 			timeFrom = _timeFrom,
@@ -770,13 +764,11 @@ public class CalendarManager
 			title = "Selected Time",
 			description = ""
 		};
-
-		return _event;
 	}
 
 	public AgendaData.DayData.CalendarEvent CreateWaitingMeetingResponseCell(TimeSpan _timeFrom, TimeSpan _timeTo,string _title,string _description, string _waitingForUser,string _linkedNotificationTimeReceived)
 	{
-		AgendaData.DayData.CalendarEvent _event = new AgendaData.DayData.CalendarEvent
+		return new AgendaData.DayData.CalendarEvent
 		{
 			dataType = 9,
 			timeFrom = _timeFrom,
@@ -786,13 +778,11 @@ public class CalendarManager
 			waitingForUser = _waitingForUser,
 			linkedNotificationTimeReceived = _linkedNotificationTimeReceived,
 		};
-
-		return _event;
 	}
 
 	public AgendaData.DayData.CalendarEvent CreateMeetingSomeoneCell(TimeSpan _timeFrom,TimeSpan _timeTo,string _title,string _description, string _waitingForUser, string _linkedNotificationTimeReceived)
 	{
-		AgendaData.DayData.CalendarEvent _event = new AgendaData.DayData.CalendarEvent
+		return new AgendaData.DayData.CalendarEvent
 		{
 			dataType = 5,
 			timeFrom = _timeFrom,
@@ -802,8 +792,6 @@ public class CalendarManager
 			waitingForUser = _waitingForUser,
 			linkedNotificationTimeReceived = _linkedNotificationTimeReceived
 		};
-
-		return _event;
 	}
 
 	/// <summary>
@@ -811,14 +799,12 @@ public class CalendarManager
 	/// </summary>
 	public AgendaData.DayData.CalendarEvent CreateUselessCell(TimeSpan _timeFrom,TimeSpan _timeTo)
     {
-		AgendaData.DayData.CalendarEvent _event = new AgendaData.DayData.CalendarEvent
+		return new AgendaData.DayData.CalendarEvent
 		{
 			dataType = 10,
 			timeFrom = _timeFrom,
 			timeTo = _timeTo,
 		};
-
-		return _event;
 	}
 
 	// ================================================= //
