@@ -49,8 +49,8 @@ namespace Tools
             /// </summary>
             public static UserCreds LoadAutoLogin()
             {
-                List<UserCreds> userProf = SelectTableUserProfile();
-                UserCreds first = userProf.First();
+                List<UserCreds> userCreds = SelectTableAutologin();
+                UserCreds first = userCreds.First();
                 return first;
             }
 
@@ -102,7 +102,7 @@ namespace Tools
             /// Returns an empty list instead of throwing when the read fails, so callers can't tell
             /// a failed read from an empty table.
             /// </summary>
-            public static List<UserCreds> SelectTableUserProfile()
+            public static List<UserCreds> SelectTableAutologin()
             {
                 try
                 {
@@ -151,9 +151,9 @@ namespace Tools
                     {
                         // Each of these counts opens its own second connection to the same file
                         // while this one is still open.
-                        var count = SelectTableUserProfile().Count;
+                        var count = SelectTableAutologin().Count;
                         connection.DeleteAll<UserCreds>();
-                        var newCount = SelectTableUserProfile().Count;
+                        var newCount = SelectTableAutologin().Count;
                         return true;
                     }
                 }
@@ -167,7 +167,7 @@ namespace Tools
             /// Runs the query and throws the rows away, so true only means the query didn't raise
             /// an SQLiteException.
             /// </summary>
-            public static bool SelectQueryTableUserProfile(int localID)
+            public static bool SelectQueryTableAutologin(int localID)
             {
                 try
                 {
@@ -436,10 +436,10 @@ namespace Tools
             /// </summary>
             public void LoadUserAgenda()
             {
-                List<AgendaData.PersonalAgenda> userProf = SelectTablePersonalAgenda();
+                List<AgendaData.PersonalAgenda> personalAgendas = SelectTablePersonalAgenda();
                 try
                 {
-                    TaltaTra.Application.agendaData.personalAgenda = userProf.First();
+                    TaltaTra.Application.agendaData.personalAgenda = personalAgendas.First();
                 }
                 catch (Exception e)
                 {
@@ -473,9 +473,9 @@ namespace Tools
                 }
             }
             /// <summary>
-            /// Despite its name this clears only the PersonalAgenda table, not UserProfile.
+            /// Clears only the PersonalAgenda table, not UserProfile.
             /// </summary>
-            public bool DeleteTableUserProfile()
+            public bool DeleteTablePersonalAgenda()
             {
                 try
                 {
@@ -494,7 +494,7 @@ namespace Tools
                 }
             }
             /// <summary>
-            /// Clears the agenda table through DeleteTableUserProfile before the insert, so the
+            /// Clears the agenda table through DeleteTablePersonalAgenda before the insert, so the
             /// agenda table never holds more than one row.
             /// </summary>
             public bool InsertIntoTablePersonalAgenda(AgendaData.PersonalAgenda personalAgenda)
@@ -505,7 +505,7 @@ namespace Tools
                     {
                         // The call resolves to this class's own method, which clears agenda rows
                         // and leaves the stored profile alone.
-                        DeleteTableUserProfile();
+                        DeleteTablePersonalAgenda();
                         connection.Insert(personalAgenda);
                         return true;
                     }
