@@ -51,15 +51,15 @@ namespace Tools
             {
                 // The ratio is kept in hundredths: a 300x200 image gives 150, a 500x200 image 250.
                 int newScaling = image.Height*100/image.Width;
-                int newWidth = imageView.Width*newScaling/100;
-                layoutContainer.Height = newWidth;
+                int newHeight = imageView.Width*newScaling/100;
+                layoutContainer.Height = newHeight;
                 imageView.LayoutParameters = layoutContainer;
             }
             else if (image.Height < image.Width)
             {
                 int newScaling = image.Width*100/image.Height;
-                int heightContainer = imageView.Height*newScaling/100;
-                layoutContainer.Width = heightContainer;
+                int newWidth = imageView.Height*newScaling/100;
+                layoutContainer.Width = newWidth;
                 // Only the current layout params are changed here, unlike the portrait branch,
                 // which replaces them with FrameLayout params.
                 imageView.LayoutParameters.Height = layoutContainer.Height;
