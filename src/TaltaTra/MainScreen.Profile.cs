@@ -281,7 +281,7 @@ namespace TaltaTra
                 if (requestCode != 0 || resultCode != Result.Ok || data == null)
                     return;
                 newImageUri = data.Data;
-                Bitmap bitmap = ImageTools.NGetBitmap(Activity, newImageUri);
+                Bitmap bitmap = ImageTools.GetBitmap(Activity, newImageUri);
                 image_layout.SetImageBitmap(bitmap);
                 using (var stream = new MemoryStream())
                 {

@@ -37,7 +37,7 @@ namespace Tools
             }
         }
 
-        public static Bitmap NGetBitmap(Context context, Android.Net.Uri uriImage)
+        public static Bitmap GetBitmap(Context context, Android.Net.Uri uriImage)
         {
             Bitmap resultBitmap = null;
             resultBitmap = MediaStore.Images.Media.GetBitmap(context.ContentResolver, uriImage);
