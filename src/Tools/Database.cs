@@ -50,8 +50,7 @@ namespace Tools
             public static UserCreds LoadAutoLogin()
             {
                 List<UserCreds> userCreds = SelectTableAutologin();
-                UserCreds first = userCreds.First();
-                return first;
+                return userCreds.First();
             }
 
             /// <summary>

@@ -39,9 +39,7 @@ namespace Tools
 
         public static Bitmap GetBitmap(Context context, Android.Net.Uri uriImage)
         {
-            Bitmap resultBitmap = null;
-            resultBitmap = MediaStore.Images.Media.GetBitmap(context.ContentResolver, uriImage);
-            return resultBitmap;
+            return MediaStore.Images.Media.GetBitmap(context.ContentResolver, uriImage);
         }
 
         public static void ResizeViewFromImage(Bitmap image, ImageView imageView)

@@ -11,35 +11,30 @@ namespace Tools
         {
             float _density = _context.Resources.DisplayMetrics.Density;
             // Adding 0.5 before the cast rounds to nearest: 300 px at density 2.0 gives 150.
-            int _dips = (int)((_pixels / _density) + 0.5f);
-            return _dips;
+            return (int)((_pixels / _density) + 0.5f);
         }
 
         public int IntPixelToDip(Context _context, int _pixels)
         {
             float _density = _context.Resources.DisplayMetrics.Density;
-            int _dips = (int)((_pixels / _density) + 0.5f);
-            return _dips;
+            return (int)((_pixels / _density) + 0.5f);
         }
 
         public float DipToPixel(Context _context, int _dips)
         {
              float _density = _context.Resources.DisplayMetrics.Density;
-            float  _pixels = (float)((_dips * _density)+0.5f);
-            return _pixels;
+            return (_dips * _density)+0.5f;
         }
 
         public float DipToPixel(int _dips)
         {
-            int _pixels = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, _dips, Resources.System.DisplayMetrics);
-            return _pixels;
+            return (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, _dips, Resources.System.DisplayMetrics);
         }
 
         public int IntDipToPixel(Context _context, int _dips)
         {
             float _density = _context.Resources.DisplayMetrics.Density;
-            int _pixels = (int)((_dips * _density) + 0.5f);
-            return _pixels;
+            return (int)((_dips * _density) + 0.5f);
         }
     }
 }
