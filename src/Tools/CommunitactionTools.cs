@@ -662,10 +662,10 @@ namespace Tools
                 }
 
                 /// <summary>
-                /// Downloads the contacts data of the account named by tarjetEmal. The form key is
+                /// Downloads the contacts data of the account named by tarjetEmail. The form key is
                 /// "tarjetEmail", so the server expects that exact spelling.
                 /// </summary>
-                public static async Task<string> DownloadContactsData(string email, string tokenSession, string tarjetEmal)
+                public static async Task<string> DownloadContactsData(string email, string tokenSession, string tarjetEmail)
                 {
                     try
                     {
@@ -675,7 +675,7 @@ namespace Tools
                             var formContent = new FormUrlEncodedContent(new[]{
                                         new KeyValuePair<string, string>("email", email),
                                         new KeyValuePair<string, string>("tokenSession", tokenSession),
-                                        new KeyValuePair<string, string>("tarjetEmail", tarjetEmal)
+                                        new KeyValuePair<string, string>("tarjetEmail", tarjetEmail)
                                     });
 
                             using (var response = await client.PostAsync(download_Contacts.ToString(), formContent))
@@ -698,10 +698,10 @@ namespace Tools
                 }
 
                 /// <summary>
-                /// Writes contacts data for tarjetEmal, guarded by that account's contacts token.
+                /// Writes contacts data for tarjetEmail, guarded by that account's contacts token.
                 /// The keys "tokenContacts" and "contactsData" are what the server reads.
                 /// </summary>
-                public static async Task<string> UploadContactsData(string email, string tokenSession, string tarjetEmal, string tarjetTokenContacts, string tarjetContactsData)
+                public static async Task<string> UploadContactsData(string email, string tokenSession, string tarjetEmail, string tarjetTokenContacts, string tarjetContactsData)
                 {
                     try
                     {
@@ -711,7 +711,7 @@ namespace Tools
                             var formContent = new FormUrlEncodedContent(new[]{
                                         new KeyValuePair<string, string>("email", email),
                                         new KeyValuePair<string, string>("tokenSession", tokenSession),
-                                        new KeyValuePair<string, string>("tarjetEmail", tarjetEmal),
+                                        new KeyValuePair<string, string>("tarjetEmail", tarjetEmail),
                                         new KeyValuePair<string, string>("tokenContacts", tarjetTokenContacts),
                                         new KeyValuePair<string, string>("contactsData", tarjetContactsData),
                                     });
