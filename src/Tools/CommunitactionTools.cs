@@ -38,7 +38,7 @@ namespace Tools
             private static Uri contactAgendaRetrieveURL => Url("https://www.meetapp.example/COMAPP/Download_ContactAgenda.php");
             private static Uri uploadFCMTokenURL => Url("https://www.meetapp.example/COMAPP/register.php");
             private static Uri MeetingRequestURL => Url("https://www.meetapp.example/COMAPP/Send_MeetingRequest.php");
-            private static Uri retrieveNotificationsToken => Url("https://www.meetapp.example/COMAPP/Retrieve_ContactNotifications.php");
+            private static Uri retrieveNotificationsTokenURL => Url("https://www.meetapp.example/COMAPP/Retrieve_ContactNotifications.php");
             private static Uri UploadNotificationsDataURL => Url("https://www.meetapp.example/COMAPP/Upload_NotificationsData.php");
             private static Uri UploadContactNotificationsDataURL => Url("https://www.meetapp.example/COMAPP/Upload_NotificationsDataContact.php");
             private static Uri contactProfileRetrieveURL => Url("https://www.meetapp.example/COMAPP/Download_ContactProfile.php");
@@ -202,7 +202,7 @@ namespace Tools
                                         
                                     });
 
-                            using (var response = await client.PostAsync(retrieveNotificationsToken.ToString(), formContent))
+                            using (var response = await client.PostAsync(retrieveNotificationsTokenURL.ToString(), formContent))
                             {
 
                                 if (response.StatusCode != System.Net.HttpStatusCode.OK) { return ""; }
