@@ -1060,9 +1060,9 @@ namespace Adapters
                                 // Removes only from the displayed day; nothing is uploaded.
                                 calendarManager.RemoveEvent(dayDatas, _position);
                                 if (Application.CurrentActivity == Contact.currentContactClass)
-                                    Contact.selectedSelectedCell = null;
+                                    Contact.selectedCell = null;
                                 if (Application.CurrentActivity == IncomingMeetingRequest.CurrentMeetingRequestActivity)
-                                    IncomingMeetingRequest.selectedSelectedCell = null;
+                                    IncomingMeetingRequest.selectedCell = null;
                                 NotifyDataSetChanged();
                             };
                         }
@@ -1712,12 +1712,12 @@ namespace Adapters
                                 if (IncomingMeetingRequest.CurrentMeetingRequestActivity == Application.CurrentActivity)
                                 {
                                     eventData.waitingForUser = IncomingMeetingRequest.contactProfile.email;
-                                    IncomingMeetingRequest.selectedSelectedCell = eventData;
+                                    IncomingMeetingRequest.selectedCell = eventData;
                                     IncomingMeetingRequest.selectedCellDay = IncomingMeetingRequest.selectedDay;
                                     // The stored selection is rebuilt as a fresh object that
                                     // carries the day and month it belongs to, which is what the
                                     // request screen sends.
-                                    IncomingMeetingRequest.selectedSelectedCell = new AgendaData.DayData.CalendarEvent
+                                    IncomingMeetingRequest.selectedCell = new AgendaData.DayData.CalendarEvent
                                     {
                                         waitingForUser = IncomingMeetingRequest.contactProfile.email,
                                         dataType = 8,
@@ -1735,10 +1735,10 @@ namespace Adapters
                                 else
                                 {
                                     eventData.waitingForUser = Contact.contactProfile.email;
-                                    Contact.selectedSelectedCell = eventData;
+                                    Contact.selectedCell = eventData;
                                     Contact.selectedCellDay = Contact.selectedDay;
 
-                                    Contact.selectedSelectedCell = new AgendaData.DayData.CalendarEvent
+                                    Contact.selectedCell = new AgendaData.DayData.CalendarEvent
                                     {
                                         waitingForUser = Contact.contactProfile.email,
                                         dataType = 8,

@@ -436,7 +436,7 @@ namespace TaltaTra
 
             // 999 is the "no meeting point" value for selectedMeetingPlace, and a null cell means
             // no time slot has been chosen.
-            if (selectedMeetingPlace != 999 && selectedSelectedCell != null)
+            if (selectedMeetingPlace != 999 && selectedCell != null)
             {
                 // Time of day in UTC as hh:mm:ss, with no date. The same string is saved on the
                 // cell and in both notifications, which ties the three records together.
@@ -467,7 +467,7 @@ namespace TaltaTra
                         place = selectedMeetingPlace,
                         message = "Meeting_request",
                         day = selectedCellDay,
-                        selectedCell = selectedSelectedCell
+                        selectedCell = selectedCell
                     });
 
 
@@ -479,10 +479,10 @@ namespace TaltaTra
                     List<NotificationsData> selfNotificationsData = Newtonsoft.Json.JsonConvert.DeserializeObject<List<NotificationsData>>(retrievedselfNotificationsData.notificationsData);
                     string selfNotificationsToken = retrievedselfNotificationsData.tokenNotifications;
 
-                    // These changes are made on the shared selectedSelectedCell object, which both
+                    // These changes are made on the shared selectedCell object, which both
                     // notifications point to, so they show up in everything serialized from it.
-                    selectedSelectedCell.linkedNotificationTimeReceived = timeNow;
-                    selectedSelectedCell.waitingForUser = contactProfile.email;   
+                    selectedCell.linkedNotificationTimeReceived = timeNow;
+                    selectedCell.waitingForUser = contactProfile.email;   
                     string newContactNotificationsData = Newtonsoft.Json.JsonConvert.SerializeObject(contactNotificationsData);
 
                     NotificationsData notifData = new NotificationsData()
@@ -495,7 +495,7 @@ namespace TaltaTra
                         area = selectedMeetingPlaceArea,
                         message = "Waiting_meeting_request",
                         day = selectedCellDay,
-                        selectedCell = selectedSelectedCell
+                        selectedCell = selectedCell
                     };
                     notifData.selectedCell.waitingForUser = contactProfile.email;
 
@@ -566,7 +566,7 @@ namespace TaltaTra
                 
                     // selectedCellDay is used as an index into the personal agenda, so both
                     // agendas must list the days in the same order.
-                    Application.calendarManager.IntroduceEvent(Application.agendaData.personalAgenda.dayData[selectedCellDay], Application.calendarManager.CreateWaitingMeetingResponseCell(selectedSelectedCell.timeFrom, selectedSelectedCell.timeTo, "Waiting meeting response from " + contactProfile.name + " " + contactProfile.lastName, "", contactProfile.email, timeNow));
+                    Application.calendarManager.IntroduceEvent(Application.agendaData.personalAgenda.dayData[selectedCellDay], Application.calendarManager.CreateWaitingMeetingResponseCell(selectedCell.timeFrom, selectedCell.timeTo, "Waiting meeting response from " + contactProfile.name + " " + contactProfile.lastName, "", contactProfile.email, timeNow));
 
                     await Tools.CommunitactionTools.ServerConnection.UserFunctions.UploadUserAgendaData(Application.userProfile.email, Application.userProfile.tokenSession, Newtonsoft.Json.JsonConvert.SerializeObject(Application.agendaData.personalAgenda));
                 }
@@ -581,7 +581,7 @@ namespace TaltaTra
                 Intent intent = new Intent(this, typeof(MainScreen));
                 StartActivity(intent);
                 selectedMeetingPlace = 999;
-                selectedSelectedCell = null;
+                selectedCell = null;
                 RunOnUiThread(() => ProgressDialog.Hide());
             }
             else
@@ -1012,7 +1012,7 @@ namespace TaltaTra
             }
         }
 
-        public static AgendaData.DayData.CalendarEvent selectedSelectedCell = null;
+        public static AgendaData.DayData.CalendarEvent selectedCell = null;
         public static int selectedMeetingPlace = 999;
         public static int selectedMeetingPlaceArea = 999;
 

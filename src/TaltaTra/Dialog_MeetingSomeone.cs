@@ -389,7 +389,7 @@ namespace TaltaTra
                             {
                                 // On the meeting day itself, the button is hidden only once the
                                 // current time is past the slot's timeTo.
-                                if (time > selectedSelectedCell.timeTo)
+                                if (time > selectedCell.timeTo)
                                 {
                                     cydariaButton.Visibility = ViewStates.Gone;
                                 }
@@ -417,7 +417,7 @@ namespace TaltaTra
                         {
                             if (Application.agendaData.eventAgenda.dayData[Application.selectedDay].dayNumber == day)
                             {
-                                if (time > selectedSelectedCell.timeTo)
+                                if (time > selectedCell.timeTo)
                                 {
                                     cydariaButton.Visibility = ViewStates.Gone;
                                 }
@@ -517,7 +517,7 @@ namespace TaltaTra
 
         public static UserProfile contactProfile;
 
-        public static CalendarEvent selectedSelectedCell;
+        public static CalendarEvent selectedCell;
 
         NotificationsData notificationData;
 
@@ -541,7 +541,7 @@ namespace TaltaTra
         public void InsertSelections()
         {
             selectedNotification = Home.selectedNotification;
-            selectedSelectedCell = selectedNotification.selectedCell;
+            selectedCell = selectedNotification.selectedCell;
 
             selectedMeetingPlace = selectedNotification.place;
             selectedMeetingPlaceArea = selectedNotification.area;
@@ -688,7 +688,7 @@ namespace TaltaTra
             // If there is no clash, every dataType 4 entry waiting on this user on any day is
             // updated. One that matches the requested slot exactly is replaced by that slot. Any
             // other is replaced by an occupied cell naming the sender.
-            if (canContinue && selectedSelectedCell != null)
+            if (canContinue && selectedCell != null)
             {
                 for (int i = 0; i < collatedAgenda.dayData.Count; i++)
                 {
@@ -696,10 +696,10 @@ namespace TaltaTra
                     {
                         if (collatedAgenda.dayData[i].calendarEvent[y].waitingForUser == Application.userProfile.email && collatedAgenda.dayData[i].calendarEvent[y].dataType == 4)
                         {
-                            if (collatedAgenda.dayData[i].calendarEvent[y].timeFrom == selectedSelectedCell.timeFrom &&
-                        collatedAgenda.dayData[i].calendarEvent[y].timeTo == selectedSelectedCell.timeTo)
+                            if (collatedAgenda.dayData[i].calendarEvent[y].timeFrom == selectedCell.timeFrom &&
+                        collatedAgenda.dayData[i].calendarEvent[y].timeTo == selectedCell.timeTo)
                             {
-                                collatedAgenda.dayData[i].calendarEvent[y] = selectedSelectedCell;
+                                collatedAgenda.dayData[i].calendarEvent[y] = selectedCell;
                             }
                             else
                             {
@@ -1096,12 +1096,12 @@ namespace TaltaTra
                 {
                     for (int i = 0; i < selfNotificationsData.Count; i++)
                     {
-                        if (selfNotificationsData[i].selectedCell != null && selfNotificationsData[i].selectedCell.waitingForUser == selectedSelectedCell.waitingForUser)
+                        if (selfNotificationsData[i].selectedCell != null && selfNotificationsData[i].selectedCell.waitingForUser == selectedCell.waitingForUser)
                         {
                             // The notification is matched on the waiting user and on the time it
                             // was posted, which is linked to the selected slot. _timePosted keeps
                             // that time so the sender's copy can be found below.
-                            if (selfNotificationsData[i].timePosted == selectedSelectedCell.linkedNotificationTimeReceived)
+                            if (selfNotificationsData[i].timePosted == selectedCell.linkedNotificationTimeReceived)
                             {
                                 _timePosted = selfNotificationsData[i].timePosted;
 
