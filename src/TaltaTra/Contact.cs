@@ -893,11 +893,11 @@ namespace TaltaTra
         {
             public View dayFragment;
             public Context context;
-            public static ListView NUKEcontactListView;
-            public static DaysListAdapter NUKEcontactListAdapter;
+            public static ListView contactListView;
+            public static DaysListAdapter contactListAdapter;
 
-            public static AgendaData.DayData NUKEdayData;
-            public static bool NUKEpersonal;
+            public static AgendaData.DayData dayData;
+            public static bool personal;
 
             private AgendaData.PersonalAgenda collatedAgenda;
 
@@ -907,8 +907,8 @@ namespace TaltaTra
             /// </summary>
             public DayFragment(Context _context, AgendaData.DayData _dayData, bool _personal, AgendaData.PersonalAgenda _collatedAgenda)
             {
-                NUKEdayData = _dayData;
-                NUKEpersonal = _personal;
+                dayData = _dayData;
+                personal = _personal;
 
                 collatedAgenda = _collatedAgenda;
             }
@@ -954,8 +954,8 @@ namespace TaltaTra
 
 
 
-                NUKEcontactListView = dayFragment.FindViewById<ListView>(Resource.Id.ContactActivity_CalendarFragmentDay_ListView);
-                NUKEcontactListView.ItemClick += new EventHandler<AdapterView.ItemClickEventArgs>(OnListItemClick);
+                contactListView = dayFragment.FindViewById<ListView>(Resource.Id.ContactActivity_CalendarFragmentDay_ListView);
+                contactListView.ItemClick += new EventHandler<AdapterView.ItemClickEventArgs>(OnListItemClick);
                 // A dataType 3 entry with an empty title is filled in from the event agenda: the
                 // entry in the same arena (eventArea) with the same linkedID replaces it.
                 for (int i = 0; i < collatedAgenda.dayData[selectedDay].calendarEvent.Count; i++)
@@ -974,8 +974,8 @@ namespace TaltaTra
                 }
                 // The adapter gets the list of the collated day, including the replacements made
                 // above.
-                NUKEcontactListAdapter = new DaysListAdapter(this.Activity, collatedAgenda.dayData[selectedDay].calendarEvent, NUKEpersonal, collatedAgenda.dayData[selectedDay], true, collatedAgenda, false);
-                NUKEcontactListView.Adapter = NUKEcontactListAdapter;
+                contactListAdapter = new DaysListAdapter(this.Activity, collatedAgenda.dayData[selectedDay].calendarEvent, personal, collatedAgenda.dayData[selectedDay], true, collatedAgenda, false);
+                contactListView.Adapter = contactListAdapter;
 
 
 

@@ -876,15 +876,15 @@ namespace TaltaTra
         }
 
         /// <summary>
-        /// Lists the events of the selected day. Its data lives in static NUKE fields, so only one
+        /// Lists the events of the selected day. Its data lives in static fields, so only one
         /// DayFragment's state exists at a time.
         /// </summary>
         public class DayFragment : Fragment
         {
-            public static ListView NUKEcontactListView;
-            public static DaysListAdapter NUKEcontactListAdapter;
-            public static DayData NUKEdayData;
-            public static bool NUKEpersonal;
+            public static ListView contactListView;
+            public static DaysListAdapter contactListAdapter;
+            public static DayData dayData;
+            public static bool personal;
 
             public View dayFragment;
             public Context context;
@@ -896,8 +896,8 @@ namespace TaltaTra
             /// </summary>
             public DayFragment(Context _context, DayData _dayData, bool _personal, PersonalAgenda _collatedAgenda)
             {
-                DayFragment.NUKEdayData = _dayData;
-                DayFragment.NUKEpersonal = _personal;
+                DayFragment.dayData = _dayData;
+                DayFragment.personal = _personal;
                 this.collatedAgenda = _collatedAgenda;
             }
 
@@ -905,19 +905,19 @@ namespace TaltaTra
             {
                 dayFragment = inflater.Inflate(Resource.Layout.CalendarDayFragment, container, false);
 
-                NUKEcontactListView = dayFragment.FindViewById<ListView>(Resource.Id.dayListView);
+                contactListView = dayFragment.FindViewById<ListView>(Resource.Id.dayListView);
 
-                NUKEcontactListView.ItemClick += OnListItemClick;
+                contactListView.ItemClick += OnListItemClick;
 
                 // The list is built from collatedAgenda at IncomingMeetingRequest.selectedDay, not
                 // from the DayData passed to the constructor.
-                NUKEcontactListAdapter =
+                contactListAdapter =
                     new DaysListAdapter(this.Activity,
                                         collatedAgenda.dayData[IncomingMeetingRequest.selectedDay].calendarEvent,
-                    DayFragment.NUKEpersonal,
+                    DayFragment.personal,
                     collatedAgenda.dayData[IncomingMeetingRequest.selectedDay],
                     true, collatedAgenda, false, null, "yes");
-                NUKEcontactListView.Adapter = DayFragment.NUKEcontactListAdapter;
+                contactListView.Adapter = DayFragment.contactListAdapter;
 
                 return dayFragment;
             }
