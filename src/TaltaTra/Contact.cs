@@ -43,7 +43,7 @@ namespace TaltaTra
 
         public TextView lastExpanded;
         public TextView toExpand;
-        public int whenExpandableButtonHeight;
+        public int whenExpandableHeight;
         /// <summary>
         /// Static so the nested dialog and fragments can reach the contact being shown; it is
         /// replaced whenever the profile is downloaded again.
@@ -234,7 +234,7 @@ namespace TaltaTra
                         // The measure result here is not used; the animation target is
                         // wantedHeight, which OnWindowFocusChanged captures once the window has
                         // been laid out.
-                        int heightSpec = View.MeasureSpec.MakeMeasureSpec(whenExpandableButtonHeight, MeasureSpecMode.Exactly);
+                        int heightSpec = View.MeasureSpec.MakeMeasureSpec(whenExpandableHeight, MeasureSpecMode.Exactly);
                         whenExpandable.Measure(widthSpec, heightSpec);
                         Console.WriteLine(wantedHeight);
 
@@ -407,11 +407,11 @@ namespace TaltaTra
 
             whenExpandable = FindViewById<LinearLayout>(Resource.Id.ContactActivity_WhenExpandableLayout);
 
-            whenExpandableButtonHeight = whenExpandable.MeasuredHeight;
+            whenExpandableHeight = whenExpandable.MeasuredHeight;
 
             LinearLayout.LayoutParams layoutParams = (LinearLayout.LayoutParams)whenExpandable.LayoutParameters;
             layoutParams.Weight = 0;
-            layoutParams.Height = whenExpandableButtonHeight;
+            layoutParams.Height = whenExpandableHeight;
             whenExpandable.LayoutParameters = layoutParams;
 
             // wantedHeight is captured only on the first focus change; later collapses bring

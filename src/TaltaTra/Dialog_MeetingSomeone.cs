@@ -80,7 +80,7 @@ namespace TaltaTra
         /// Measured height of the when panel, read in OnWindowFocusChanged. The when panel's open
         /// click uses it as an exact height spec.
         /// </summary>
-        public int whenExpandableButtonHeight;
+        public int whenExpandableHeight;
 
         /// <summary>
         /// Setting this to true hides the decline button and setting it to false shows it again.
@@ -236,9 +236,9 @@ namespace TaltaTra
                         whenExpandable.Visibility = ViewStates.Visible;
 
                         int widthSpec = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-                        // Uses an exact height spec of whenExpandableButtonHeight. The animation
+                        // Uses an exact height spec of whenExpandableHeight. The animation
                         // itself runs to wantedHeight rather than to the measured value.
-                        int heightSpec = View.MeasureSpec.MakeMeasureSpec(whenExpandableButtonHeight, MeasureSpecMode.Exactly);
+                        int heightSpec = View.MeasureSpec.MakeMeasureSpec(whenExpandableHeight, MeasureSpecMode.Exactly);
                         whenExpandable.Measure(widthSpec, heightSpec);
 
                         System.Console.WriteLine(wantedHeight);
@@ -469,11 +469,11 @@ namespace TaltaTra
             //measure height of when info bar
             whenExpandable = FindViewById<LinearLayout>(Resource.Id.whenExpandableLayout);
 
-            whenExpandableButtonHeight = whenExpandable.MeasuredHeight;
+            whenExpandableHeight = whenExpandable.MeasuredHeight;
 
             LinearLayout.LayoutParams mParam = (LinearLayout.LayoutParams)whenExpandable.LayoutParameters;
             mParam.Weight = 0.0f;
-            mParam.Height = whenExpandableButtonHeight;
+            mParam.Height = whenExpandableHeight;
             whenExpandable.LayoutParameters = mParam;
 
             // Only the first reading is kept, because later calls happen when the panel is already
