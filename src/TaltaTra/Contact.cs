@@ -326,7 +326,7 @@ namespace TaltaTra
                         Console.WriteLine(wantedHeight);
 
                         // The view is passed as the fifth argument so SlideAnimator resizes it
-                        // through the imageView branch.
+                        // through the layout3 branch.
                         ValueAnimator mAnimator = SlideAnimator(0, wantedHeight, null, null, whereExpandable);
 
                         toExpand = null;
@@ -740,7 +740,7 @@ namespace TaltaTra
         /// Animates the height of whichever layout is given, trying them in parameter order; if all
         /// three are null the animator runs but changes nothing.
         /// </summary>
-        public ValueAnimator SlideAnimator(int start, int end, LinearLayout layout = null, FrameLayout layout2 = null, LinearLayout imageView = null)
+        public ValueAnimator SlideAnimator(int start, int end, LinearLayout layout = null, FrameLayout layout2 = null, LinearLayout layout3 = null)
         {
             ValueAnimator animator = ValueAnimator.OfInt(start, end);
 
@@ -760,12 +760,12 @@ namespace TaltaTra
                     layoutParams.Height = value;
                     layout2.LayoutParameters = layoutParams;
                 }
-                else if (imageView != null)
+                else if (layout3 != null)
                 {
                     int value = (int)animator.AnimatedValue;
-                    ViewGroup.LayoutParams layoutParams = imageView.LayoutParameters;
+                    ViewGroup.LayoutParams layoutParams = layout3.LayoutParameters;
                     layoutParams.Height = value;
-                    imageView.LayoutParameters = layoutParams;
+                    layout3.LayoutParameters = layoutParams;
                 }
             };
             return animator;

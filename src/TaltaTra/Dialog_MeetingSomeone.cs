@@ -1263,7 +1263,7 @@ namespace TaltaTra
         /// Animates the height of the first non-null layout given. The three parameters are checked
         /// in order. If none is given, the animation runs and changes nothing.
         /// </summary>
-        public ValueAnimator SlideAnimator(int start, int end, LinearLayout layout = null, FrameLayout layout2 = null, LinearLayout imageView = null)
+        public ValueAnimator SlideAnimator(int start, int end, LinearLayout layout = null, FrameLayout layout2 = null, LinearLayout layout3 = null)
         {
             ValueAnimator animator = ValueAnimator.OfInt(start, end);
 
@@ -1285,13 +1285,13 @@ namespace TaltaTra
                     layoutParams.Height = value;
                     layout2.LayoutParameters = layoutParams;
                 }
-                else if (imageView != null)
+                else if (layout3 != null)
                 {
                     int value = (int)animator.AnimatedValue;
 
-                    ViewGroup.LayoutParams layoutParams = imageView.LayoutParameters;
+                    ViewGroup.LayoutParams layoutParams = layout3.LayoutParameters;
                     layoutParams.Height = value;
-                    imageView.LayoutParameters = layoutParams;
+                    layout3.LayoutParameters = layoutParams;
                 }
             };
             return animator;
