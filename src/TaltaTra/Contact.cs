@@ -197,7 +197,7 @@ namespace TaltaTra
                     // The handler is added after Start, which works because AnimationEnd fires on
                     // a later frame. Hiding the view has to wait for the end so the shrink stays
                     // visible.
-                    mAnimator.AnimationEnd += (IntentSender, arg) =>
+                    mAnimator.AnimationEnd += (sender, arg) =>
                     {
                         profileExpandable.Visibility = ViewStates.Gone;
                         // A queued header is opened now; if none is queued the accordion is left
@@ -262,7 +262,7 @@ namespace TaltaTra
 
                     ValueAnimator mAnimator = SlideAnimator(finalHeight, 0, whenExpandable);
                     mAnimator.Start();
-                    mAnimator.AnimationEnd += (IntentSender, arg) =>
+                    mAnimator.AnimationEnd += (sender, arg) =>
                     {
                         whenExpandable.Visibility = ViewStates.Gone;
                         if (toExpand != null)
@@ -297,14 +297,14 @@ namespace TaltaTra
             areaSpinner.Adapter = arrayAdapter;
             // Choosing an area rebuilds the map view; the new GestureRecognizerView reads
             // selectedArea in its constructor, so selectedArea must be set first.
-            areaSpinner.ItemSelected += delegate (object sender, AdapterView.ItemSelectedEventArgs x)
+            areaSpinner.ItemSelected += delegate (object sender, AdapterView.ItemSelectedEventArgs e)
             {
-                selectedArea = x.Position;
+                selectedArea = e.Position;
                 if (mapLayout.ChildCount > 0)
                     mapLayout.RemoveAllViews();
 
                 // This bitmap is never used; the map view decodes the area image again for itself.
-                Bitmap mapImageStandInks = ImageTools.Base64ToBitmap(Application.mapInfo.areaInfo[selectedArea].areaImage);
+                Bitmap mapImage = ImageTools.Base64ToBitmap(Application.mapInfo.areaInfo[selectedArea].areaImage);
 
                 mapGestureRecognicer = new GestureRecognizerView(this);
                 mapLayout.AddView(mapGestureRecognicer);
@@ -336,14 +336,14 @@ namespace TaltaTra
                         // The map view is first created once the section has finished opening, so
                         // the view gets its real size and the first OnDraw can fit the map to it.
                         // mapOpenFirstTime makes this happen only once.
-                        mAnimator.AnimationEnd += (IntentSender, arg) =>
+                        mAnimator.AnimationEnd += (sender, arg) =>
                         {
                             if (!mapOpenFirstTime)
                             {
                                 if (mapLayout.ChildCount > 0)
                                     mapLayout.RemoveAllViews();
 
-                                Bitmap mapImageStandInks = ImageTools.Base64ToBitmap(Application.mapInfo.areaInfo[selectedArea].areaImage);
+                                Bitmap mapImage = ImageTools.Base64ToBitmap(Application.mapInfo.areaInfo[selectedArea].areaImage);
 
                                 mapGestureRecognicer = new GestureRecognizerView(this);
                                 mapLayout.AddView(mapGestureRecognicer);
@@ -365,7 +365,7 @@ namespace TaltaTra
 
                     ValueAnimator mAnimator = SlideAnimator(finalHeight, 0, null, null, whereExpandable);
                     mAnimator.Start();
-                    mAnimator.AnimationEnd += (IntentSender, arg) =>
+                    mAnimator.AnimationEnd += (sender, arg) =>
                     {
                         whereExpandable.Visibility = ViewStates.Gone;
                         if (toExpand != null)
@@ -1354,14 +1354,14 @@ namespace TaltaTra
 
                     canvas.DrawRect(mapImage.IntrinsicWidth * myStand.x, mapImage.IntrinsicHeight * myStand.y, mapImage.IntrinsicWidth * myStand.x + (mapImage.IntrinsicWidth * myStand.squareWidth), mapImage.IntrinsicHeight * myStand.y + (mapImage.IntrinsicHeight * myStand.squareHeight), pt);
 
-                    float tempY = mapImage.IntrinsicHeight * myStand.y;
-                    float tempX = mapImage.IntrinsicWidth * myStand.x;
-                    float tempWidthX = mapImage.IntrinsicWidth * myStand.x + (mapImage.IntrinsicWidth * myStand.squareWidth);
-                    float tempHeightY = mapImage.IntrinsicHeight * myStand.y + (mapImage.IntrinsicHeight * myStand.squareHeight);
+                    float top = mapImage.IntrinsicHeight * myStand.y;
+                    float left = mapImage.IntrinsicWidth * myStand.x;
+                    float right = mapImage.IntrinsicWidth * myStand.x + (mapImage.IntrinsicWidth * myStand.squareWidth);
+                    float bottom = mapImage.IntrinsicHeight * myStand.y + (mapImage.IntrinsicHeight * myStand.squareHeight);
 
                     // The number is placed near the middle of the stand; the small constants nudge
                     // the text so it looks centred.
-                    canvas.DrawText((i + 1).ToString(), tempX + ((tempWidthX - tempX) / 2) - 3, tempY + ((tempHeightY - tempY) / 2) + 4.5f, new Android.Graphics.Paint() { Color = Android.Graphics.Color.White, TextSize = 30 });
+                    canvas.DrawText((i + 1).ToString(), left + ((right - left) / 2) - 3, top + ((bottom - top) / 2) + 4.5f, new Android.Graphics.Paint() { Color = Android.Graphics.Color.White, TextSize = 30 });
                 }
 
                 // Calling Invalidate from OnDraw asks for another frame every time, so the map

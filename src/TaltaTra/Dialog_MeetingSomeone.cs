@@ -569,10 +569,10 @@ namespace TaltaTra
         /// Downloads the sender's profile by email, fills the profile header, then loads and shows
         /// the schedule. The animated parameter is not read.
         /// </summary>
-        public async Task RetrieveContactData(string guivenProfileEmail, bool animated = true)
+        public async Task RetrieveContactData(string profileEmail, bool animated = true)
         {
             //get the contact profile
-            string contactProfileString = await ContactFunctions.DownloadContactProfile(Application.userProfile.email, Application.userProfile.tokenSession, guivenProfileEmail);
+            string contactProfileString = await ContactFunctions.DownloadContactProfile(Application.userProfile.email, Application.userProfile.tokenSession, profileEmail);
 
             contactProfile = JsonConvert.DeserializeObject<UserProfile>(contactProfileString);
 
@@ -827,9 +827,9 @@ namespace TaltaTra
                         selectedDay = position;
                         _buttons[position].SetBackgroundResource(Resource.Color.grey_2);
 
-                        UnitsTransformation baMenCambioAed = new UnitsTransformation();
-                        float widthOfButton = baMenCambioAed.DipToPixel(40);
-                        float heightOfButton = baMenCambioAed.DipToPixel(40);
+                        UnitsTransformation unitsTransformation = new UnitsTransformation();
+                        float widthOfButton = unitsTransformation.DipToPixel(40);
+                        float heightOfButton = unitsTransformation.DipToPixel(40);
 
                         // The size is first set to 40 dp and is reset to 50 dp below once
                         // lastButtonPushed points at this button, so the selected button ends up
@@ -847,9 +847,9 @@ namespace TaltaTra
 
                         lastButtonPushed = _buttons[position];
 
-                        baMenCambioAed = new UnitsTransformation();
-                        widthOfButton = baMenCambioAed.DipToPixel(50);
-                        heightOfButton = baMenCambioAed.DipToPixel(50);
+                        unitsTransformation = new UnitsTransformation();
+                        widthOfButton = unitsTransformation.DipToPixel(50);
+                        heightOfButton = unitsTransformation.DipToPixel(50);
 
 
                         lastButtonPushed.LayoutParameters = new LinearLayout.LayoutParams((int)widthOfButton, (int)heightOfButton); //Modyfing the layout of the new pressed button
@@ -1112,9 +1112,9 @@ namespace TaltaTra
                         }
                     }
                 }
-                catch (Exception r)
+                catch (Exception ex)
                 {
-                    Console.WriteLine(r);
+                    Console.WriteLine(ex);
                     return;
                 }
 
@@ -1187,7 +1187,7 @@ namespace TaltaTra
                         }
                     }
 
-                    string caca = await UserFunctions.UploadUserAgendaData(Application.userProfile.email,
+                    string uploadResponse = await UserFunctions.UploadUserAgendaData(Application.userProfile.email,
                                                                                    Application.userProfile.tokenSession,
                                                                                    JsonConvert.SerializeObject(Application.agendaData.personalAgenda));
                     try
@@ -1212,9 +1212,9 @@ namespace TaltaTra
                         string responseToUploadContact = await ContactFunctions.UploadContactAgendaData(Application.userProfile.email, Application.userProfile.tokenSession,
                                                                                    retrievedContactAgendaData.tokenPersAgenda, JsonConvert.SerializeObject(retrievedContactAgenda2), contactProfile.email);
                     }
-                    catch (Exception r)
+                    catch (Exception ex)
                     {
-                        Console.WriteLine(r);
+                        Console.WriteLine(ex);
                         RunOnUiThread(delegate { ProgressDialog.Hide(); });
                         UserSnackbar.SetText("Could not connect to the server. Please, try again in a while").Show();
                         return;
@@ -1913,8 +1913,8 @@ namespace TaltaTra
                     professionView.Visibility = ViewStates.Gone;
                     professionPlaceView.Visibility = ViewStates.Gone;
                     professionSince.Visibility = ViewStates.Gone;
-                    LinearLayout profesionLayoutThingy = view.FindViewById<LinearLayout>(Resource.Id.profesionLayout);
-                    profesionLayoutThingy.Visibility = ViewStates.Gone;
+                    LinearLayout professionLayout = view.FindViewById<LinearLayout>(Resource.Id.profesionLayout);
+                    professionLayout.Visibility = ViewStates.Gone;
                 }
                 else
                 {
