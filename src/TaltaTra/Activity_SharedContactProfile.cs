@@ -38,7 +38,7 @@ namespace TaltaTra
 
         TextView professionView;
         TextView professionPlaceView;
-        TextView professionSince;
+        TextView professionSinceView;
 
         TextView merit_1View;
         TextView merit_2View;
@@ -162,7 +162,7 @@ namespace TaltaTra
 
             professionView = FindViewById<TextView>(Resource.Id.professionView);
             professionPlaceView = FindViewById<TextView>(Resource.Id.professionPlaceView);
-            professionSince = FindViewById<TextView>(Resource.Id.professionSinceView);
+            professionSinceView = FindViewById<TextView>(Resource.Id.professionSinceView);
 
             meritsLayout = FindViewById<LinearLayout>(Resource.Id.meritsLayout);
             skillsLayout = FindViewById<LinearLayout>(Resource.Id.skillsLayout);
@@ -274,7 +274,7 @@ namespace TaltaTra
             {
                 professionView.Visibility = ViewStates.Gone;
                 professionPlaceView.Visibility = ViewStates.Gone;
-                professionSince.Visibility = ViewStates.Gone;
+                professionSinceView.Visibility = ViewStates.Gone;
                 FindViewById<LinearLayout>(Resource.Id.professionLayout).Visibility = ViewStates.Gone;
             }
             else
@@ -283,7 +283,7 @@ namespace TaltaTra
                 professionPlaceView.Text = _userProfile.professionPlace;
                 // professionSince is shown with ToString even when it is zero, unlike the
                 // experience years below.
-                professionSince.Text = _userProfile.professionSince.ToString();
+                professionSinceView.Text = _userProfile.professionSince.ToString();
             }
 
             //Languages

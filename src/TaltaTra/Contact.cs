@@ -1385,7 +1385,7 @@ namespace TaltaTra
             //Professional profile/background
             TextView professionView;
             TextView professionPlaceView;
-            TextView professionSince;
+            TextView professionSinceView;
 
             //Merits and skills details
             TextView merit_1View;
@@ -1521,7 +1521,7 @@ namespace TaltaTra
                 //Professional profile/background
                 professionView = view.FindViewById<TextView>(Resource.Id.HomeScreen_F2_ProfessionView);
                 professionPlaceView = view.FindViewById<TextView>(Resource.Id.HomeScreen_F2_ProfessionPlaceView);
-                professionSince = view.FindViewById<TextView>(Resource.Id.HomeScreen_F2_ProfessionSinceView);
+                professionSinceView = view.FindViewById<TextView>(Resource.Id.HomeScreen_F2_ProfessionSinceView);
                 //Merits and skills details
                 meritsLayout = view.FindViewById<LinearLayout>(Resource.Id.HomeScreen_F2_MeritsLayout);
                 skillsLayout = view.FindViewById<LinearLayout>(Resource.Id.HomeScreen_F2_SkillsLayout);
@@ -1609,14 +1609,14 @@ namespace TaltaTra
                 {
                     professionView.Visibility = ViewStates.Gone;
                     professionPlaceView.Visibility = ViewStates.Gone;
-                    professionSince.Visibility = ViewStates.Gone;
+                    professionSinceView.Visibility = ViewStates.Gone;
                     view.FindViewById<LinearLayout>(Resource.Id.HomeScreen_F2_SinceLayout).Visibility = ViewStates.Gone;
                 }
                 else
                 {
                     professionView.Text = contactProfile.profession;
                     professionPlaceView.Text = contactProfile.professionPlace;
-                    professionSince.Text = contactProfile.professionSince.ToString();
+                    professionSinceView.Text = contactProfile.professionSince.ToString();
                 }
 
                 language_1View.Text = contactProfile.language_1;

@@ -1674,7 +1674,7 @@ namespace TaltaTra
 
             private TextView professionView;
             private TextView professionPlaceView;
-            private TextView professionSince;
+            private TextView professionSinceView;
 
             private TextView merit_1View;
             private TextView merit_2View;
@@ -1822,7 +1822,7 @@ namespace TaltaTra
 
                 professionView = view.FindViewById<TextView>(Resource.Id.profession);
                 professionPlaceView = view.FindViewById<TextView>(Resource.Id.professionPlace);
-                professionSince = view.FindViewById<TextView>(Resource.Id.professionSince);
+                professionSinceView = view.FindViewById<TextView>(Resource.Id.professionSince);
 
                 meritsLayout = view.FindViewById<LinearLayout>(Resource.Id.meritsLayout);
                 skillsLayout = view.FindViewById<LinearLayout>(Resource.Id.skillsLayout);
@@ -1912,7 +1912,7 @@ namespace TaltaTra
                 {
                     professionView.Visibility = ViewStates.Gone;
                     professionPlaceView.Visibility = ViewStates.Gone;
-                    professionSince.Visibility = ViewStates.Gone;
+                    professionSinceView.Visibility = ViewStates.Gone;
                     LinearLayout professionLayout = view.FindViewById<LinearLayout>(Resource.Id.profesionLayout);
                     professionLayout.Visibility = ViewStates.Gone;
                 }
@@ -1920,7 +1920,7 @@ namespace TaltaTra
                 {
                     professionView.Text = contactProfile.profession;
                     professionPlaceView.Text = contactProfile.professionPlace;
-                    professionSince.Text = contactProfile.professionSince.ToString();
+                    professionSinceView.Text = contactProfile.professionSince.ToString();
                 }
 
                 language_1View.Text = contactProfile.language_1;

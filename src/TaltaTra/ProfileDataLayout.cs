@@ -50,7 +50,7 @@ namespace TaltaTra
         // Data view
         private TextView professionView;
         private TextView professionPlaceView;
-        private TextView professionSince;
+        private TextView professionSinceView;
         private TextView merit_1View;
         private TextView merit_2View;
         private TextView merit_3View;
@@ -213,7 +213,7 @@ namespace TaltaTra
             // profession
             professionView = FindViewById<TextView>(Resource.Id.Profession);
             professionPlaceView = FindViewById<TextView>(Resource.Id.ProfessionPlace);
-            professionSince = FindViewById<TextView>(Resource.Id.ProfessionSince);
+            professionSinceView = FindViewById<TextView>(Resource.Id.ProfessionSince);
             // merits
             merit_1View = FindViewById<TextView>(Resource.Id.Merit_1);
             merit_2View = FindViewById<TextView>(Resource.Id.Merit_2);
@@ -290,7 +290,7 @@ namespace TaltaTra
             if (_userProfile.profession == "" || _userProfile.profession == null) {
                 professionView.Visibility = ViewStates.Gone;
                 professionPlaceView.Visibility = ViewStates.Gone;
-                professionSince.Visibility = ViewStates.Gone;
+                professionSinceView.Visibility = ViewStates.Gone;
                 FindViewById<LinearLayout>(Resource.Id.ProfessionLayout).Visibility = ViewStates.Gone;
             }
             else {
@@ -298,7 +298,7 @@ namespace TaltaTra
                 professionPlaceView.Text = _userProfile.professionPlace;
                 // professionSince is written via ToString, so a value of 0 shows as "0", unlike
                 // the year fields below, which show blank for 0.
-                professionSince.Text = (_userProfile.professionSince).ToString();
+                professionSinceView.Text = (_userProfile.professionSince).ToString();
             }
 
             // Language
