@@ -114,8 +114,8 @@ namespace TaltaTra
                 // download and upload carry on in the background whatever their outcome.
                 Task.Run(() => GetContactContacts());
 
-                Intent rateMeeting = new Intent(this, typeof(MainScreen));
-                this.StartActivity(rateMeeting);
+                Intent intent = new Intent(this, typeof(MainScreen));
+                this.StartActivity(intent);
             };
         }
 

@@ -128,8 +128,8 @@ namespace TaltaTra
             };
             restorePasswordLink.Click += delegate (object sender, EventArgs e)
             {
-                CustomDialogFragment newSkillDialogFragment = new CustomDialogFragment(this);
-                newSkillDialogFragment.Show(FragmentManager, "Send ContactDialog");
+                CustomDialogFragment restorePasswordDialogFragment = new CustomDialogFragment(this);
+                restorePasswordDialogFragment.Show(FragmentManager, "Send ContactDialog");
             };
             registerButton.Click += RegisterButtonAction;
 

@@ -148,10 +148,10 @@ namespace TaltaTra
                         interest_2 = _userProfile.interest_2,
                         interest_3 = _userProfile.interest_3
                     };
-                    Intent transaction = new Intent(this, typeof(Contact));
+                    Intent intent = new Intent(this, typeof(Contact));
                     string dataProfile = Newtonsoft.Json.JsonConvert.SerializeObject(tempProfile);
-                    transaction.PutExtra("tarjetUserProfile", dataProfile);
-                    StartActivity(transaction);
+                    intent.PutExtra("tarjetUserProfile", dataProfile);
+                    StartActivity(intent);
                 }
             };
 
