@@ -328,7 +328,7 @@ namespace TaltaTra
                             else
                                 Console.WriteLine("not checked");
                             Intent intent = new Intent(this, typeof(TaltaTra.Scripts.Activities.SplashEventImage));
-                            ((Activity)this).StartActivity(intent);
+                            StartActivity(intent);
                             RunOnUiThread(() => ProgressDialog.Hide());
 
                         }
@@ -513,7 +513,7 @@ namespace TaltaTra
                             Console.WriteLine("");
 
                             Intent intent = new Intent(this, typeof(TaltaTra.Scripts.Activities.SplashEventImage));
-                            ((Activity)this).StartActivity(intent);
+                            StartActivity(intent);
                             RunOnUiThread(() => ProgressDialog.Hide());
 
                         }
