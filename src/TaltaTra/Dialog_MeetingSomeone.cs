@@ -1570,17 +1570,13 @@ namespace TaltaTra
                     {
                         // For a portrait map, this scale makes the width fill the container, for
                         // example 1080 / 2000 = 0.54. The "* 100 / 100" does not change the value.
-                        float tmp = containerWidth * 100 / mapWidth / 100;
-
-                        _scaleFactor = tmp;
+                        _scaleFactor = containerWidth * 100 / mapWidth / 100;
                         _minimunScaleFactor = _scaleFactor;
                         _maximunScaleFactor = _minimunScaleFactor + 2.5f;
                     }
                     else if (mapHeight <= mapWidth)
                     {
-                        float tmp = containerHeight * 100 / mapHeight / 100;
-
-                        _scaleFactor = tmp;
+                        _scaleFactor = containerHeight * 100 / mapHeight / 100;
                         _minimunScaleFactor = _scaleFactor;
                         _maximunScaleFactor = _minimunScaleFactor + 2.5f;
                     }

@@ -273,8 +273,7 @@ namespace TaltaTra
             if (_userProfile.imageUrl != "" && _userProfile.imageUrl != null) {
                 // imageUrl holds Base64 image bytes, not a URL; invalid Base64 throws
                 // FormatException here.
-                var image = _userProfile.imageUrl;
-                var imageBytes = Convert.FromBase64String(image);
+                var imageBytes = Convert.FromBase64String(_userProfile.imageUrl);
                 // DecodeByteArray returns null for bytes that are not a bitmap, which then clears
                 // the image.
                 var temporaryImage = BitmapFactory.DecodeByteArray(imageBytes, 0, imageBytes.Length);
