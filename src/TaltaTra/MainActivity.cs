@@ -563,7 +563,7 @@ namespace TaltaTra
             {
                 Dialog.Window.RequestFeature(WindowFeatures.NoTitle);
 
-                Dialog.Window.SetLayout(-2, -2);
+                Dialog.Window.SetLayout(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
 
                 inflater = LayoutInflater.From(context);
                 View backgroundView = inflater.Inflate(Resource.Layout.restore_password_dialog, null, true);
@@ -661,7 +661,7 @@ namespace TaltaTra
 
             public override void OnResume()
             {
-                Dialog.Window.SetLayout(PlayingWithScreenSize.GetPxWidthPerPercentage(context, 85), -2);
+                Dialog.Window.SetLayout(PlayingWithScreenSize.GetPxWidthPerPercentage(context, 85), ViewGroup.LayoutParams.WrapContent);
                 Dialog.Window.SetBackgroundDrawable(new Android.Graphics.Drawables.ColorDrawable(Android.Graphics.Color.Transparent));
                 SetStyle(DialogFragmentStyle.NoFrame, Android.Resource.Style.Theme);
                 base.OnResume();
