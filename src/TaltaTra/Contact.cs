@@ -846,7 +846,7 @@ namespace TaltaTra
                 _buttons[position].Id = position;
                 _buttons[position].SetTextSize(ComplexUnitType.Sp, 17f);
 
-                Android.Graphics.Drawables.Drawable _bc = _buttons[position].Background;
+                Android.Graphics.Drawables.Drawable defaultBackground = _buttons[position].Background;
                 _buttons[position].Click += delegate (object s, EventArgs e)
                 {
                     // Clicking the selected day again does nothing, so the day fragment is not
@@ -861,10 +861,10 @@ namespace TaltaTra
 
                         if (lastButtonPushed != null)
                         {
-                            // _bc is the default background of this button, captured when it was
+                            // defaultBackground is this button's background, captured when it was
                             // made, and it is used to restore whichever button was selected
                             // before.
-                            lastButtonPushed.Background = _bc;
+                            lastButtonPushed.Background = defaultBackground;
                             lastButtonPushed.SetTextColor(new Color(Android.Support.V4.Content.ContextCompat.GetColor(this.Activity, Resource.Color.coralColor)));
                         }
                         lastButtonPushed = _buttons[position];

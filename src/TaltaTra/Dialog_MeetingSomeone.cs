@@ -817,7 +817,7 @@ namespace TaltaTra
                 _buttons[position].SetTextSize(Android.Util.ComplexUnitType.Sp, 17);
                 // The default background is kept so that it can be restored on the previously
                 // selected button.
-                Drawable _bc = _buttons[position].Background;
+                Drawable defaultBackground = _buttons[position].Background;
 
                 _buttons[position].Click += (s, e) =>
                 {
@@ -841,7 +841,7 @@ namespace TaltaTra
 
                         if (lastButtonPushed != null)
                         {
-                            lastButtonPushed.Background = _bc;
+                            lastButtonPushed.Background = defaultBackground;
                             lastButtonPushed.SetTextColor(new Color(Android.Support.V4.Content.ContextCompat.GetColor(this.Activity, Resource.Color.grey_2)));
                         }
 
