@@ -60,7 +60,7 @@ namespace TaltaTra {
 			/// This shows the progress dialog while data loads. ShowResults hides it again, so
 			/// every call here needs a matching ShowResults call.
 			/// </summary>
-			void RunOnUiThread() {
+			void ShowLoadingDialog() {
 				currentActivity.ProgressDialog.SetMessage("Retrieving data...");
 				currentActivity.ProgressDialog.Show();
                 }
@@ -543,7 +543,7 @@ namespace TaltaTra {
                 }
                 /// <summary>
                 /// This puts the loaded adapter on the list, changes the heading, and closes the
-                /// dialog that was opened in RunOnUiThread.
+                /// dialog that was opened in ShowLoadingDialog.
                 /// </summary>
                 void ShowResults() {
                     listView.Adapter = _adapter;

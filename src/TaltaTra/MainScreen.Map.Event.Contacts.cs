@@ -652,7 +652,7 @@ namespace TaltaTra
                     {
                         Dismiss();
                     };
-                    ScanAsync();
+                    ListStands();
                     return view;
                 }
                 public override void OnResume()
@@ -665,7 +665,7 @@ namespace TaltaTra
                     base.OnResume();
                 }
 
-                public void ScanAsync()
+                public void ListStands()
                 {
                     List<CompleteMapInfo.Stand> stands = new List<CompleteMapInfo.Stand>();
                     // Lists the stands of the area picked on the map's spinner, in their stored
@@ -785,7 +785,7 @@ namespace TaltaTra
         public partial class Contacts : Android.App.Fragment
         {
             ListView contactsListView;
-            View eventView;
+            View contactsView;
             UserProfile renewedUserProfile;
             Activity parentActivity;
             public static Android.App.Fragment currentFragment;
@@ -808,7 +808,7 @@ namespace TaltaTra
             }
             public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle bundle)
             {
-                eventView = inflater.Inflate(Resource.Layout.fragment_connections, container, false);
+                contactsView = inflater.Inflate(Resource.Layout.fragment_connections, container, false);
                 if(Application.LoadingStates.ContactsLoaded)
                 {
                     Init();
@@ -822,7 +822,7 @@ namespace TaltaTra
                     });
                     Application.LoadingStates.OnContactsLoaded += Init;
                 }
-                return eventView;
+                return contactsView;
             }
 
             public override void OnDestroy()
@@ -835,7 +835,7 @@ namespace TaltaTra
             #region Methods
             void Init(bool result = true)
             {
-                contactsListView = eventView.FindViewById<ListView>(Resource.Id.connectionsListView);
+                contactsListView = contactsView.FindViewById<ListView>(Resource.Id.connectionsListView);
                 Application.CurrentFragment = this;
                 currentFragment = this;
                 // Posting LoadData to the UI thread only starts it. The progress dialog is hidden
