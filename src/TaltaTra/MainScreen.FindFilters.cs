@@ -165,7 +165,7 @@ namespace TaltaTra {
                         // so each later collapse reuses the same delegate. The layout is set to
                         // Gone only after the slide has reached zero, so it stops taking up space
                         // without cutting the animation short.
-                        mAnimatorDown.AnimationEnd += _updateEventHandler ?? (_updateEventHandler = (IntentSender, arg) => { mLinearLayout.Visibility = ViewStates.Gone; });
+                        mAnimatorDown.AnimationEnd += _updateEventHandler ?? (_updateEventHandler = (animator, arg) => { mLinearLayout.Visibility = ViewStates.Gone; });
                     }
                 }
                 void ClickHandlerFilterName(object s, EventArgs e){
@@ -179,7 +179,7 @@ namespace TaltaTra {
                     // This handler is attached only to the first container slide. After that slide
                     // ends, the chosen panel is animated again from its new laid-out Height to its
                     // MeasuredHeight.
-                    EventHandler firstUpdateEventHandler = new EventHandler((IntentSender, arg) => {
+                    EventHandler firstUpdateEventHandler = new EventHandler((animator, arg) => {
                         nameFilterLayout.Visibility = ViewStates.Visible;
                         mAnimator = NameFilterAnimator(nameFilterLayout.Height, nameFilterLayout.MeasuredHeight);
                         mAnimator.Start();
@@ -233,7 +233,7 @@ namespace TaltaTra {
 				    professionFilterLayout.Visibility = ViewStates.Visible;
                     mAnimator = ProfesionFilterAnimator(professionFilterLayout.Height, professionFilterLayout.MeasuredHeight);
 				    mAnimator.Start();
-                    EventHandler updateEventHandler = new EventHandler((IntentSender, arg) => {
+                    EventHandler updateEventHandler = new EventHandler((animator, arg) => {
                         professionFilterLayout.Visibility = ViewStates.Visible;
                         mAnimator = ProfesionFilterAnimator(professionFilterLayout.Height, professionFilterLayout.MeasuredHeight);
                         mAnimator.Start();
@@ -277,7 +277,7 @@ namespace TaltaTra {
 				    educationFilterLayout.Visibility = ViewStates.Visible;
                     mAnimator = EducationFilterAnimator(educationFilterLayout.Height, educationFilterLayout.MeasuredHeight);
 				    mAnimator.Start();
-                    EventHandler updateEventHandler = new EventHandler((IntentSender, arg) => {
+                    EventHandler updateEventHandler = new EventHandler((animator, arg) => {
                         educationFilterLayout.Visibility = ViewStates.Visible;
                         mAnimator = EducationFilterAnimator(educationFilterLayout.Height, educationFilterLayout.MeasuredHeight);
                         mAnimator.Start();
@@ -321,7 +321,7 @@ namespace TaltaTra {
 				    skillsFilterLayout.Visibility = ViewStates.Visible;
                     mAnimator = SkillsFilterAnimator(skillsFilterLayout.Height, skillsFilterLayout.MeasuredHeight);
 				    mAnimator.Start();
-                    EventHandler updateEventHandler = new EventHandler((IntentSender, arg) => {
+                    EventHandler updateEventHandler = new EventHandler((animator, arg) => {
                         skillsFilterLayout.Visibility = ViewStates.Visible;
                         mAnimator = SkillsFilterAnimator(skillsFilterLayout.Height, skillsFilterLayout.MeasuredHeight);
                         mAnimator.Start();
@@ -365,7 +365,7 @@ namespace TaltaTra {
 				    languageFilterLayout.Visibility = ViewStates.Visible;
                     mAnimator = LanguageFilterAnimator(languageFilterLayout.Height, languageFilterLayout.MeasuredHeight);
 				    mAnimator.Start();
-                    EventHandler updateEventHandler = new EventHandler((IntentSender, arg) => {
+                    EventHandler updateEventHandler = new EventHandler((animator, arg) => {
                         languageFilterLayout.Visibility = ViewStates.Visible;
                         mAnimator = LanguageFilterAnimator(languageFilterLayout.Height, languageFilterLayout.MeasuredHeight);
                         mAnimator.Start();
@@ -409,7 +409,7 @@ namespace TaltaTra {
 				    interestsFilterLayout.Visibility = ViewStates.Visible;
                     mAnimator = InterestsFilterAnimator(interestsFilterLayout.Height, interestsFilterLayout.MeasuredHeight);
 				    mAnimator.Start();
-                    EventHandler updateEventHandler = new EventHandler((IntentSender, arg) => {
+                    EventHandler updateEventHandler = new EventHandler((animator, arg) => {
                         interestsFilterLayout.Visibility = ViewStates.Visible;
                         mAnimator = InterestsFilterAnimator(interestsFilterLayout.Height, interestsFilterLayout.MeasuredHeight);
                         mAnimator.Start();
@@ -454,7 +454,7 @@ namespace TaltaTra {
                 /// new one. The Education, Skills, Language and Interests handlers below follow the
                 /// same steps.
                 /// </summary>
-                void ProfessionFilterClosedHandler(object IntentSender, EventArgs arg) {
+                void ProfessionFilterClosedHandler(object animator, EventArgs arg) {
                     professionFilterLayout.Visibility = ViewStates.Gone;
                     var toDpHeight = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
                     var toDpWidth = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
@@ -485,7 +485,7 @@ namespace TaltaTra {
                 /// This is the end handler for the education close animation. It hides the panel
                 /// and then shrinks the container to its new measured height.
                 /// </summary>
-                void EducationFilterClosedHandler(object IntentSender, EventArgs arg) {
+                void EducationFilterClosedHandler(object animator, EventArgs arg) {
                     educationFilterLayout.Visibility = ViewStates.Gone;
                     var toDpHeight = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
                     var toDpWidth = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
@@ -501,7 +501,7 @@ namespace TaltaTra {
                     mAnimator.AnimationEnd += SkillsFilterClosedHandler;
                     selectFilter_Spinner.SetSelection(0);
                 }
-                void SkillsFilterClosedHandler(object IntentSender, EventArgs arg) {
+                void SkillsFilterClosedHandler(object animator, EventArgs arg) {
                     skillsFilterLayout.Visibility = ViewStates.Gone;
                     var toDpHeight = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
                     var toDpWidth = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
@@ -517,7 +517,7 @@ namespace TaltaTra {
                     mAnimator.AnimationEnd += LanguageFilterClosedHandler;
                     selectFilter_Spinner.SetSelection(0);
                 }
-                void LanguageFilterClosedHandler(object IntentSender, EventArgs arg) {
+                void LanguageFilterClosedHandler(object animator, EventArgs arg) {
                     languageFilterLayout.Visibility = ViewStates.Gone;
                     var toDpHeight = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
                     var toDpWidth = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
@@ -533,7 +533,7 @@ namespace TaltaTra {
                     mAnimator.AnimationEnd += InterestsFilterClosedHandler;
                     selectFilter_Spinner.SetSelection(0);
                 }
-                void InterestsFilterClosedHandler(object IntentSender, EventArgs arg) {
+                void InterestsFilterClosedHandler(object animator, EventArgs arg) {
                     interestsFilterLayout.Visibility = ViewStates.Gone;
                     var toDpHeight = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
                     var toDpWidth = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);

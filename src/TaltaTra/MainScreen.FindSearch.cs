@@ -159,7 +159,7 @@ namespace TaltaTra
                                 // The filter becomes visible and opens only after the container
                                 // has made room. Starting both at once would slide the filter into
                                 // space that does not exist yet.
-                                mExpandBeforeAnimator.AnimationEnd += delegate (Object IntentSender, EventArgs arg)
+                                mExpandBeforeAnimator.AnimationEnd += delegate (Object animator, EventArgs arg)
                                 {
                                     nameFilterLayout.Visibility = ViewStates.Visible;
 
@@ -186,7 +186,7 @@ namespace TaltaTra
 
                                 var mExpandBeforeAnimator = SlideAnimator(mLinearLayout.Height, (mLinearLayout.MeasuredHeight + professionFilterLayout.MeasuredHeight));
                                 mExpandBeforeAnimator.Start();
-                                mExpandBeforeAnimator.AnimationEnd += delegate (Object IntentSender, EventArgs arg)
+                                mExpandBeforeAnimator.AnimationEnd += delegate (Object animator, EventArgs arg)
                                 {
                                     professionFilterLayout.Visibility = ViewStates.Visible;
 
@@ -212,7 +212,7 @@ namespace TaltaTra
 
                                 var mExpandBeforeAnimator = SlideAnimator(mLinearLayout.Height, (mLinearLayout.MeasuredHeight + educationFilterLayout.MeasuredHeight));
                                 mExpandBeforeAnimator.Start();
-                                mExpandBeforeAnimator.AnimationEnd += delegate (Object IntentSender, EventArgs arg)
+                                mExpandBeforeAnimator.AnimationEnd += delegate (Object animator, EventArgs arg)
                                 {
                                     educationFilterLayout.Visibility = ViewStates.Visible;
 
@@ -238,7 +238,7 @@ namespace TaltaTra
 
                                 var mExpandBeforeAnimator = SlideAnimator(mLinearLayout.Height, (mLinearLayout.MeasuredHeight + skillsFilterLayout.MeasuredHeight));
                                 mExpandBeforeAnimator.Start();
-                                mExpandBeforeAnimator.AnimationEnd += delegate (Object IntentSender, EventArgs arg)
+                                mExpandBeforeAnimator.AnimationEnd += delegate (Object animator, EventArgs arg)
                                 {
                                     skillsFilterLayout.Visibility = ViewStates.Visible;
 
@@ -264,7 +264,7 @@ namespace TaltaTra
 
                                 var mExpandBeforeAnimator = SlideAnimator(mLinearLayout.Height, (mLinearLayout.MeasuredHeight + languageFilterLayout.MeasuredHeight));
                                 mExpandBeforeAnimator.Start();
-                                mExpandBeforeAnimator.AnimationEnd += delegate (Object IntentSender, EventArgs arg)
+                                mExpandBeforeAnimator.AnimationEnd += delegate (Object animator, EventArgs arg)
                                 {
                                     languageFilterLayout.Visibility = ViewStates.Visible;
 
@@ -290,7 +290,7 @@ namespace TaltaTra
 
                                 var mExpandBeforeAnimator = SlideAnimator(mLinearLayout.Height, (mLinearLayout.MeasuredHeight + interestsFilterLayout.MeasuredHeight));
                                 mExpandBeforeAnimator.Start();
-                                mExpandBeforeAnimator.AnimationEnd += delegate (Object IntentSender, EventArgs arg)
+                                mExpandBeforeAnimator.AnimationEnd += delegate (Object animator, EventArgs arg)
                                 {
                                     interestsFilterLayout.Visibility = ViewStates.Visible;
 
@@ -322,7 +322,7 @@ namespace TaltaTra
                     int measuredHeight = nameFilterLayout.MeasuredHeight + nameFilterLayout.PaddingBottom + nameFilterLayout.PaddingTop;
                     var Collapse = NameFilterAnimator(measuredHeight, 0);
                     Collapse.Start();
-                    Collapse.AnimationEnd += (IntentSender, arg) =>
+                    Collapse.AnimationEnd += (animator, arg) =>
                     {
                         // The filter is only marked Gone after its height has reached 0, so it
                         // does not vanish in the middle of the slide.
@@ -352,7 +352,7 @@ namespace TaltaTra
                     // shrink the container.
                     var Collapse = ProfesionFilterAnimator(measuredHeight, 0);
                     Collapse.Start();
-                    Collapse.AnimationEnd += (IntentSender, arg) =>
+                    Collapse.AnimationEnd += (animator, arg) =>
                     {
                         professionFilterLayout.Visibility = ViewStates.Gone;
 
@@ -374,7 +374,7 @@ namespace TaltaTra
                     // Same collapse order as the name filter.
                     var Collapse = EducationFilterAnimator(measuredHeight, 0);
                     Collapse.Start();
-                    Collapse.AnimationEnd += (IntentSender, arg) =>
+                    Collapse.AnimationEnd += (animator, arg) =>
                     {
                         educationFilterLayout.Visibility = ViewStates.Gone;
 
@@ -395,7 +395,7 @@ namespace TaltaTra
                     // Same collapse order as the name filter.
                     var Collapse = SkillsFilterAnimator(measuredHeight, 0);
                     Collapse.Start();
-                    Collapse.AnimationEnd += (IntentSender, arg) =>
+                    Collapse.AnimationEnd += (animator, arg) =>
                     {
                         skillsFilterLayout.Visibility = ViewStates.Gone;
 
@@ -416,7 +416,7 @@ namespace TaltaTra
                     // Same collapse order as the name filter.
                     var Collapse = LanguageFilterAnimator(measuredHeight, 0);
                     Collapse.Start();
-                    Collapse.AnimationEnd += (IntentSender, arg) =>
+                    Collapse.AnimationEnd += (animator, arg) =>
                     {
                         languageFilterLayout.Visibility = ViewStates.Gone;
 
@@ -437,7 +437,7 @@ namespace TaltaTra
                     // Same collapse order as the name filter.
                     var Collapse = InterestsFilterAnimator(measuredHeight, 0);
                     Collapse.Start();
-                    Collapse.AnimationEnd += (IntentSender, arg) =>
+                    Collapse.AnimationEnd += (animator, arg) =>
                     {
                         interestsFilterLayout.Visibility = ViewStates.Gone;
 
@@ -552,7 +552,7 @@ namespace TaltaTra
                             var mExpandAnimator = SlideAnimator(mCollapsedHeight, mExpandedHeight);
                             mLinearLayout.Visibility = ViewStates.Visible;
                             mExpandAnimator.Start();
-                            mExpandAnimator.AnimationEnd += delegate (Object IntentSender, EventArgs arg)
+                            mExpandAnimator.AnimationEnd += delegate (Object animator, EventArgs arg)
                             {
                                 // The panel is already visible; it stays so once the height
                                 // animation completes.
@@ -567,7 +567,7 @@ namespace TaltaTra
                             // it.
                             var mCollapseAnimator = SlideAnimator(measuredHeight, 0);
                             mCollapseAnimator.Start();
-                            mCollapseAnimator.AnimationEnd += delegate (Object IntentSender, EventArgs arg)
+                            mCollapseAnimator.AnimationEnd += delegate (Object animator, EventArgs arg)
                             {
                                 mLinearLayout.Visibility = ViewStates.Gone;
                             };
