@@ -42,7 +42,7 @@ namespace TaltaTra
                     _buttons[position].Text = _numberOfDay.ToString();
                     _buttons[position].SetTextSize(Android.Util.ComplexUnitType.Sp, 17);
 
-                    Drawable _bc = _buttons[position].Background;
+                    Drawable defaultBackground = _buttons[position].Background;
 
                     _buttons[position].Click += (s, e) =>
                     {
@@ -52,18 +52,18 @@ namespace TaltaTra
                             _buttons[position].SetHeight(20);
                             _buttons[position].SetBackgroundResource(Resource.Drawable.circleShapeDay_OnPressed);
                             UnitsTransformation _tools = new UnitsTransformation();
-                            float widthInDip = _tools.DipToPixel(40);
-                            float heightInDip = _tools.DipToPixel(40);
-                            _buttons[position].LayoutParameters = new LinearLayout.LayoutParams((int)widthInDip, (int)heightInDip);
+                            float widthInPx = _tools.DipToPixel(40);
+                            float heightInPx = _tools.DipToPixel(40);
+                            _buttons[position].LayoutParameters = new LinearLayout.LayoutParams((int)widthInPx, (int)heightInPx);
                             _buttons[position].SetTextSize(Android.Util.ComplexUnitType.Sp, 13);
                             _buttons[position].SetTextColor(new Android.Graphics.Color(ContextCompat.GetColor(Activity, Resource.Color.agendaTextDayOn)));
                            
-                            lastButtonPushed.Background = _bc;
+                            lastButtonPushed.Background = defaultBackground;
                             lastButtonPushed.SetTextColor(new Android.Graphics.Color(ContextCompat.GetColor(Activity, Resource.Color.agendaTextDayOff)));
                             _tools = new UnitsTransformation();
-                            widthInDip = _tools.DipToPixel(50);
-                            heightInDip = _tools.DipToPixel(50);
-                            lastButtonPushed.LayoutParameters = new LinearLayout.LayoutParams((int)widthInDip, (int)heightInDip);
+                            widthInPx = _tools.DipToPixel(50);
+                            heightInPx = _tools.DipToPixel(50);
+                            lastButtonPushed.LayoutParameters = new LinearLayout.LayoutParams((int)widthInPx, (int)heightInPx);
                             lastButtonPushed.SetTextSize(Android.Util.ComplexUnitType.Sp, 17);
                             lastButtonPushed = _buttons[position];
 
@@ -221,7 +221,7 @@ namespace TaltaTra
                     // The default background is captured before any click. On a click it is given
                     // to the previously pressed button to undo its highlight, which works because
                     // all day buttons share one style.
-                    Drawable _bc = _buttons[position].Background;
+                    Drawable defaultBackground = _buttons[position].Background;
 
                     _buttons[position].Click += (s, e) =>
                     {
@@ -234,21 +234,21 @@ namespace TaltaTra
                             Application.selectedDay = position;
                             _buttons[position].SetBackgroundResource(Resource.Drawable.circleShapeDay_OnPressed);
                             UnitsTransformation _tools = new UnitsTransformation();
-                            float widthInDip = _tools.DipToPixel(40);
-                            float heightInDip = _tools.DipToPixel(40);
+                            float widthInPx = _tools.DipToPixel(40);
+                            float heightInPx = _tools.DipToPixel(40);
                             // The selected day shrinks to 40 dp with 13 sp text. The previous one
                             // goes back to 50 dp with 17 sp text, matching the size given in
                             // OnCreateView.
-                            _buttons[position].LayoutParameters = new LinearLayout.LayoutParams((int)widthInDip, (int)heightInDip);
+                            _buttons[position].LayoutParameters = new LinearLayout.LayoutParams((int)widthInPx, (int)heightInPx);
                             _buttons[position].SetTextSize(Android.Util.ComplexUnitType.Sp, 13);
                             _buttons[position].SetTextColor(new Android.Graphics.Color(ContextCompat.GetColor(Activity, Resource.Color.agendaTextDayOn)));
                            
-                            lastButtonPushed.Background = _bc;
+                            lastButtonPushed.Background = defaultBackground;
                             lastButtonPushed.SetTextColor(new Android.Graphics.Color(ContextCompat.GetColor(Activity, Resource.Color.agendaTextDayOff)));
                             _tools = new UnitsTransformation();
-                            widthInDip = _tools.DipToPixel(50);
-                            heightInDip = _tools.DipToPixel(50);
-                            lastButtonPushed.LayoutParameters = new LinearLayout.LayoutParams((int)widthInDip, (int)heightInDip);
+                            widthInPx = _tools.DipToPixel(50);
+                            heightInPx = _tools.DipToPixel(50);
+                            lastButtonPushed.LayoutParameters = new LinearLayout.LayoutParams((int)widthInPx, (int)heightInPx);
                             lastButtonPushed.SetTextSize(Android.Util.ComplexUnitType.Sp, 17);
                             lastButtonPushed = _buttons[position];
 
@@ -313,15 +313,15 @@ namespace TaltaTra
                                 var day = DateTime.Now.ToLocalTime().Day;
                                 if (Application.agendaData.personalAgenda.dayData[Application.selectedDay].dayNumber == day)
                                 {
-                                    TimeSpan parse = TimeSpan.Parse(hourMin);
+                                    TimeSpan now = TimeSpan.Parse(hourMin);
                                     // When now is after timeFrom and at or before timeTo, a cell
                                     // running from timeFrom to now is inserted. For an event from
                                     // 10:00 to 12:00 seen at 10:45, the cell covers 10:00–10:45.
                                     // An event that has not started, or has already ended, gets no
                                     // cell.
-                                    if (parse <= dayData.calendarEvent[i].timeTo)
+                                    if (now <= dayData.calendarEvent[i].timeTo)
                                     {
-                                        if (parse > dayData.calendarEvent[i].timeFrom)
+                                        if (now > dayData.calendarEvent[i].timeFrom)
                                         {
                                             Application.calendarManager.IntroduceEvent(dayData, Application.calendarManager.CreateUselessCell(dayData.calendarEvent[i].timeFrom, timeInterval));
                                         }
@@ -403,10 +403,10 @@ namespace TaltaTra
                                 var day = DateTime.Now.ToLocalTime().Day;
                                 if (Application.agendaData.personalAgenda.dayData[Application.selectedDay].dayNumber == day)
                                 {
-                                    TimeSpan parse = TimeSpan.Parse(hourMin);
-                                    if (parse <= dayData.calendarEvent[i].timeTo)
+                                    TimeSpan now = TimeSpan.Parse(hourMin);
+                                    if (now <= dayData.calendarEvent[i].timeTo)
                                     {
-                                        if (parse > dayData.calendarEvent[i].timeFrom)
+                                        if (now > dayData.calendarEvent[i].timeFrom)
                                         {
                                             Application.calendarManager.IntroduceEvent(dayData, Application.calendarManager.CreateUselessCell(dayData.calendarEvent[i].timeFrom, timeInterval));
                                         }
@@ -442,10 +442,10 @@ namespace TaltaTra
                     #endregion
 
                     if (personal) {
-                        var DaysListAdapter = new Adapters.DaysListAdapter(this, this.Activity, dayData.calendarEvent, personal, null,false, null, false, null);
-                        agendaListView.Adapter = DaysListAdapter;
+                        var adapter = new Adapters.DaysListAdapter(this, this.Activity, dayData.calendarEvent, personal, null,false, null, false, null);
+                        agendaListView.Adapter = adapter;
 
-                        DaysListAdapter.NotifyDataSetChanged();
+                        adapter.NotifyDataSetChanged();
                     }
                 }
 
