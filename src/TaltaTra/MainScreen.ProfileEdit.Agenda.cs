@@ -517,11 +517,11 @@ namespace TaltaTra
 
 
 
-									string str = await Tools.CommunitactionTools.ServerConnection.UserFunctions.ChangePassword(Application.userProfile.email, Application.userProfile.tokenSession,oldPass.Text, newPass1.Text);
+									string reply = await Tools.CommunitactionTools.ServerConnection.UserFunctions.ChangePassword(Application.userProfile.email, Application.userProfile.tokenSession,oldPass.Text, newPass1.Text);
                                     // Only this exact reply string counts as a wrong old password,
                                     // and an empty one as a failed request. Any other reply is
                                     // treated as success and closes the dialog.
-                                    if (str != "old password doesnt match" && str != "")
+                                    if (reply != "old password doesnt match" && reply != "")
                                     {
                                         context.RunOnUiThread(() =>
                                         {
@@ -534,7 +534,7 @@ namespace TaltaTra
                                     else
                                     {
                                         context.RunOnUiThread(() => ProgressDialog.Hide());
-                                        Application.UserSnackBar.SetText(str == "" ? "Could not connect to the server. Please, try again in a while" : "Your old password doesn't match").Show();
+                                        Application.UserSnackBar.SetText(reply == "" ? "Could not connect to the server. Please, try again in a while" : "Your old password doesn't match").Show();
                                     }
                                 }
                                 else
@@ -748,19 +748,19 @@ namespace TaltaTra
 			}
 
 			/// <summary>
-			/// v is the agenda to show: 0 for event, 1 for personal. Any other value changes
+			/// agenda is the one to show: 0 for event, 1 for personal. Any other value changes
 			/// nothing, and the transaction is never committed. Each switch replaces the hosted
 			/// fragment with a new instance and swaps which of the title and button views is
 			/// visible.
 			/// </summary>
-			void SwapAgenda(int v, bool restore = false)
+			void SwapAgenda(int agenda, bool restore = false)
 			{
 				var transaction = FragmentManager.BeginTransaction();
 
 				switch (lastAgendaShowed)
 				{
 					case 0: //EVENT
-						switch (v)
+						switch (agenda)
 						{
 							case 0: // EVENT -> EVENT
 								personalAgText.Visibility = ViewStates.Gone;
@@ -785,7 +785,7 @@ namespace TaltaTra
 						}
 						break;
 					case 1: // PERSONAL
-						switch (v)
+						switch (agenda)
 						{
 							case 0:// PERSONAL -> EVENT
 								personalAgText.Visibility = ViewStates.Gone;
