@@ -77,11 +77,11 @@ namespace Adapters
 
                 // When the popup flag is already set, a tap does not select again. The flag is
                 // then set either way.
-                if (!Map.poupUpUp)
+                if (!Map.popUpUp)
                 {
                     Map.currentIMap.SelectStand(item.ID, Map.selectedArea);
                 }
-                Map.poupUpUp = true;
+                Map.popUpUp = true;
             };
             return view;
         }

@@ -43,7 +43,7 @@ namespace TaltaTra
             public static Map currentIMap = null;
             TextView StandsListButton;
             ImageView IMAGEVIEW_PRUEBA;
-            public static bool poupUpUp=false;
+            public static bool popUpUp=false;
             public Spinner areaSpinner;
             View v;
             #endregion
@@ -518,7 +518,7 @@ namespace TaltaTra
                     backButton.Click += (sender, e) =>
                     {
                         Dismiss();
-                        Map.poupUpUp = false;
+                        Map.popUpUp = false;
                     };
                     website.Click += (sender, e) =>
                     {
@@ -532,7 +532,7 @@ namespace TaltaTra
                 public override void OnDismiss(IDialogInterface dialog)
                 {
                     base.OnDismiss(dialog);
-                    Map.poupUpUp = false;
+                    Map.popUpUp = false;
                 }
 
                 public override void OnResume()
