@@ -657,8 +657,8 @@ namespace TaltaTra
                 }
                 public override void OnResume()
                 {
-                    // -1 is MatchParent, so the height fills the screen and the width is 85%.
-                    Dialog.Window.SetLayout(Tools.PlayingWithScreenSize.GetPxWidthPerPercentage(context, 85), -1);
+                    // The height fills the screen and the width is 85%.
+                    Dialog.Window.SetLayout(Tools.PlayingWithScreenSize.GetPxWidthPerPercentage(context, 85), ViewGroup.LayoutParams.MatchParent);
                     Dialog.Window.SetBackgroundDrawable(new ColorDrawable(Android.Graphics.Color.Transparent));
                     SetStyle(DialogFragmentStyle.NoFrame, Android.Resource.Style.Theme);
 
