@@ -114,7 +114,6 @@ namespace TaltaTra
                     v = new GestureRecognizerView(Context);
                     mapFL.AddView(v);
                 };
-                var viewTreeObserver = map.ViewTreeObserver;
                 Activity.RunOnUiThread(()=> ((MainScreen)Activity).ProgressDialog.Hide());
             }
             public void SelectStand(int standId, int standFloor)

@@ -22,7 +22,6 @@ using Tools;
 using Android.Support.Design.Widget;
 using static TaltaTra.MainScreen.Agenda;
 using static TaltaTra.MainScreen.Agenda.EventCalendarFragment;
-using System.Threading.Tasks;
 using DataClasses;
 using Object = Java.Lang.Object;
 
