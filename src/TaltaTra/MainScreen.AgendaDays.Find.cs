@@ -101,7 +101,7 @@ namespace TaltaTra
                 }
             }
 
-            #region PersonalCalendarFragment1
+            #region PersonalCalendarFragment
             public class PersonalCalendarFragment : Android.App.Fragment
             {
                 List<Button> myButtons;

@@ -413,7 +413,7 @@ namespace TaltaTra
 
 
                     // Recomputed because the first-open block may have changed _scaleFactor since
-                    // lines 343 and 344.
+                    // the same two lines at the top of OnDraw.
                     mapHeight = mapImage.IntrinsicHeight * _scaleFactor;
                     mapWidth = mapImage.IntrinsicWidth * _scaleFactor;
                     // These four values are kept for the touch handler: which map pixel sits at
