@@ -45,7 +45,7 @@ namespace TaltaTra
             ImageView IMAGEVIEW_PRUEBA;
             public static bool popUpUp=false;
             public Spinner areaSpinner;
-            View v;
+            View gestureView;
             #endregion
 
             #region Overriden methods
@@ -109,10 +109,10 @@ namespace TaltaTra
                     if (mapFL.ChildCount > 0)
                         mapFL.RemoveAllViews();
                     selectedArea = x.Position;
-                    mapFL.RemoveView(v);
+                    mapFL.RemoveView(gestureView);
                     imageBitmap = Tools.ImageTools.Base64ToBitmap(Application.mapInfo.areaInfo[selectedArea].areaImage);
-                    v = new GestureRecognizerView(Context);
-                    mapFL.AddView(v);
+                    gestureView = new GestureRecognizerView(Context);
+                    mapFL.AddView(gestureView);
                 };
                 Activity.RunOnUiThread(()=> ((MainScreen)Activity).ProgressDialog.Hide());
             }

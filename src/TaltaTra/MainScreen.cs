@@ -671,7 +671,7 @@ namespace TaltaTra
                 {
                     // Only the local time of day is used. The date parts are compared separately
                     // below.
-                    TimeSpan t = new TimeSpan(DateTime.Now.ToLocalTime().Hour, DateTime.Now.ToLocalTime().Minute, DateTime.Now.ToLocalTime().Second);
+                    TimeSpan now = new TimeSpan(DateTime.Now.ToLocalTime().Hour, DateTime.Now.ToLocalTime().Minute, DateTime.Now.ToLocalTime().Second);
 
                     for (int i = 0; i < Application.notifications.Count; ++i)
                     {
@@ -679,7 +679,7 @@ namespace TaltaTra
                         {
                             if (Application.notifications[i].selectedCell != null)
                             {
-                                int m = DateTime.Now.ToLocalTime().Month;
+                                int month = DateTime.Now.ToLocalTime().Month;
                                 // A meeting counts as past when its month is earlier than the
                                 // current month, and never in a later month. In the current month,
                                 // the agenda day number is compared with today. On the same day,
@@ -687,18 +687,18 @@ namespace TaltaTra
                                 // day 12, a meeting on day 12 ending at 14:00 becomes
                                 // "Meeting_end". Years are never compared, so a meeting in
                                 // December is not seen as past in January.
-                                if (Application.notifications[i].selectedCell.retrievedMonth == m)
+                                if (Application.notifications[i].selectedCell.retrievedMonth == month)
                                 {
 
 
-                                    int d = DateTime.Now.ToLocalTime().Day;
+                                    int today = DateTime.Now.ToLocalTime().Day;
                                     // notifications[i].day is an index into dayData, not a day of
                                     // the month. An index outside the agenda throws.
-                                    if (Application.agendaData.eventAgenda.dayData[Application.notifications[i].day].dayNumber >= d)
+                                    if (Application.agendaData.eventAgenda.dayData[Application.notifications[i].day].dayNumber >= today)
                                     {
-                                        if (Application.agendaData.eventAgenda.dayData[Application.notifications[i].day].dayNumber == d)
+                                        if (Application.agendaData.eventAgenda.dayData[Application.notifications[i].day].dayNumber == today)
                                         {
-                                            if (Application.notifications[i].selectedCell.timeTo <= t)
+                                            if (Application.notifications[i].selectedCell.timeTo <= now)
                                             {
                                                 // The entry is replaced, not edited. The new entry
                                                 // keeps the posting time, and its sender is the user
@@ -721,10 +721,10 @@ namespace TaltaTra
                                     }
                                     else
                                     {
-                                        if (Application.agendaData.eventAgenda.dayData[Application.notifications[i].day].dayNumber < d)
+                                        if (Application.agendaData.eventAgenda.dayData[Application.notifications[i].day].dayNumber < today)
                                         {
                                             System.Console.WriteLine(Application.notifications[i].day);
-                                            System.Console.WriteLine(d);
+                                            System.Console.WriteLine(today);
                                             NotificationsData old = Application.notifications[i];
                                             NotificationsData diffNotification = new NotificationsData()
                                             {
@@ -742,7 +742,7 @@ namespace TaltaTra
                                 }
                                 else
                                 {
-                                    if (Application.notifications[i].selectedCell.retrievedMonth < m)
+                                    if (Application.notifications[i].selectedCell.retrievedMonth < month)
                                     {
                                         NotificationsData old = Application.notifications[i];
                                         NotificationsData diffNotification = new NotificationsData()
