@@ -319,8 +319,8 @@ namespace Adapters
                                 // below then runs off it.
                                 context.RunOnUiThread(() =>
                                 {
-                                    ((AlertDialog)ProgressDialog).SetMessage("Saving on cloud...");
-                                    ((Dialog)ProgressDialog).Show();
+                                    ProgressDialog.SetMessage("Saving on cloud...");
+                                    ProgressDialog.Show();
                                 });
                                 Task.Run(async () =>
                                 {
@@ -379,14 +379,14 @@ namespace Adapters
                                         // three checks matches the current activity.
                                         if (Application.CurrentActivity == MainScreen.currentActivity)
                                             context.RunOnUiThread(() => {
-                                                ((AlertDialog)ProgressDialog).Dismiss();
+                                                ProgressDialog.Dismiss();
                                                 NotifyDataSetChanged();
                                                 ((MainScreen.Agenda.DayFragment)parentFragment).ReloadFinalCalendar();
                                             });
 
                                         if (Application.CurrentActivity == Contact.currentContactClass)
                                             context.RunOnUiThread(async () => {
-                                                ((AlertDialog)ProgressDialog).Dismiss();
+                                                ProgressDialog.Dismiss();
                                                 // On contact and meeting-request screens, the event
                                                 // is also removed from the displayed dayDatas by row
                                                 // position, because that list is separate from the
@@ -398,7 +398,7 @@ namespace Adapters
 
                                         if (Application.CurrentActivity == IncomingMeetingRequest.CurrentMeetingRequestActivity)
                                             context.RunOnUiThread(async () => {
-                                                ((AlertDialog)ProgressDialog).Dismiss();
+                                                ProgressDialog.Dismiss();
                                                 calendarManager.RemoveEvent(dayDatas, _position);
                                                 NotifyDataSetChanged();
                                                 await ((IncomingMeetingRequest)context).Refresh();
@@ -432,8 +432,8 @@ namespace Adapters
                             {
                                 context.RunOnUiThread(() =>
                                 {
-                                    ((AlertDialog)ProgressDialog).SetMessage("Saving on cloud...");
-                                    ((Dialog)ProgressDialog).Show();
+                                    ProgressDialog.SetMessage("Saving on cloud...");
+                                    ProgressDialog.Show();
                                 });
                                 Task.Run(async () =>
                                 {
@@ -471,7 +471,7 @@ namespace Adapters
                                     }
                                     if (showSnack)
                                     {
-                                        context.RunOnUiThread(() => ((AlertDialog)ProgressDialog).Dismiss());
+                                        context.RunOnUiThread(() => ProgressDialog.Dismiss());
 
                                         UserSnackBar.SetText("You have events in your personal agenda at the Selected Time").Show();
                                         // Returns before any change, so the personal agenda stays
@@ -506,7 +506,7 @@ namespace Adapters
                                         UserSnackBar.SetText("Could not connect to the server. Please, try again in a while").Show();
                                     }
 
-                                    context.RunOnUiThread(() => { ((AlertDialog)ProgressDialog).Dismiss(); });
+                                    context.RunOnUiThread(() => { ProgressDialog.Dismiss(); });
                                 });
                             };
 
@@ -564,8 +564,8 @@ namespace Adapters
                                     {
                                         context.RunOnUiThread(() =>
                                         {
-                                            ((AlertDialog)ProgressDialog).SetMessage("Canceling meeting...");
-                                            ((Dialog)ProgressDialog).Show();
+                                            ProgressDialog.SetMessage("Canceling meeting...");
+                                            ProgressDialog.Show();
                                         });
 
                                         var canContinue = false;
@@ -739,10 +739,10 @@ namespace Adapters
                                         // The UI refresh for each screen runs after all server
                                         // calls have finished.
                                         context.RunOnUiThread(() => {
-                                            ((AlertDialog)ProgressDialog).Hide();
+                                            ProgressDialog.Hide();
                                             if (Application.CurrentActivity == MainScreen.currentActivity)
                                                 context.RunOnUiThread(() => {
-                                                    ((AlertDialog)ProgressDialog).Dismiss();
+                                                    ProgressDialog.Dismiss();
                                                     NotifyDataSetChanged();
                                                     ((MainScreen.Agenda.DayFragment)parentFragment).ReloadFinalCalendar();
                                                 });
@@ -840,8 +840,8 @@ namespace Adapters
                                         {
                                             context.RunOnUiThread(() =>
                                             {
-                                                ((AlertDialog)ProgressDialog).SetMessage("Canceling meeting...");
-                                                ((Dialog)ProgressDialog).Show();
+                                                ProgressDialog.SetMessage("Canceling meeting...");
+                                                ProgressDialog.Show();
                                             });
 
                                             var canContinue = false;
@@ -920,7 +920,7 @@ namespace Adapters
                                             // found, and the progress dialog is closed.
                                             if (!canContinue)
                                             {
-                                                context.RunOnUiThread(() => ((AlertDialog)ProgressDialog).Dismiss());
+                                                context.RunOnUiThread(() => ProgressDialog.Dismiss());
                                                 return;
                                             }
 
@@ -985,7 +985,7 @@ namespace Adapters
                                             }
 
                                             context.RunOnUiThread(() => {
-                                                ((AlertDialog)ProgressDialog).Hide();
+                                                ProgressDialog.Hide();
                                                 UserSnackBar.SetText("Meeting canceled").Show();
                                             });
                                         });
@@ -1092,8 +1092,8 @@ namespace Adapters
                                     {
                                         context.RunOnUiThread(() =>
                                         {
-                                            ((AlertDialog)ProgressDialog).SetMessage("Canceling meeting...");
-                                            ((Dialog)ProgressDialog).Show();
+                                            ProgressDialog.SetMessage("Canceling meeting...");
+                                            ProgressDialog.Show();
                                         });
 
                                         var canContinue = false;
@@ -1165,7 +1165,7 @@ namespace Adapters
 
                                         if (!canContinue)
                                         {
-                                            context.RunOnUiThread(() => ((AlertDialog)ProgressDialog).Dismiss());
+                                            context.RunOnUiThread(() => ProgressDialog.Dismiss());
                                             return;
                                         }
 
@@ -1195,7 +1195,7 @@ namespace Adapters
                                         }
 
                                         context.RunOnUiThread(() => {
-                                            ((AlertDialog)ProgressDialog).Hide();
+                                            ProgressDialog.Hide();
                                             if (Application.CurrentActivity == MainScreen.currentActivity)
                                             {
                                                 NotifyDataSetChanged();
@@ -1630,8 +1630,8 @@ namespace Adapters
                     {
                         context.RunOnUiThread(() =>
                         {
-                            ((AlertDialog)ProgressDialog).SetMessage("Saving on cloud...");
-                            ((Dialog)ProgressDialog).Show();
+                            ProgressDialog.SetMessage("Saving on cloud...");
+                            ProgressDialog.Show();
                         });
                         Task.Run(async () =>
                         {
@@ -1670,7 +1670,7 @@ namespace Adapters
                             }
                             context.RunOnUiThread(() =>
                             {
-                                ((AlertDialog)ProgressDialog).Dismiss();
+                                ProgressDialog.Dismiss();
                             });
                         });
                     }
@@ -2254,8 +2254,8 @@ namespace Adapters
                 {
                     _context.RunOnUiThread(() =>
                     {
-                        ((AlertDialog)ProgressDialog).SetMessage("Saving on cloud...");
-                        ((Dialog)ProgressDialog).Show();
+                        ProgressDialog.SetMessage("Saving on cloud...");
+                        ProgressDialog.Show();
                     });
                     Task.Run(async () => 
                     {
@@ -2285,7 +2285,7 @@ namespace Adapters
                             }
 
                             _context.RunOnUiThread(() => {
-                                ((AlertDialog)ProgressDialog).Dismiss();
+                                ProgressDialog.Dismiss();
                                 ((MainScreen.Agenda.DayFragment)_parentFragment).ReloadFinalCalendar();
                             });
 
@@ -2303,8 +2303,8 @@ namespace Adapters
                 {
                     _context.RunOnUiThread(() =>
                     {
-                        ((AlertDialog)ProgressDialog).SetMessage("Saving on cloud...");
-                        ((Dialog)ProgressDialog).Show();
+                        ProgressDialog.SetMessage("Saving on cloud...");
+                        ProgressDialog.Show();
                     });
                     Task.Run(async () =>
                     {
@@ -2338,7 +2338,7 @@ namespace Adapters
                         }
                         if (showSnack)
                         {
-                            _context.RunOnUiThread(() => ((AlertDialog)ProgressDialog).Dismiss());
+                            _context.RunOnUiThread(() => ProgressDialog.Dismiss());
 
                             UserSnackBar.SetText("You have events in your personal agenda at the Selected Time").Show();
                         }
@@ -2366,7 +2366,7 @@ namespace Adapters
                                 UserSnackBar.SetText("Could not connect to the server. Please, try again in a while").Show();
                             }
 
-                            _context.RunOnUiThread(() => { ((AlertDialog)ProgressDialog).Dismiss(); }) ;
+                            _context.RunOnUiThread(() => { ProgressDialog.Dismiss(); }) ;
                         }
 
                         // The dialog closes whether the session was added, blocked or failed.
@@ -2466,8 +2466,8 @@ namespace Adapters
                     //Loading
                     _context.RunOnUiThread(() =>
                     {
-                        ((AlertDialog)ProgressDialog).SetMessage("Saving on cloud...");
-                        ((Dialog)ProgressDialog).Show();
+                        ProgressDialog.SetMessage("Saving on cloud...");
+                        ProgressDialog.Show();
                     });
                     Task.Run(async () =>
                     {
@@ -2503,7 +2503,7 @@ namespace Adapters
                             }
 
                             _context.RunOnUiThread(() => {
-                                ((AlertDialog)ProgressDialog).Dismiss();
+                                ProgressDialog.Dismiss();
                                 ((MainScreen.Agenda.DayFragment)_parentFragment).ReloadFinalCalendar();
                             });
 
