@@ -1605,7 +1605,7 @@ namespace Adapters
                 CalendarManager calendarManager = new CalendarManager();
 
                 Dialog.Window.RequestFeature(WindowFeatures.NoTitle);
-                Dialog.Window.SetLayout(-2, -2);
+                Dialog.Window.SetLayout(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
 
                 inflater = LayoutInflater.From(context);
 
@@ -2101,7 +2101,7 @@ namespace Adapters
 
             public override void OnResume()
             {
-                Dialog.Window.SetLayout(PlayingWithScreenSize.GetPxWidthPerPercentage(context, 85), -2);
+                Dialog.Window.SetLayout(PlayingWithScreenSize.GetPxWidthPerPercentage(context, 85), ViewGroup.LayoutParams.WrapContent);
                 Dialog.Window.SetBackgroundDrawable(new Android.Graphics.Drawables.ColorDrawable(Color.Transparent));
                 // Setting a style after the dialog exists has no effect on the current window. The
                 // layout and background above are what apply.
@@ -2188,7 +2188,7 @@ namespace Adapters
 
             public override void OnResume()
             {
-                Dialog.Window.SetLayout(PlayingWithScreenSize.GetPxWidthPerPercentage(Context, 95), -1);
+                Dialog.Window.SetLayout(PlayingWithScreenSize.GetPxWidthPerPercentage(Context, 95), ViewGroup.LayoutParams.MatchParent);
                 Dialog.Window.SetBackgroundDrawable(new Android.Graphics.Drawables.ColorDrawable(Color.Transparent));
                 SetStyle(DialogFragmentStyle.NoFrame, Android.Resource.Style.Theme);
                 base.OnResume();
@@ -2434,7 +2434,7 @@ namespace Adapters
 
             public override void OnResume()
             {
-                Dialog.Window.SetLayout(PlayingWithScreenSize.GetPxWidthPerPercentage(Context, 85), -1);
+                Dialog.Window.SetLayout(PlayingWithScreenSize.GetPxWidthPerPercentage(Context, 85), ViewGroup.LayoutParams.MatchParent);
                 Dialog.Window.SetBackgroundDrawable(new Android.Graphics.Drawables.ColorDrawable(Color.Transparent));
                 SetStyle(DialogFragmentStyle.NoFrame, Android.Resource.Style.Theme);
                 base.OnResume();
