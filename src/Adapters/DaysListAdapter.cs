@@ -1966,10 +1966,10 @@ namespace Adapters
                 popupFieldToHour.Accessible = true;
 
                 // Get private mPopup member variable and try cast to ListPopupWindow
-                ListPopupWindow popupToMinutes = (ListPopupWindow)popupField.Get(toHourSpinner);
+                ListPopupWindow popupToHour = (ListPopupWindow)popupField.Get(toHourSpinner);
 
-                popupToMinutes.Height = PlayingWithScreenSize.GetPxHeightPerPercentage(context, 30);
-                popupToMinutes.SetDropDownGravity(GravityFlags.Center);
+                popupToHour.Height = PlayingWithScreenSize.GetPxHeightPerPercentage(context, 30);
+                popupToHour.SetDropDownGravity(GravityFlags.Center);
 
                 //ToMinutes
                 var toMinutesSpinner = view.FindViewById<Spinner>(Resource.Id.toMinutes_Spinner);
@@ -2092,9 +2092,9 @@ namespace Adapters
                 popupFieldToMinutes.Accessible = true;
 
                 // Get private mPopup member variable and try cast to ListPopupWindow
-                ListPopupWindow popupToMinuts = (ListPopupWindow)popupField.Get(toMinutesSpinner);
+                ListPopupWindow popupToMinutes = (ListPopupWindow)popupField.Get(toMinutesSpinner);
 
-                popupToMinuts.Height = PlayingWithScreenSize.GetPxHeightPerPercentage(context, 30);
+                popupToMinutes.Height = PlayingWithScreenSize.GetPxHeightPerPercentage(context, 30);
 
                 return view;
             }
