@@ -667,21 +667,21 @@ namespace Adapters
                                                 // Picks which day index of the personal agenda the
                                                 // cancelled meeting lives in, based on the screen in
                                                 // front.
-                                                var cureentFragment = 0;
+                                                var agendaDay = 0;
                                                 if(Application.CurrentActivity == Contact.currentContactClass)
-                                                    cureentFragment = Contact.selectedDay;
+                                                    agendaDay = Contact.selectedDay;
                                                 if (Application.CurrentActivity == IncomingMeetingRequest.CurrentMeetingRequestActivity)
-                                                    cureentFragment = IncomingMeetingRequest.selectedDay;
+                                                    agendaDay = IncomingMeetingRequest.selectedDay;
                                                 if (Application.CurrentActivity == MainScreen.currentActivity)
-                                                    cureentFragment = Application.selectedDay;
+                                                    agendaDay = Application.selectedDay;
 
-                                                for (int i = 0; i < Application.agendaData.personalAgenda.dayData[cureentFragment].calendarEvent.Count; i++)
+                                                for (int i = 0; i < Application.agendaData.personalAgenda.dayData[agendaDay].calendarEvent.Count; i++)
                                                 {
                                                     // The meeting is found by its start time alone. The
                                                     // first entry starting at the same time is removed.
-                                                    if (Application.agendaData.personalAgenda.dayData[cureentFragment].calendarEvent[i].timeFrom == item.timeFrom)
+                                                    if (Application.agendaData.personalAgenda.dayData[agendaDay].calendarEvent[i].timeFrom == item.timeFrom)
                                                     {
-                                                        Application.calendarManager.RemoveEvent(Application.agendaData.personalAgenda.dayData[cureentFragment], i);
+                                                        Application.calendarManager.RemoveEvent(Application.agendaData.personalAgenda.dayData[agendaDay], i);
 
                                                         context.RunOnUiThread(() => { NotifyDataSetChanged(); });
 
@@ -928,17 +928,17 @@ namespace Adapters
                                             {
                                                 var response = await ServerConnection.MeetingFunctions.SendMeetingRequest(Application.userProfile.email, Application.userProfile.tokenSession, contactEmail, contactTokenPersAgenda, contactNotificationsToken, newNotificationsData, selfNotificationsToken, newSelfNotificationsData, Application.userProfile.name + " " + Application.userProfile.lastName + " has canceled the meeting", "Tap to see details");
 
-                                                var cureentFragment = 0;
+                                                var agendaDay = 0;
                                                 if(Application.CurrentActivity == Contact.currentContactClass)
-                                                    cureentFragment = Contact.selectedDay;
+                                                    agendaDay = Contact.selectedDay;
                                                 if (Application.CurrentActivity == MainScreen.currentActivity)
-                                                    cureentFragment = Application.selectedDay;
+                                                    agendaDay = Application.selectedDay;
 
-                                                for (int i = 0; i < Application.agendaData.personalAgenda.dayData[cureentFragment].calendarEvent.Count; i++)
+                                                for (int i = 0; i < Application.agendaData.personalAgenda.dayData[agendaDay].calendarEvent.Count; i++)
                                                 {
-                                                    if (Application.agendaData.personalAgenda.dayData[cureentFragment].calendarEvent[i].timeFrom == item.timeFrom)
+                                                    if (Application.agendaData.personalAgenda.dayData[agendaDay].calendarEvent[i].timeFrom == item.timeFrom)
                                                     {
-                                                        Application.calendarManager.RemoveEvent(Application.agendaData.personalAgenda.dayData[cureentFragment], i);
+                                                        Application.calendarManager.RemoveEvent(Application.agendaData.personalAgenda.dayData[agendaDay], i);
 
                                                         context.RunOnUiThread(() => { NotifyDataSetChanged(); });
 
@@ -1175,19 +1175,19 @@ namespace Adapters
                                             // the meeting request, not a cancellation notice.
                                             var response = await ServerConnection.MeetingFunctions.SendMeetingRequest(Application.userProfile.email, Application.userProfile.tokenSession, contactEmail, contactTokenPersAgenda, contactNotificationsToken, newNotificationsData, selfNotificationsToken, newSelfNotificationsData, Application.userProfile.name + " " + Application.userProfile.lastName + " rejected your meeting request", "Tap to go to Home and see details");
 
-                                            var cureentFragment = 0;
+                                            var agendaDay = 0;
                                             if (Application.CurrentActivity == Contact.currentContactClass)
-                                                cureentFragment = Contact.selectedDay;
+                                                agendaDay = Contact.selectedDay;
                                             if (Application.CurrentActivity == IncomingMeetingRequest.CurrentMeetingRequestActivity)
-                                                cureentFragment = IncomingMeetingRequest.selectedDay;
+                                                agendaDay = IncomingMeetingRequest.selectedDay;
                                             if (Application.CurrentActivity == MainScreen.currentActivity)
-                                                cureentFragment = Application.selectedDay;
+                                                agendaDay = Application.selectedDay;
 
-                                            for (int i = 0; i < Application.agendaData.personalAgenda.dayData[cureentFragment].calendarEvent.Count; i++)
+                                            for (int i = 0; i < Application.agendaData.personalAgenda.dayData[agendaDay].calendarEvent.Count; i++)
                                             {
-                                                if (Application.agendaData.personalAgenda.dayData[cureentFragment].calendarEvent[i].timeFrom == item.timeFrom)
+                                                if (Application.agendaData.personalAgenda.dayData[agendaDay].calendarEvent[i].timeFrom == item.timeFrom)
                                                 {
-                                                    Application.calendarManager.RemoveEvent(Application.agendaData.personalAgenda.dayData[cureentFragment], i);
+                                                    Application.calendarManager.RemoveEvent(Application.agendaData.personalAgenda.dayData[agendaDay], i);
                                                     await ServerConnection.UserFunctions.UploadUserAgendaData(Application.userProfile.email, Application.userProfile.tokenSession, JsonConvert.SerializeObject(Application.agendaData.personalAgenda));
                                                     break;
                                                 }
