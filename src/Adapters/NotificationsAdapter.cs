@@ -367,7 +367,7 @@ namespace Adapters
             LinearLayout contactDetailsExpandable;
             TextView doneButton;
 
-            TextView extra1, extra2, extra3, nameView, extra6;
+            TextView jobTitleView, jobPlaceView, extra3, nameView, firstLanguageView;
             ImageView avatarView;
 
             UserProfile contactProfile;
@@ -516,10 +516,10 @@ namespace Adapters
             {
                 emailTextBox = view.FindViewById<EditText>(Resource.Id.editText1);
                 phoneTextBox = view.FindViewById<EditText>(Resource.Id.phoneTexEdit);
-                extra1 = view.FindViewById<TextView>(Resource.Id.jobTitle);
+                jobTitleView = view.FindViewById<TextView>(Resource.Id.jobTitle);
                 nameView = view.FindViewById<TextView>(Resource.Id.personName);
-                extra2 = view.FindViewById<TextView>(Resource.Id.jobPlace);
-                extra6 = view.FindViewById<TextView>(Resource.Id.firstLanguage);
+                jobPlaceView = view.FindViewById<TextView>(Resource.Id.jobPlace);
+                firstLanguageView = view.FindViewById<TextView>(Resource.Id.firstLanguage);
                 avatarView = view.FindViewById<ImageView>(Resource.Id.contactImageProfile);
             }
 
@@ -558,19 +558,19 @@ namespace Adapters
                 // present. Otherwise they keep the layout's defaults.
                 if (contactProfile.profession != "" && contactProfile.profession != null)
                 {
-                    extra1.Text = contactProfile.profession;
+                    jobTitleView.Text = contactProfile.profession;
                     // A professionSince of 0 means no year, so "since" is added only for a
                     // non-zero value. For example, "Acme" with 2015 shows as "Acme since 2015".
                     if (contactProfile.professionSince != 0)
                     {
-                        extra2.Text = contactProfile.professionPlace + " since " +contactProfile.professionSince;
+                        jobPlaceView.Text = contactProfile.professionPlace + " since " +contactProfile.professionSince;
                     }
                     else
                     {
-                        extra2.Text = contactProfile.professionPlace;
+                        jobPlaceView.Text = contactProfile.professionPlace;
                     }
 
-                    if (contactProfile.language_1 != "") extra6.Text = "First language: " + contactProfile.language_1;
+                    if (contactProfile.language_1 != "") firstLanguageView.Text = "First language: " + contactProfile.language_1;
                 }
             }
         }
