@@ -54,7 +54,7 @@ namespace Adapters
 
 
             TextView hourTV = view.FindViewById<TextView>(Resource.Id.hourLabel);
-            TextView horizontaLine = view.FindViewById<TextView>(Resource.Id.horizontalLine);
+            TextView horizontalLine = view.FindViewById<TextView>(Resource.Id.horizontalLine);
 
             // The item height is given in dip and turned into pixels here, so rows keep the same
             // physical size across screen densities.
@@ -68,7 +68,7 @@ namespace Adapters
            
                 hourTV.Text = list[position].hour;
                 hourTV.Visibility = ViewStates.Visible;
-                horizontaLine.Visibility = ViewStates.Visible;
+                horizontalLine.Visibility = ViewStates.Visible;
               
                 return view;
             }
@@ -77,7 +77,7 @@ namespace Adapters
                 // Empty rows keep their height but hide both the label and the line, which leaves
                 // a blank gap of the right size.
                 hourTV.Visibility = ViewStates.Gone;
-                horizontaLine.Visibility = ViewStates.Gone;
+                horizontalLine.Visibility = ViewStates.Gone;
                 return view;
             }
          
