@@ -1703,11 +1703,10 @@ namespace Adapters
                                         }
                                     }
                                 }
-                                var newEvent = eventData;
 
                                 // Written back through the property so the adapter's dayDatas
                                 // holds the new cell.
-                                DayData = calendarManager.IntroduceEvent(DayData, newEvent);
+                                DayData = calendarManager.IntroduceEvent(DayData, eventData);
 
                                 if (IncomingMeetingRequest.CurrentMeetingRequestActivity == Application.CurrentActivity)
                                 {
