@@ -1777,13 +1777,13 @@ namespace Adapters
                 var toHourSelected = 0;
 
                 //FromHour
-                var diferenceHoursFDecoration = item.timeTo.Hours - item.timeFrom.Hours + 1;
+                var fromHoursCount = item.timeTo.Hours - item.timeFrom.Hours + 1;
 
                 var fromHourSpinner = view.FindViewById<Spinner>(Resource.Id.fromHour_Spinner);
                 var fromHourText = view.FindViewById<TextView>(Resource.Id.fromHour_Text);
 
-                var fromHoursAlowed = new int[diferenceHoursFDecoration];
-                for (var i = 0; i < diferenceHoursFDecoration; i++)
+                var fromHoursAlowed = new int[fromHoursCount];
+                for (var i = 0; i < fromHoursCount; i++)
                 {
                     fromHoursAlowed[i] = item.timeFrom.Hours + i;
                 }
@@ -1831,9 +1831,9 @@ namespace Adapters
                 {
                     if (fromHourSelected == fromHoursAlowed.First())
                     {
-                        var minutesAlloedDiferenceF = 60 - item.timeFrom.Minutes;
-                        fromMinutesAlowed = new int[minutesAlloedDiferenceF];
-                        for (var i = 0; i < minutesAlloedDiferenceF; i++)
+                        var fromMinutesCount = 60 - item.timeFrom.Minutes;
+                        fromMinutesAlowed = new int[fromMinutesCount];
+                        for (var i = 0; i < fromMinutesCount; i++)
                         {
                             fromMinutesAlowed[i] = item.timeFrom.Minutes + i;
                         }
@@ -1853,9 +1853,9 @@ namespace Adapters
                     // The expression reduces to timeTo.Minutes minus timeFrom.Minutes. It is only
                     // valid when the end minute is after the start minute, otherwise the array
                     // size is negative.
-                    var minutesAlloedDiferenceF = (60 - (60 - item.timeTo.Minutes)) - item.timeFrom.Minutes;
-                    fromMinutesAlowed = new int[minutesAlloedDiferenceF];
-                    for (var i = 0; i < minutesAlloedDiferenceF; i++)
+                    var fromMinutesCount = (60 - (60 - item.timeTo.Minutes)) - item.timeFrom.Minutes;
+                    fromMinutesAlowed = new int[fromMinutesCount];
+                    for (var i = 0; i < fromMinutesCount; i++)
                     {
                         fromMinutesAlowed[i] = item.timeFrom.Minutes + i;
                     }
@@ -1870,9 +1870,9 @@ namespace Adapters
                     {
                         if (fromHourSelected == fromHoursAlowed.First())
                         {
-                            var minutesAlloedDiferenceF = 60 - item.timeFrom.Minutes;
-                            fromMinutesAlowed = new int[minutesAlloedDiferenceF];
-                            for (var i = 0; i < minutesAlloedDiferenceF; i++)
+                            var fromMinutesCount = 60 - item.timeFrom.Minutes;
+                            fromMinutesAlowed = new int[fromMinutesCount];
+                            for (var i = 0; i < fromMinutesCount; i++)
                             {
                                 fromMinutesAlowed[i] = item.timeFrom.Minutes + i;
                             }
@@ -1897,9 +1897,9 @@ namespace Adapters
                             // 40. A negative size throws, and the exception is only logged, which
                             // keeps the previous list.
                             var firstMinute = fromHourSelected == fromHoursAlowed.First() ? item.timeFrom.Minutes : 0;
-                            var minutesAlloedDiferenceF = (60 - (60 - item.timeTo.Minutes)) - firstMinute + 1;
-                            fromMinutesAlowed = new int[minutesAlloedDiferenceF];
-                            for (var i = 0; i < minutesAlloedDiferenceF; i++)
+                            var fromMinutesCount = (60 - (60 - item.timeTo.Minutes)) - firstMinute + 1;
+                            fromMinutesAlowed = new int[fromMinutesCount];
+                            for (var i = 0; i < fromMinutesCount; i++)
                             {
                                 fromMinutesAlowed[i] = firstMinute + i;
                             }
@@ -1983,9 +1983,9 @@ namespace Adapters
                 {
                     if (toHourSelected == fromHoursAlowed.First())
                     {
-                        var toMinutesAlloedDiference = 60 - item.timeFrom.Minutes;
-                        toMinutesAlowed = new int[toMinutesAlloedDiference];
-                        for (var i = 0; i < toMinutesAlloedDiference; i++)
+                        var toMinutesCount = 60 - item.timeFrom.Minutes;
+                        toMinutesAlowed = new int[toMinutesCount];
+                        for (var i = 0; i < toMinutesCount; i++)
                         {
                             toMinutesAlowed[i] = item.timeFrom.Minutes + i;
                         }
@@ -2004,18 +2004,18 @@ namespace Adapters
                 {
                     if (toHourSelected == item.timeFrom.Hours)
                     {
-                        var toMinutesAlloedDiference = (60 - (60 - item.timeTo.Minutes)) - item.timeFrom.Minutes + 1;
-                        toMinutesAlowed = new int[toMinutesAlloedDiference];
-                        for (var i = 0; i < toMinutesAlloedDiference; i++)
+                        var toMinutesCount = (60 - (60 - item.timeTo.Minutes)) - item.timeFrom.Minutes + 1;
+                        toMinutesAlowed = new int[toMinutesCount];
+                        for (var i = 0; i < toMinutesCount; i++)
                         {
                             toMinutesAlowed[i] = item.timeFrom.Minutes + i;
                         }
                     }
                     else
                     {
-                        var toMinutesAlloedDiference = (60 - (60 - item.timeTo.Minutes)) + 1;
-                        toMinutesAlowed = new int[toMinutesAlloedDiference];
-                        for (var i = 0; i < toMinutesAlloedDiference; i++)
+                        var toMinutesCount = (60 - (60 - item.timeTo.Minutes)) + 1;
+                        toMinutesAlowed = new int[toMinutesCount];
+                        for (var i = 0; i < toMinutesCount; i++)
                         {
                             toMinutesAlowed[i] = i;
                         }
@@ -2028,9 +2028,9 @@ namespace Adapters
                     {
                         if (toHourSelected == fromHoursAlowed.First())
                         {
-                            var toMinutesAlloedDiference = 60 - item.timeFrom.Minutes;
-                            toMinutesAlowed = new int[toMinutesAlloedDiference];
-                            for (var i = 0; i < toMinutesAlloedDiference; i++)
+                            var toMinutesCount = 60 - item.timeFrom.Minutes;
+                            toMinutesAlowed = new int[toMinutesCount];
+                            for (var i = 0; i < toMinutesCount; i++)
                             {
                                 toMinutesAlowed[i] = item.timeFrom.Minutes + i;
                             }
@@ -2049,18 +2049,18 @@ namespace Adapters
                     {
                         if (toHourSelected == item.timeFrom.Hours)
                         {
-                            var toMinutesAlloedDiference = (60 - (60 - item.timeTo.Minutes)) - item.timeFrom.Minutes + 1;
-                            toMinutesAlowed = new int[toMinutesAlloedDiference];
-                            for (var i = 0; i < toMinutesAlloedDiference; i++)
+                            var toMinutesCount = (60 - (60 - item.timeTo.Minutes)) - item.timeFrom.Minutes + 1;
+                            toMinutesAlowed = new int[toMinutesCount];
+                            for (var i = 0; i < toMinutesCount; i++)
                             {
                                 toMinutesAlowed[i] = item.timeFrom.Minutes + i;
                             }
                         }
                         else
                         {
-                            var toMinutesAlloedDiference = (60 - (60 - item.timeTo.Minutes)) + 1;
-                            toMinutesAlowed = new int[toMinutesAlloedDiference];
-                            for (var i = 0; i < toMinutesAlloedDiference; i++)
+                            var toMinutesCount = (60 - (60 - item.timeTo.Minutes)) + 1;
+                            toMinutesAlowed = new int[toMinutesCount];
+                            for (var i = 0; i < toMinutesCount; i++)
                             {
                                 toMinutesAlowed[i] = i;
                             }
