@@ -580,10 +580,10 @@ namespace Adapters
 
                                         // Passing the user's own email fetches the user's own
                                         // notifications list and its token.
-                                        var responseFromContactToken = await ServerConnection.ContactFunctions.RetrieveContactNotificationsToken(Application.userProfile.email, Application.userProfile.tokenSession, Application.userProfile.email);
-                                        var retrievedContactToken = JsonConvert.DeserializeObject<RetrievedNotificationsData>(responseFromContactToken);
-                                        var selfNotificationsData = JsonConvert.DeserializeObject<System.Collections.Generic.List<NotificationsData>>(retrievedContactToken.notificationsData);
-                                        var selfNotificationsToken = retrievedContactToken.tokenNotifications;
+                                        var responseFromSelfNotifications = await ServerConnection.ContactFunctions.RetrieveContactNotificationsToken(Application.userProfile.email, Application.userProfile.tokenSession, Application.userProfile.email);
+                                        var retrievedSelfNotifications = JsonConvert.DeserializeObject<RetrievedNotificationsData>(responseFromSelfNotifications);
+                                        var selfNotificationsData = JsonConvert.DeserializeObject<System.Collections.Generic.List<NotificationsData>>(retrievedSelfNotifications.notificationsData);
+                                        var selfNotificationsToken = retrievedSelfNotifications.tokenNotifications;
                                         var _timePosted = "";
 
                                         int currentCount = selfNotificationsData.Count;
@@ -618,10 +618,10 @@ namespace Adapters
 
                                         var newSelfNotificationsData = JsonConvert.SerializeObject(selfNotificationsData);
 
-                                        var responseFromContactToken_II = await ServerConnection.ContactFunctions.RetrieveContactNotificationsToken(Application.userProfile.email, Application.userProfile.tokenSession, contactEmail);
-                                        var retrievedContactToken_II = JsonConvert.DeserializeObject<RetrievedNotificationsData>(responseFromContactToken_II);
-                                        var contactNotificationsData = JsonConvert.DeserializeObject<System.Collections.Generic.List<NotificationsData>>(retrievedContactToken_II.notificationsData);
-                                        var contactNotificationsToken = retrievedContactToken_II.tokenNotifications;
+                                        var responseFromContactNotifications = await ServerConnection.ContactFunctions.RetrieveContactNotificationsToken(Application.userProfile.email, Application.userProfile.tokenSession, contactEmail);
+                                        var retrievedContactNotifications = JsonConvert.DeserializeObject<RetrievedNotificationsData>(responseFromContactNotifications);
+                                        var contactNotificationsData = JsonConvert.DeserializeObject<System.Collections.Generic.List<NotificationsData>>(retrievedContactNotifications.notificationsData);
+                                        var contactNotificationsToken = retrievedContactNotifications.tokenNotifications;
 
                                         // Removes the contact's copy of the original request,
                                         // which was sent by this user with the same timePosted. An
@@ -656,7 +656,7 @@ namespace Adapters
                                         {
                                             // This reply string means the session token was
                                             // rejected. The server is then left unchanged.
-                                            if (responseFromContactToken_II != "Something failed checking the tokenSession")
+                                            if (responseFromContactNotifications != "Something failed checking the tokenSession")
                                             {
                                                 // SendMeetingRequest uploads both notification lists
                                                 // with their tokens and sends a push with this
@@ -852,10 +852,10 @@ namespace Adapters
                                             var contactTokenPersAgenda = retrievedContactAgenda.tokenPersAgenda;
                                             var contactAgenda = JsonConvert.DeserializeObject<AgendaData.PersonalAgenda>(retrievedContactAgenda.personalAgendaJson);
 
-                                            var responseFromContactToken = await ServerConnection.ContactFunctions.RetrieveContactNotificationsToken(Application.userProfile.email, Application.userProfile.tokenSession, Application.userProfile.email);
-                                            var retrievedContactToken = JsonConvert.DeserializeObject<RetrievedNotificationsData>(responseFromContactToken);
-                                            var selfNotificationsData = JsonConvert.DeserializeObject<System.Collections.Generic.List<NotificationsData>>(retrievedContactToken.notificationsData);
-                                            var selfNotificationsToken = retrievedContactToken.tokenNotifications;
+                                            var responseFromSelfNotifications = await ServerConnection.ContactFunctions.RetrieveContactNotificationsToken(Application.userProfile.email, Application.userProfile.tokenSession, Application.userProfile.email);
+                                            var retrievedSelfNotifications = JsonConvert.DeserializeObject<RetrievedNotificationsData>(responseFromSelfNotifications);
+                                            var selfNotificationsData = JsonConvert.DeserializeObject<System.Collections.Generic.List<NotificationsData>>(retrievedSelfNotifications.notificationsData);
+                                            var selfNotificationsToken = retrievedSelfNotifications.tokenNotifications;
                                             var _timePosted = "";
 
                                             int currentCount = selfNotificationsData.Count;
@@ -889,10 +889,10 @@ namespace Adapters
 
                                             var newSelfNotificationsData = JsonConvert.SerializeObject(selfNotificationsData);
 
-                                            var responseFromContactToken_II = await ServerConnection.ContactFunctions.RetrieveContactNotificationsToken(Application.userProfile.email, Application.userProfile.tokenSession, contactEmail);
-                                            var retrievedContactToken_II = JsonConvert.DeserializeObject<RetrievedNotificationsData>(responseFromContactToken_II);
-                                            var contactNotificationsData = JsonConvert.DeserializeObject<System.Collections.Generic.List<NotificationsData>>(retrievedContactToken_II.notificationsData);
-                                            var contactNotificationsToken = retrievedContactToken_II.tokenNotifications;
+                                            var responseFromContactNotifications = await ServerConnection.ContactFunctions.RetrieveContactNotificationsToken(Application.userProfile.email, Application.userProfile.tokenSession, contactEmail);
+                                            var retrievedContactNotifications = JsonConvert.DeserializeObject<RetrievedNotificationsData>(responseFromContactNotifications);
+                                            var contactNotificationsData = JsonConvert.DeserializeObject<System.Collections.Generic.List<NotificationsData>>(retrievedContactNotifications.notificationsData);
+                                            var contactNotificationsToken = retrievedContactNotifications.tokenNotifications;
 
                                             for (int i = 0; i < contactNotificationsData.Count; i++)
                                             {
@@ -924,7 +924,7 @@ namespace Adapters
                                                 return;
                                             }
 
-                                            if (responseFromContactToken_II != "Something failed checking the tokenSession")
+                                            if (responseFromContactNotifications != "Something failed checking the tokenSession")
                                             {
                                                 var response = await ServerConnection.MeetingFunctions.SendMeetingRequest(Application.userProfile.email, Application.userProfile.tokenSession, contactEmail, contactTokenPersAgenda, contactNotificationsToken, newNotificationsData, selfNotificationsToken, newSelfNotificationsData, Application.userProfile.name + " " + Application.userProfile.lastName + " has canceled the meeting", "Tap to see details");
 
@@ -1104,10 +1104,10 @@ namespace Adapters
                                         var contactTokenPersAgenda = retrievedContactAgenda.tokenPersAgenda;
                                         var contactAgenda = JsonConvert.DeserializeObject<AgendaData.PersonalAgenda>(retrievedContactAgenda.personalAgendaJson);
 
-                                        var responseFromContactToken = await ServerConnection.ContactFunctions.RetrieveContactNotificationsToken(Application.userProfile.email, Application.userProfile.tokenSession, Application.userProfile.email);
-                                        var retrievedContactToken = JsonConvert.DeserializeObject<RetrievedNotificationsData>(responseFromContactToken);
-                                        var selfNotificationsData = JsonConvert.DeserializeObject<System.Collections.Generic.List<NotificationsData>>(retrievedContactToken.notificationsData);
-                                        var selfNotificationsToken = retrievedContactToken.tokenNotifications;
+                                        var responseFromSelfNotifications = await ServerConnection.ContactFunctions.RetrieveContactNotificationsToken(Application.userProfile.email, Application.userProfile.tokenSession, Application.userProfile.email);
+                                        var retrievedSelfNotifications = JsonConvert.DeserializeObject<RetrievedNotificationsData>(responseFromSelfNotifications);
+                                        var selfNotificationsData = JsonConvert.DeserializeObject<System.Collections.Generic.List<NotificationsData>>(retrievedSelfNotifications.notificationsData);
+                                        var selfNotificationsToken = retrievedSelfNotifications.tokenNotifications;
                                         var _timePosted = "";
 
                                         int currentCount = selfNotificationsData.Count;
@@ -1136,10 +1136,10 @@ namespace Adapters
 
                                         var newSelfNotificationsData = JsonConvert.SerializeObject(selfNotificationsData);
 
-                                        var responseFromContactToken_II = await ServerConnection.ContactFunctions.RetrieveContactNotificationsToken(Application.userProfile.email, Application.userProfile.tokenSession, contactEmail);
-                                        var retrievedContactToken_II = JsonConvert.DeserializeObject<RetrievedNotificationsData>(responseFromContactToken_II);
-                                        var contactNotificationsData = JsonConvert.DeserializeObject<System.Collections.Generic.List<NotificationsData>>(retrievedContactToken_II.notificationsData);
-                                        var contactNotificationsToken = retrievedContactToken_II.tokenNotifications;
+                                        var responseFromContactNotifications = await ServerConnection.ContactFunctions.RetrieveContactNotificationsToken(Application.userProfile.email, Application.userProfile.tokenSession, contactEmail);
+                                        var retrievedContactNotifications = JsonConvert.DeserializeObject<RetrievedNotificationsData>(responseFromContactNotifications);
+                                        var contactNotificationsData = JsonConvert.DeserializeObject<System.Collections.Generic.List<NotificationsData>>(retrievedContactNotifications.notificationsData);
+                                        var contactNotificationsToken = retrievedContactNotifications.tokenNotifications;
 
                                         for (int i = 0; i < contactNotificationsData.Count; i++)
                                         {
@@ -1169,7 +1169,7 @@ namespace Adapters
                                             return;
                                         }
 
-                                        if (responseFromContactToken_II != "Something failed checking the tokenSession")
+                                        if (responseFromContactNotifications != "Something failed checking the tokenSession")
                                         {
                                             // Cancelling from a type 9 row sends a rejection of
                                             // the meeting request, not a cancellation notice.
