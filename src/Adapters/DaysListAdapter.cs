@@ -1282,20 +1282,20 @@ namespace Adapters
                 // The date check compares only month and day numbers and ignores the year. A past
                 // month hides the button. The same month hides it for earlier days, and for today
                 // once the event has ended.
-                var currentDate = currentTime_.Month;
+                var currentMonth = currentTime_.Month;
 
                 if (Application.CurrentActivity == Contact.currentContactClass || Application.CurrentActivity == IncomingMeetingRequest.CurrentMeetingRequestActivity)
                 {
                     // Contact screens take the date from dayDatas. The main screen takes it from
                     // the event agenda's selected day.
-                    if (dayDatas.dayMonth >= currentDate)
+                    if (dayDatas.dayMonth >= currentMonth)
                     {
                         // Type 3 rows on current or future days get their button back here, even
                         // if their case hid it.
                         if (item.dataType == 3)
                             cancelButton.Visibility = ViewStates.Visible;
 
-                        if (dayDatas.dayMonth == currentDate)
+                        if (dayDatas.dayMonth == currentMonth)
                         {
                             currentTime_ = DateTime.Now.ToLocalTime();
                             var currentDay = currentTime_.Day;
@@ -1321,19 +1321,19 @@ namespace Adapters
                             }
                         }
                     }
-                    else if (dayDatas.dayMonth < currentDate)
+                    else if (dayDatas.dayMonth < currentMonth)
                     {
                         cancelButton.Visibility = ViewStates.Gone;
                     }
                 }
                 else
                 {
-                    if (Application.agendaData.eventAgenda.dayData[Application.selectedDay].dayMonth >= currentDate)
+                    if (Application.agendaData.eventAgenda.dayData[Application.selectedDay].dayMonth >= currentMonth)
                     {
                         if (item.dataType == 3)
                             cancelButton.Visibility = ViewStates.Visible;
 
-                        if (Application.agendaData.eventAgenda.dayData[Application.selectedDay].dayMonth == currentDate)
+                        if (Application.agendaData.eventAgenda.dayData[Application.selectedDay].dayMonth == currentMonth)
                         {
                             currentTime_ = DateTime.Now.ToLocalTime();
                             var currentDay = currentTime_.Day;
@@ -1359,7 +1359,7 @@ namespace Adapters
                             }
                         }
                     }
-                    else if (Application.agendaData.eventAgenda.dayData[Application.selectedDay].dayMonth < currentDate)
+                    else if (Application.agendaData.eventAgenda.dayData[Application.selectedDay].dayMonth < currentMonth)
                     {
                         cancelButton.Visibility = ViewStates.Gone;
                     }
@@ -1413,16 +1413,16 @@ namespace Adapters
                 var buttonRound = iView.FindViewById<LinearLayout>(Resource.Id.buttonRound);
                 
                 var currentTime_ = DateTime.Now.ToLocalTime();
-                var currentDate = currentTime_.Month;
+                var currentMonth = currentTime_.Month;
 
                 if (Application.CurrentActivity == Contact.currentContactClass  || Application.CurrentActivity == IncomingMeetingRequest.CurrentMeetingRequestActivity)
                 {
-                    if (dayDatas.dayMonth >= currentDate)
+                    if (dayDatas.dayMonth >= currentMonth)
                     {
                         if(item.dataType == 7)
                             buttonRound.Visibility = ViewStates.Visible;
 
-                        if (dayDatas.dayMonth == currentDate)
+                        if (dayDatas.dayMonth == currentMonth)
                         {
                             currentTime_ = DateTime.Now.ToLocalTime();
                             var currentDay = currentTime_.Day;
@@ -1457,12 +1457,12 @@ namespace Adapters
                 }
                 else
                 {
-                    if (Application.agendaData.eventAgenda.dayData[Application.selectedDay].dayMonth >= currentDate)
+                    if (Application.agendaData.eventAgenda.dayData[Application.selectedDay].dayMonth >= currentMonth)
                     {
                         if (item.dataType == 7)
                             buttonRound.Visibility = ViewStates.Visible;
 
-                        if (Application.agendaData.eventAgenda.dayData[Application.selectedDay].dayMonth == currentDate)
+                        if (Application.agendaData.eventAgenda.dayData[Application.selectedDay].dayMonth == currentMonth)
                         {
                             currentTime_ = DateTime.Now.ToLocalTime();
                             var currentDay = currentTime_.Day;
