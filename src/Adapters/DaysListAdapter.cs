@@ -310,8 +310,8 @@ namespace Adapters
                         if (personal)
                         {
                             cancelButton.SetImageResource(Resource.Drawable.deletewhiteicon);
-                            var currentTime_II = DateTime.Now.ToLocalTime();
-                            var requestedTime_II = new TimeSpan(currentTime_II.Hour, currentTime_II.Minute, currentTime_II.Second);
+                            var now = DateTime.Now.ToLocalTime();
+                            var timeOfDay = new TimeSpan(now.Hour, now.Minute, now.Second);
 
                             cancelButton.Click += (s, e) =>
                             {
@@ -424,8 +424,8 @@ namespace Adapters
                         }
                         else
                         {
-                            var currentTime_II = DateTime.Now.ToLocalTime();
-                            var requestedTime_II = new TimeSpan(currentTime_II.Hour, currentTime_II.Minute, currentTime_II.Second);
+                            var now = DateTime.Now.ToLocalTime();
+                            var timeOfDay = new TimeSpan(now.Hour, now.Minute, now.Second);
                             cancelButton.SetImageResource(Resource.Drawable.cancelwhiteicon);
 
                             cancelButton.Click += (s, e) =>
@@ -548,8 +548,8 @@ namespace Adapters
                         {
                             cancelButton.SetImageResource(Resource.Drawable.deletewhiteicon);
 
-                            var currentTime_II = DateTime.Now.ToLocalTime();
-                            var requestedTime_II = new TimeSpan(currentTime_II.Hour, currentTime_II.Minute, currentTime_II.Second);
+                            var now = DateTime.Now.ToLocalTime();
+                            var timeOfDay = new TimeSpan(now.Hour, now.Minute, now.Second);
 
                             cancelButton.Click += (s, e) =>
                             {
@@ -823,12 +823,12 @@ namespace Adapters
                         else
                         {
                             cancelButton.SetImageResource(Resource.Drawable.deletewhiteicon);
-                            var currentTime_II = DateTime.Now.ToLocalTime();
-                            var requestedTime_II = new TimeSpan(currentTime_II.Hour, currentTime_II.Minute, currentTime_II.Second);
+                            var now = DateTime.Now.ToLocalTime();
+                            var timeOfDay = new TimeSpan(now.Hour, now.Minute, now.Second);
 
                             // The cancel button works only on days up to the 26th and only while
                             // the meeting has not yet ended. Otherwise it is hidden.
-                            if (currentTime_II.Day <= 26 && requestedTime_II <= item.timeTo)
+                            if (now.Day <= 26 && timeOfDay <= item.timeTo)
                             {
                                 cancelButton.Click += (s, e) =>
                                 {
