@@ -685,7 +685,7 @@ namespace Adapters
 
                                                         context.RunOnUiThread(() => { NotifyDataSetChanged(); });
 
-                                                        var response_II = await ServerConnection.UserFunctions.UploadUserAgendaData(Application.userProfile.email, Application.userProfile.tokenSession, JsonConvert.SerializeObject(Application.agendaData.personalAgenda));
+                                                        var agendaUploadResponse = await ServerConnection.UserFunctions.UploadUserAgendaData(Application.userProfile.email, Application.userProfile.tokenSession, JsonConvert.SerializeObject(Application.agendaData.personalAgenda));
                                                         break;
                                                     }
                                                 }
@@ -942,7 +942,7 @@ namespace Adapters
 
                                                         context.RunOnUiThread(() => { NotifyDataSetChanged(); });
 
-                                                        var response_II = await ServerConnection.UserFunctions.UploadUserAgendaData(Application.userProfile.email, Application.userProfile.tokenSession, JsonConvert.SerializeObject(Application.agendaData.personalAgenda));
+                                                        var agendaUploadResponse = await ServerConnection.UserFunctions.UploadUserAgendaData(Application.userProfile.email, Application.userProfile.tokenSession, JsonConvert.SerializeObject(Application.agendaData.personalAgenda));
                                                         break;
                                                     }
                                                 }
