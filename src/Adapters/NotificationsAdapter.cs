@@ -336,7 +336,7 @@ namespace Adapters
             {
                 // The width is set here, after the window exists, to 85% of the screen width. The
                 // height wraps the content.
-                Dialog.Window.SetLayout((int)(PlayingWithScreenSize.GetPxWidthPerPercentage(context, 85)), ViewGroup.LayoutParams.WrapContent);
+                Dialog.Window.SetLayout(PlayingWithScreenSize.GetPxWidthPerPercentage(context, 85), ViewGroup.LayoutParams.WrapContent);
                 Dialog.Window.SetBackgroundDrawable(new ColorDrawable(Color.Transparent));
 
                 SetStyle(DialogFragmentStyle.NoFrame, Android.Resource.Style.Theme);
@@ -452,7 +452,7 @@ namespace Adapters
 
             public override void OnResume()
             {
-                Dialog.Window.SetLayout((int)(PlayingWithScreenSize.GetPxWidthPerPercentage(context, 95)), ViewGroup.LayoutParams.WrapContent);
+                Dialog.Window.SetLayout(PlayingWithScreenSize.GetPxWidthPerPercentage(context, 95), ViewGroup.LayoutParams.WrapContent);
                 Dialog.Window.SetBackgroundDrawable(new ColorDrawable(Color.Transparent));
                 
                 SetStyle(DialogFragmentStyle.NoFrame, Android.Resource.Style.Theme);
@@ -649,7 +649,7 @@ namespace Adapters
             {
                 // The width is 90% of the screen, set once the window exists. The height wraps the
                 // content.
-                Dialog.Window.SetLayout((int)(PlayingWithScreenSize.GetPxWidthPerPercentage(context, 90)), ViewGroup.LayoutParams.WrapContent);
+                Dialog.Window.SetLayout(PlayingWithScreenSize.GetPxWidthPerPercentage(context, 90), ViewGroup.LayoutParams.WrapContent);
                 Dialog.Window.SetBackgroundDrawable(new ColorDrawable(Color.Transparent));
 
                 SetStyle(DialogFragmentStyle.NoFrame, Android.Resource.Style.Theme);
