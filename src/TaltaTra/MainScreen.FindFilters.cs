@@ -146,11 +146,9 @@ namespace TaltaTra {
                         // The container is Gone at this point and has a Height of 0. Measuring it
                         // with UNSPECIFIED specs gives MeasuredHeight the full height its content
                         // wants, and that becomes the end of the opening slide.
-                        int toDpHeight = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-                        int toDpWidth = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-                        // Both specs are the same UNSPECIFIED value, so it does not matter that
-                        // the one named toDpHeight is passed first, in the width position.
-                        mLinearLayout.Measure(toDpHeight, toDpWidth);
+                        int widthSpec = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+                        int heightSpec = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+                        mLinearLayout.Measure(widthSpec, heightSpec);
                         var mAnimatorUp = SlideAnimator(0, mLinearLayout.MeasuredHeight);
                         mAnimatorUp.Start();
                     } 
@@ -190,9 +188,9 @@ namespace TaltaTra {
 						// mLinearLayout. The container then slides from its current Height to the
 						// MeasuredHeight it has without that panel. Every block below repeats this
 						// step for one more panel, and each one starts its own animator.
-						var toDpHeight = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-						var toDpWidth = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-						mLinearLayout.Measure(toDpHeight, toDpWidth);
+						var widthSpec = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+						var heightSpec = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+						mLinearLayout.Measure(widthSpec, heightSpec);
 						// Because Height is read before the container has been laid out again, all
 						// of these slides start from the same on-screen height.
 						var mAnimatorDown = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);	    
@@ -200,27 +198,27 @@ namespace TaltaTra {
                         mAnimatorDown.AnimationEnd += firstUpdateEventHandler;
 				    }
 				    educationFilterLayout.Visibility = ViewStates.Gone;
-				    var toDpHeight1 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    var toDpWidth1 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    mLinearLayout.Measure(toDpHeight1, toDpWidth1);
+				    var widthSpec1 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    var heightSpec1 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    mLinearLayout.Measure(widthSpec1, heightSpec1);
 				    var mAnimatorDown1 = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);	    
 				    mAnimatorDown1.Start();
 				    skillsFilterLayout.Visibility = ViewStates.Gone;
-				    var toDpHeight2 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    var toDpWidth2 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    mLinearLayout.Measure(toDpHeight2, toDpWidth2);
+				    var widthSpec2 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    var heightSpec2 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    mLinearLayout.Measure(widthSpec2, heightSpec2);
 				    var mAnimatorDown2 = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);	    
 				    mAnimatorDown2.Start();
 				    languageFilterLayout.Visibility = ViewStates.Gone;
-				    var toDpHeight3 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    var toDpWidth3 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    mLinearLayout.Measure(toDpHeight3, toDpWidth3);
+				    var widthSpec3 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    var heightSpec3 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    mLinearLayout.Measure(widthSpec3, heightSpec3);
 				    var mAnimatorDown3 = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);	    
 				    mAnimatorDown3.Start();
 				    interestsFilterLayout.Visibility = ViewStates.Gone;
-				    var toDpHeight4 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    var toDpWidth4 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    mLinearLayout.Measure(toDpHeight4, toDpWidth4);
+				    var widthSpec4 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    var heightSpec4 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    mLinearLayout.Measure(widthSpec4, heightSpec4);
 				    var mAnimatorDown4 = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);	    
 				    mAnimatorDown4.Start();
                 }
@@ -240,35 +238,35 @@ namespace TaltaTra {
                     });
 				    {
 				        nameFilterLayout.Visibility = ViewStates.Gone;
-						var toDpHeight = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-						var toDpWidth = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-						mLinearLayout.Measure(toDpHeight, toDpWidth);
+						var widthSpec = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+						var heightSpec = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+						mLinearLayout.Measure(widthSpec, heightSpec);
 						var mAnimatorDown = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);	    
 						mAnimatorDown.Start();
                         mAnimatorDown.AnimationEnd += updateEventHandler;
 				    }
 				    educationFilterLayout.Visibility = ViewStates.Gone;
-				    var toDpHeight1 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    var toDpWidth1 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    mLinearLayout.Measure(toDpHeight1, toDpWidth1);
+				    var widthSpec1 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    var heightSpec1 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    mLinearLayout.Measure(widthSpec1, heightSpec1);
 				    var mAnimatorDown1 = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);	    
 				    mAnimatorDown1.Start();
 				    skillsFilterLayout.Visibility = ViewStates.Gone;
-				    var toDpHeight2 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    var toDpWidth2 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    mLinearLayout.Measure(toDpHeight2, toDpWidth2);
+				    var widthSpec2 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    var heightSpec2 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    mLinearLayout.Measure(widthSpec2, heightSpec2);
 				    var mAnimatorDown2 = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);	    
 				    mAnimatorDown2.Start();
 				    languageFilterLayout.Visibility = ViewStates.Gone;
-				    var toDpHeight3 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    var toDpWidth3 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    mLinearLayout.Measure(toDpHeight3, toDpWidth3);
+				    var widthSpec3 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    var heightSpec3 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    mLinearLayout.Measure(widthSpec3, heightSpec3);
 				    var mAnimatorDown3 = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);	    
 				    mAnimatorDown3.Start();
 				    interestsFilterLayout.Visibility = ViewStates.Gone;
-				    var toDpHeight4 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    var toDpWidth4 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    mLinearLayout.Measure(toDpHeight4, toDpWidth4);
+				    var widthSpec4 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    var heightSpec4 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    mLinearLayout.Measure(widthSpec4, heightSpec4);
 				    var mAnimatorDown4 = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);	    
 				    mAnimatorDown4.Start();
                 }
@@ -284,35 +282,35 @@ namespace TaltaTra {
                     });
 				    {
 				        nameFilterLayout.Visibility = ViewStates.Gone;
-						var toDpHeight = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-						var toDpWidth = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-						mLinearLayout.Measure(toDpHeight, toDpWidth);
+						var widthSpec = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+						var heightSpec = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+						mLinearLayout.Measure(widthSpec, heightSpec);
 						var mAnimatorDown = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);	    
 						mAnimatorDown.Start();
                         mAnimatorDown.AnimationEnd += updateEventHandler;
 				    }
 				    professionFilterLayout.Visibility = ViewStates.Gone;
-				    var toDpHeight2= View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    var toDpWidth2 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    mLinearLayout.Measure(toDpHeight2, toDpWidth2);
+				    var widthSpec2= View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    var heightSpec2 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    mLinearLayout.Measure(widthSpec2, heightSpec2);
 				    var mAnimatorDown2 = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);	    
 				    mAnimatorDown2.Start();
 				    skillsFilterLayout.Visibility = ViewStates.Gone;
-				    var toDpHeight3 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    var toDpWidth3 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    mLinearLayout.Measure(toDpHeight3, toDpWidth3);
+				    var widthSpec3 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    var heightSpec3 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    mLinearLayout.Measure(widthSpec3, heightSpec3);
 				    var mAnimatorDown3 = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);	    
 				    mAnimatorDown3.Start();
 				    languageFilterLayout.Visibility = ViewStates.Gone;
-				    var toDpHeight4 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    var toDpWidth4 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    mLinearLayout.Measure(toDpHeight4, toDpWidth4);
+				    var widthSpec4 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    var heightSpec4 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    mLinearLayout.Measure(widthSpec4, heightSpec4);
 				    var mAnimatorDown4 = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);	    
 				    mAnimatorDown4.Start();
 				    interestsFilterLayout.Visibility = ViewStates.Gone;
-				    var toDpHeight5 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    var toDpWidth5 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    mLinearLayout.Measure(toDpHeight5, toDpWidth5);
+				    var widthSpec5 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    var heightSpec5 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    mLinearLayout.Measure(widthSpec5, heightSpec5);
 				    var mAnimatorDown5 = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);	    
 				    mAnimatorDown5.Start();
                 }
@@ -328,35 +326,35 @@ namespace TaltaTra {
                     });
 				    {
 				        nameFilterLayout.Visibility = ViewStates.Gone;
-						var toDpHeight = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-						var toDpWidth = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-						mLinearLayout.Measure(toDpHeight, toDpWidth);
+						var widthSpec = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+						var heightSpec = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+						mLinearLayout.Measure(widthSpec, heightSpec);
 						var mAnimatorDown = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);	    
 						mAnimatorDown.Start();
                         mAnimatorDown.AnimationEnd += updateEventHandler;
 				    }
 				    professionFilterLayout.Visibility = ViewStates.Gone;
-				    var toDpHeight2= View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    var toDpWidth2 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    mLinearLayout.Measure(toDpHeight2, toDpWidth2);
+				    var widthSpec2= View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    var heightSpec2 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    mLinearLayout.Measure(widthSpec2, heightSpec2);
 				    var mAnimatorDown2 = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);	    
 				    mAnimatorDown2.Start();
 				    educationFilterLayout.Visibility = ViewStates.Gone;
-				    var toDpHeight3 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    var toDpWidth3 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    mLinearLayout.Measure(toDpHeight3, toDpWidth3);
+				    var widthSpec3 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    var heightSpec3 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    mLinearLayout.Measure(widthSpec3, heightSpec3);
 				    var mAnimatorDown3 = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);	    
 				    mAnimatorDown3.Start();
 				    languageFilterLayout.Visibility = ViewStates.Gone;
-				    var toDpHeight4 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    var toDpWidth4 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    mLinearLayout.Measure(toDpHeight4, toDpWidth4);
+				    var widthSpec4 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    var heightSpec4 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    mLinearLayout.Measure(widthSpec4, heightSpec4);
 				    var mAnimatorDown4 = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);	    
 				    mAnimatorDown4.Start();
 				    interestsFilterLayout.Visibility = ViewStates.Gone;
-				    var toDpHeight5 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    var toDpWidth5 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    mLinearLayout.Measure(toDpHeight5, toDpWidth5);
+				    var widthSpec5 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    var heightSpec5 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    mLinearLayout.Measure(widthSpec5, heightSpec5);
 				    var mAnimatorDown5 = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);	    
 				    mAnimatorDown5.Start();
                 }
@@ -372,35 +370,35 @@ namespace TaltaTra {
                     });
 				    {
 				        nameFilterLayout.Visibility = ViewStates.Gone;
-						var toDpHeight = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-						var toDpWidth = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-						mLinearLayout.Measure(toDpHeight, toDpWidth);
+						var widthSpec = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+						var heightSpec = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+						mLinearLayout.Measure(widthSpec, heightSpec);
 						var mAnimatorDown = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);	    
 						mAnimatorDown.Start();
                         mAnimatorDown.AnimationEnd += updateEventHandler;
 				    }
 				    professionFilterLayout.Visibility = ViewStates.Gone;
-				    var toDpHeight2 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    var toDpWidth2 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    mLinearLayout.Measure(toDpHeight2, toDpWidth2);
+				    var widthSpec2 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    var heightSpec2 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    mLinearLayout.Measure(widthSpec2, heightSpec2);
 				    var mAnimatorDown2 = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);	    
 				    mAnimatorDown2.Start();
 				    skillsFilterLayout.Visibility = ViewStates.Gone;
-				    var toDpHeight3 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    var toDpWidth3 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    mLinearLayout.Measure(toDpHeight3, toDpWidth3);
+				    var widthSpec3 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    var heightSpec3 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    mLinearLayout.Measure(widthSpec3, heightSpec3);
 				    var mAnimatorDown3 = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);	    
 				    mAnimatorDown3.Start();
 				    educationFilterLayout.Visibility = ViewStates.Gone;
-				    var toDpHeight4 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    var toDpWidth4 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    mLinearLayout.Measure(toDpHeight4, toDpWidth4);
+				    var widthSpec4 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    var heightSpec4 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    mLinearLayout.Measure(widthSpec4, heightSpec4);
 				    var mAnimatorDown4 = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);	    
 				    mAnimatorDown4.Start();
 				    interestsFilterLayout.Visibility = ViewStates.Gone;
-				    var toDpHeight5 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    var toDpWidth5 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    mLinearLayout.Measure(toDpHeight5, toDpWidth5);
+				    var widthSpec5 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    var heightSpec5 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    mLinearLayout.Measure(widthSpec5, heightSpec5);
 				    var mAnimatorDown5 = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);	    
 				    mAnimatorDown5.Start();
                 }
@@ -416,35 +414,35 @@ namespace TaltaTra {
                     });
 				    {
 				        nameFilterLayout.Visibility = ViewStates.Gone;
-						var toDpHeight = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-						var toDpWidth = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-						mLinearLayout.Measure(toDpHeight, toDpWidth);
+						var widthSpec = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+						var heightSpec = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+						mLinearLayout.Measure(widthSpec, heightSpec);
 						var mAnimatorDown = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);	    
 						mAnimatorDown.Start();
                         mAnimatorDown.AnimationEnd += updateEventHandler;
 				    }
 				    professionFilterLayout.Visibility = ViewStates.Gone;
-				    var toDpHeight2 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    var toDpWidth2 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    mLinearLayout.Measure(toDpHeight2, toDpWidth2);
+				    var widthSpec2 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    var heightSpec2 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    mLinearLayout.Measure(widthSpec2, heightSpec2);
 				    var mAnimatorDown2 = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);	    
 				    mAnimatorDown2.Start();
 				    skillsFilterLayout.Visibility = ViewStates.Gone;
-				    var toDpHeight3 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    var toDpWidth3 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    mLinearLayout.Measure(toDpHeight3, toDpWidth3);
+				    var widthSpec3 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    var heightSpec3 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    mLinearLayout.Measure(widthSpec3, heightSpec3);
 				    var mAnimatorDown3 = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);	    
 				    mAnimatorDown3.Start();
 				    languageFilterLayout.Visibility = ViewStates.Gone;
-				    var toDpHeight4 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    var toDpWidth4 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    mLinearLayout.Measure(toDpHeight4, toDpWidth4);
+				    var widthSpec4 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    var heightSpec4 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    mLinearLayout.Measure(widthSpec4, heightSpec4);
 				    var mAnimatorDown4 = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);	    
 				    mAnimatorDown4.Start();
 				    educationFilterLayout.Visibility = ViewStates.Gone;
-				    var toDpHeight5 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    var toDpWidth5 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-				    mLinearLayout.Measure(toDpHeight5, toDpWidth5);
+				    var widthSpec5 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    var heightSpec5 = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+				    mLinearLayout.Measure(widthSpec5, heightSpec5);
 				    var mAnimatorDown5 = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);	    
 				    mAnimatorDown5.Start();
                 }
@@ -456,9 +454,9 @@ namespace TaltaTra {
                 /// </summary>
                 void ProfessionFilterClosedHandler(object animator, EventArgs arg) {
                     professionFilterLayout.Visibility = ViewStates.Gone;
-                    var toDpHeight = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-                    var toDpWidth = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-                    mLinearLayout.Measure(toDpHeight, toDpWidth);
+                    var widthSpec = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+                    var heightSpec = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+                    mLinearLayout.Measure(widthSpec, heightSpec);
                     var mAnimatorDown = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);
                     mAnimatorDown.Start();
                 }
@@ -487,9 +485,9 @@ namespace TaltaTra {
                 /// </summary>
                 void EducationFilterClosedHandler(object animator, EventArgs arg) {
                     educationFilterLayout.Visibility = ViewStates.Gone;
-                    var toDpHeight = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-                    var toDpWidth = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-                    mLinearLayout.Measure(toDpHeight, toDpWidth);
+                    var widthSpec = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+                    var heightSpec = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+                    mLinearLayout.Measure(widthSpec, heightSpec);
                     var mAnimatorDown = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);
                     mAnimatorDown.Start();
                 }
@@ -503,9 +501,9 @@ namespace TaltaTra {
                 }
                 void SkillsFilterClosedHandler(object animator, EventArgs arg) {
                     skillsFilterLayout.Visibility = ViewStates.Gone;
-                    var toDpHeight = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-                    var toDpWidth = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-                    mLinearLayout.Measure(toDpHeight, toDpWidth);
+                    var widthSpec = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+                    var heightSpec = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+                    mLinearLayout.Measure(widthSpec, heightSpec);
                     var mAnimatorDown = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);
                     mAnimatorDown.Start();
                 }
@@ -519,9 +517,9 @@ namespace TaltaTra {
                 }
                 void LanguageFilterClosedHandler(object animator, EventArgs arg) {
                     languageFilterLayout.Visibility = ViewStates.Gone;
-                    var toDpHeight = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-                    var toDpWidth = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-                    mLinearLayout.Measure(toDpHeight, toDpWidth);
+                    var widthSpec = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+                    var heightSpec = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+                    mLinearLayout.Measure(widthSpec, heightSpec);
                     var mAnimatorDown = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);
                     mAnimatorDown.Start();
                 }
@@ -535,9 +533,9 @@ namespace TaltaTra {
                 }
                 void InterestsFilterClosedHandler(object animator, EventArgs arg) {
                     interestsFilterLayout.Visibility = ViewStates.Gone;
-                    var toDpHeight = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-                    var toDpWidth = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
-                    mLinearLayout.Measure(toDpHeight, toDpWidth);
+                    var widthSpec = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+                    var heightSpec = View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+                    mLinearLayout.Measure(widthSpec, heightSpec);
                     var mAnimatorDown = SlideAnimator(mLinearLayout.Height, mLinearLayout.MeasuredHeight);
                     mAnimatorDown.Start();
                 }
